@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+    public class Remark
+    {
+        public string intid;
+        public string reason;
+    }
+}

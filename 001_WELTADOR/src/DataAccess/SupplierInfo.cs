@@ -1,0 +1,13 @@
+using System.Data.SqlClient;
+using System.Windows.Forms;
+using WELTADOR.Entity;
+using WELTADOR.Service;
+
+namespace DataAccess
+{
+    public class SupplierInfo
+    {
+        public string Supplier_Code;
+        public string Supplier_Name;
+    }
+}

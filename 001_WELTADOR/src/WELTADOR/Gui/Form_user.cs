@@ -1,0 +1,157 @@
+namespace WELTADOR.Gui
+{
+    using WELTADOR.DataAccess;
+    using WELTADOR.InitGlobalVars;
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+    using System.Runtime.CompilerServices;
+    using System.Windows.Forms;
+
+    public class Form_user : Form_view
+    {
+        private DataTable myDataTable = null;
+
+        public Form_user()
+        {
+            base.AppFormSetSoftKeys(new string[] { "关闭.png", "编辑.png", "新建.png", "删除.png", "下载.png", "解锁.PNG", "锁定.PNG" });
+            user_info.Load(ref this.myDataTable);
+            if (this.myDataTable.Columns.Count > 0)
+            {
+                DataGridTableStyle gridTableStyle = new DataGridTableStyle {
+                    MappingName = this.myDataTable.TableName
+                };
+                List<string> list = LangString.Get(LANG_ID.FORM_USER_TABLE_CAPTION, this.myDataTable.Columns.Count);
+                int num = 0;
+                while (num < this.myDataTable.Columns.Count)
+                {
+                    DataGridTextBoxColumn column = new DataGridTextBoxColumn {
+                        Width = 150,
+                        MappingName = this.myDataTable.Columns[num].ColumnName
+                    };
+                    if ((list != null) && (num < list.Count))
+                    {
+                        column.HeaderText = list[num];
+                    }
+                    else
+                    {
+                        column.HeaderText = column.MappingName;
+                    }
+                    gridTableStyle.GridColumnStyles.Add(column);
+                    num++;
+                }
+                base.SetTableStyle(gridTableStyle);
+            }
+            base.ViewDataTable = this.myDataTable;
+        }
+
+        public override void Button1_Func()
+        {
+            if (((this.myDataTable != null) && (this.myDataTable.Rows.Count > 0)) && (base.GetCurrentRow() >= 0))
+            {
+                Form form = new Form_user_edit(this.myDataTable.Rows[base.GetCurrentRow()]);
+                form.ShowDialog();
+                base.UpdateView(this.myDataTable);
+            }
+        }
+
+        public override void Button2_Func()
+        {
+            Form form = new Form_user_add(this.myDataTable);
+            form.ShowDialog();
+            base.UpdateView(this.myDataTable);
+        }
+
+        public override void Button3_Func()
+        {
+            if (((this.myDataTable != null) && (this.myDataTable.Rows.Count > 0)) && (base.GetCurrentRow() >= 0))
+            {
+                DialogResult dialogResult = Form_popup.ShowDialog(LANG_ID.FORM_POPUP_DELETEUSER_CAPTION, LANG_ID.FORM_POPUP_DELETEALL_CAPTION, LANG_ID.FORM_POPUP_DELETEONE_CAPTION);
+                Form form1 = new Form_select();
+                if (form1.ShowDialog() == DialogResult.Yes)
+                {
+                    if (dialogResult == DialogResult.Yes)
+                    {
+                        user_info.Clear();
+                        this.myDataTable.Clear();
+                        base.UpdateView(this.myDataTable);
+                    }
+                    else if (dialogResult == DialogResult.No)
+                    {
+                        user_info.Clear(this.myDataTable.Rows[base.GetCurrentRow()][0].ToString());
+                        this.myDataTable.Rows.RemoveAt(base.GetCurrentRow());
+                        base.UpdateView(this.myDataTable);
+                    }
+                }
+            }
+        }
+
+        public override void Button4_Func()
+        {
+            if (Form_popup.ShowDialog(LANG_ID.FORM_POPUP_DOWNLOADUSER_CONFIM, POPUP_BUTTONS.OKCancel, null) == DialogResult.Yes)
+            {
+                Form_popup.Show(LANG_ID.FORM_POPUP_DOWNLOADUSER_CAPTION);
+                if (InitCommonVars.g_OnOffLine == "Online")
+                {
+                    if (NetProcess.Test_Network() && (user_info.Download(InitCommonVars.g_CurrentIP) > 0))
+                    {
+                        user_info.Load(ref this.myDataTable);
+                        base.UpdateView(this.myDataTable);
+                    }
+                }
+                else
+                {
+                    string filename = "UserInfo.csv";
+                    InitCommonVars.StartDownload(filename);
+                    if (System.IO.File.Exists(InitCommonVars.MfsDirectory + filename))
+                    {
+                        user_info.InsertFromFile(InitCommonVars.MfsDirectory + filename);
+                    }
+                }
+                Form_popup.ShowClose();
+            }
+        }
+
+        public override void Button5_Func()
+        {
+            if (((this.myDataTable != null) && (this.myDataTable.Rows.Count > 0)) && (base.GetCurrentRow() >= 0))
+            {
+                UserInfo info = user_info.Get(this.myDataTable.Rows[base.GetCurrentRow()][0].ToString());
+                if ((info != null) && (info.Locked != "0"))
+                {
+                    if (Form_popup.ShowDialog("是否确定解锁该用户", POPUP_BUTTONS.OKCancel) == DialogResult.Yes)
+                    {
+                        info.Locked = "0";
+                        if (user_info.Set(info))
+                        {
+                            log_info.Insert(new LogInfo("用户操作", info.Name + "用户被解锁", InitCommonVars.g_Select_Grade_User, InitCommonVars.g_Select_Grade_User), true, (InitCommonVars.g_OnOffLine == "Online") && InitCommonVars.g_OnOffLineFlag);
+                        }
+                        this.myDataTable.Rows[base.GetCurrentRow()]["锁定标志"] = info.Locked;
+                        base.UpdateView();
+                    }
+                }
+            }
+        }
+
+        public override void Button6_Func()
+        {
+            if (((this.myDataTable != null) && (this.myDataTable.Rows.Count > 0)) && (base.GetCurrentRow() >= 0))
+            {
+                UserInfo info = user_info.Get(this.myDataTable.Rows[base.GetCurrentRow()][0].ToString());
+                if ((info != null) && (info.Locked != "1"))
+                {
+                    if (Form_popup.ShowDialog("是否确定锁定该用户", POPUP_BUTTONS.OKCancel) == DialogResult.Yes)
+                    {
+                        info.Locked = "1";
+                        if (user_info.Set(info))
+                        {
+                            log_info.Insert(new LogInfo("用户操作", info.Name + "用户被锁定", InitCommonVars.g_Select_Grade_User, InitCommonVars.g_Select_Grade_User), true, (InitCommonVars.g_OnOffLine == "Online") && InitCommonVars.g_OnOffLineFlag);
+                        }
+                        this.myDataTable.Rows[base.GetCurrentRow()]["锁定标志"] = info.Locked;
+                        base.UpdateView();
+                    }
+                }
+            }
+        }
+    }
+}

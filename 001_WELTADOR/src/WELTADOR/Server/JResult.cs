@@ -1,0 +1,9 @@
+namespace WELTADOR.Server
+{
+    public class JResult
+    {
+        public int code;
+        public string msg;
+        public object data;
+    }
+}

@@ -1,0 +1,8 @@
+namespace WELTADOR.Server
+{
+    public class PostErpReqVO
+    {
+        public string detailId;
+        public string type;
+    }
+}

@@ -1,0 +1,9 @@
+using NativeWifi;
+using System.Net.Sockets;
+
+namespace WELTADOR.Utils
+{
+    public class API
+    {
+    }
+}
