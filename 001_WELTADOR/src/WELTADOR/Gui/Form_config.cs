@@ -4,7 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace WELTADOR.Gui;
+namespace WELTADOR.Gui
+{
 
 /// <summary>
 /// 系统参数配置页，加载系统类参数列表并支持打开参数编辑页
@@ -107,3 +108,4 @@ public class Form_config : Form_view
 
         }
     }
+}

@@ -6,7 +6,8 @@ using WELTADOR.InitGlobalVars;
 using System.Xml.Linq;
 using WELTADOR.Server;
 
-namespace WELTADOR.Gui;
+namespace WELTADOR.Gui
+{
 
 /// <summary>
 /// 系统参数编辑页，修改指定参数值并保存到配置文件和数据库
@@ -77,4 +78,5 @@ public class Form_config_edit: Form_edit
         }
       
     }
+}
 }

@@ -1,4 +1,5 @@
-namespace WELTADOR.Gui;
+namespace WELTADOR.Gui
+{
 
 using WELTADOR.DataObject.weighTask;
 using System.Linq;
@@ -73,4 +74,5 @@ public class Form_task_detail : Form_view
         this.SetTableStyle(tableStyle);
         this.ViewDataTable = table;
     }
+}
 }

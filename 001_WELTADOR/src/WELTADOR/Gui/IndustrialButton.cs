@@ -4,7 +4,8 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using WELTADOR.InitGlobalVars;
 
-namespace WELTADOR.Gui;
+namespace WELTADOR.Gui
+{
 
 /// <summary>
 /// 工业风格按钮控件，支持主次样式、渐变绘制和按下悬停效果
@@ -191,4 +192,5 @@ public class IndustrialButton : Control
             g.FillPath(brush, path);
         }
     }
+}
 }

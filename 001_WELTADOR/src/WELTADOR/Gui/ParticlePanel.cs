@@ -5,7 +5,8 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using WELTADOR.InitGlobalVars;
 
-namespace WELTADOR.Gui;
+namespace WELTADOR.Gui
+{
 
 /// <summary>
 /// 登录页背景粒子绘制控件，使用圆点/圆环/星形粒子动画及中心 Logo 渲染登录页背景
@@ -329,4 +330,5 @@ public class ParticlePanel : UserControl
         }
         base.Dispose(disposing);
     }
+}
 }

@@ -50,5 +50,26 @@ namespace WELTADOR.Utils
             }
             return res;
         }
+
+        public static WELTADOR.Server.CommonResult HttpGet(string url)
+        {
+            try
+            {
+                string webname = database.GetWebServiceUrl() + ConfigurationManager.AppSettings["apiname"] + "/api/";
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(webname + url);
+                request.Method = "GET";
+                request.Headers.Add("X-Token", "YOUR_API_TOKEN");
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+            catch (Exception e)
+            {
+                Log.WriteLog("HttpGet通讯失败", e.Message);
+                return "";
+            }
+        }
     }
 }

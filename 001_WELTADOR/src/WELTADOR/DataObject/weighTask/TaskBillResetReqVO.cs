@@ -1,4 +1,5 @@
-namespace WELTADOR.DataObject.weighTask;
+namespace WELTADOR.DataObject.weighTask
+{
 
 /// <summary>
 /// 重置领料任务请求视图对象，包含任务单号和终端ID
@@ -7,4 +8,5 @@ class TaskBillResetReqVO
 {
     public string taskBillNo;
     public long terminalId;
+}
 }

@@ -1,6 +1,6 @@
 namespace WELTADOR.DataObject.weighTask
 {
-    public class TaskWeighDetailDO
+    public partial class TaskWeighDetailDO
     {
         /// <summary>
         /// 是否补料
@@ -10,10 +10,6 @@ namespace WELTADOR.DataObject.weighTask
         /// 生产任务单主表ID
         /// </summary>
         public long taskId;
-        /// <summary>
-        /// 生产任务单号
-        /// </summary>
-        public string taskBillNo;
         /// <summary>
         /// 生产批次
         /// </summary>
@@ -72,10 +68,6 @@ namespace WELTADOR.DataObject.weighTask
         public int? originTaskBatchIndex;
 
         /// <summary>
-        /// 任务单明细ID
-        /// </summary>
-        public int id;
-        /// <summary>
         /// 行号
         /// </summary>
         public int rowLine;
@@ -96,17 +88,9 @@ namespace WELTADOR.DataObject.weighTask
         /// </summary>
         public long materialId;
         /// <summary>
-        /// 物料编码
-        /// </summary>
-        public string materialCode;
-        /// <summary>
         /// 物料名称
         /// </summary>
         public string materialName;
-        /// <summary>
-        /// 标准称量重量
-        /// </summary>
-        public decimal stdWeight;
         /// <summary>
         /// 负公差
         /// </summary>
@@ -136,21 +120,9 @@ namespace WELTADOR.DataObject.weighTask
         /// </summary>
         public int stdUnit;
         /// <summary>
-        /// 标准称重单位
-        /// </summary>
-        public string strStdUnit;
-        /// <summary>
         /// 指定称重衡器
         /// </summary>
         public string balanceNo;
-        /// <summary>
-        /// 物料属性
-        /// </summary>
-        public int? attr;
-        /// <summary>
-        /// 物料属性名称
-        /// </summary>
-        public string strAttr;
         /// <summary>
         /// 生产阶段
         /// </summary>

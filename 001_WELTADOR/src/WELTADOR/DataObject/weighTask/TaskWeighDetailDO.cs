@@ -1,9 +1,10 @@
-namespace WELTADOR.DataObject.weighTask;
+namespace WELTADOR.DataObject.weighTask
+{
 
 /// <summary>
 /// 领料任务重量明细，表示一条工单物料明细记录
 /// </summary>
-public class TaskWeighDetailDO
+public partial class TaskWeighDetailDO
 {
     /// <summary>
     /// 任务工单需求明细ID
@@ -84,4 +85,5 @@ public class TaskWeighDetailDO
     /// 单位基础属性id
     /// </summary>
     public long? strUnitId;
+}
 }

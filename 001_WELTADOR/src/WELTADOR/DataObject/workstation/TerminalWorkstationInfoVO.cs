@@ -1,4 +1,5 @@
-namespace WELTADOR.DataObject.workstation;
+namespace WELTADOR.DataObject.workstation
+{
 
 using System.Collections.Generic;
 
@@ -21,4 +22,5 @@ public class TerminalWorkstationInfoVO
     /// 工位授权用户
     /// </summary>
     public List<WorkstationUserDO> workstationUserDOList;
+}
 }

@@ -1,4 +1,5 @@
-namespace WELTADOR.DataObject.workstation;
+namespace WELTADOR.DataObject.workstation
+{
 
 /// <summary>
 /// 工位绑定天平数据对象
@@ -60,4 +61,5 @@ public class WorkstationBalanceDO
     /// 误差
     /// </summary>
     public decimal inspectionError;
+}
 }

@@ -1,4 +1,5 @@
-namespace WELTADOR.DataObject.workstation;
+namespace WELTADOR.DataObject.workstation
+{
 
 /// <summary>
 /// 工位数据对象
@@ -64,4 +65,5 @@ public class WorkstationDO
     /// 启用岗位注册成功
     /// </summary>
     public bool isRegPassed;
+}
 }

@@ -1,4 +1,5 @@
-namespace WELTADOR.DataObject.workstation;
+namespace WELTADOR.DataObject.workstation
+{
 
 /// <summary>
 /// 工位授权用户数据对象
@@ -29,4 +30,5 @@ public class WorkstationUserDO
     /// 类型 0:启用,1:禁用
     /// </summary>
     public int type;
+}
 }
