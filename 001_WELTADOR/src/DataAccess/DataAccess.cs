@@ -58,4 +58,44 @@ namespace DataAccess
 
         public bool flag_comp { get; set; }
     }
+
+    /// <summary>
+    /// 服务器访问结果
+    /// </summary>
+    public enum AccessResult
+    {
+        SUCCESS = 0,
+        FAIL,
+        TIMEOUT,
+        LOCK
+    }
+
+    /// <summary>
+    /// 服务器接口返回码
+    /// </summary>
+    public enum ResultType
+    {
+        succeed = 0
+    }
+
+    /// <summary>
+    /// 容器状态：清洗确认 0，未清确认 2，关闭 -1
+    /// </summary>
+    public enum BucketStatus
+    {
+        Clean = 0,
+        Dirty = 2,
+        Abandon = -1
+    }
+
+    /// <summary>
+    /// 闸门
+    /// </summary>
+    public enum GateValue
+    {
+    }
+
+    public class GateInfo
+    {
+    }
 }

@@ -14,4 +14,292 @@ namespace InitGlobalVars
         MIX = 2,
         PACKAGE = 3
     }
+
+    /// <summary>
+    /// 终端类型
+    /// </summary>
+    public enum MFS
+    {
+        FORMULA,
+        MIX,
+        TURN,
+        STORE,
+        LABEL,
+        PACKAGE,
+        WEIGH
+    }
+
+    /// <summary>
+    /// 配方称量方式
+    /// </summary>
+    public enum FORMULA
+    {
+        NEW,
+        CONTINUE,
+        MIX,
+        RENEW,
+        SUB_FORMULA,
+        NORMAL
+    }
+
+    /// <summary>
+    /// 配方顺序
+    /// </summary>
+    public enum FORMULA_MODE
+    {
+        ABC_ABC_ABC,
+        AAA_BBB_CCC1,
+        AAA_BBB_CCC2
+    }
+
+    /// <summary>
+    /// 系统参数类别
+    /// </summary>
+    public enum FSYS_TYPE
+    {
+        ALL,
+        STORE,
+        FORMULA,
+        MIX,
+        PACKAGE
+    }
+
+    /// <summary>
+    /// 仓库作业模式
+    /// </summary>
+    public enum STORE_MODE
+    {
+        IN_BILL,
+        IN_SCAN,
+        IN_MANU,
+        IN_BACK,
+        IN_THE,
+        IN_FEED,
+        OUT_BILL,
+        OUT_SCAN,
+        OUT_FEFO,
+        OUT_SPLIT,
+        OUT_DKK,
+        CHECK_SCAN,
+        CHECK_CYCLE,
+        OFF_BAG
+    }
+
+    /// <summary>
+    /// 投料方式
+    /// </summary>
+    public enum MIX_MODE
+    {
+        MIX,
+        CHECK,
+        WEIGHTCHECK
+    }
+
+    /// <summary>
+    /// 投料检查结果
+    /// </summary>
+    public enum CHECK_FLAG
+    {
+        UNKOWN_FLAG,
+        UNCHECK_FLAG,
+        CHECKED_FLAG,
+        ORDER_ERR_FLAG,
+        TIME_UNDER_FLAG,
+        TIME_OVER_FLAG,
+        PHASE_ERR_FLAG,
+        PHASE_NO_FLAG
+    }
+
+    /// <summary>
+    /// 投料检查模式
+    /// </summary>
+    public enum CHECK_MODE
+    {
+        FORMULA_PHASE,
+        FORMULA_FULL,
+        FORMULA_SUBPACKAGE,
+        FORMULA_FULLCUT,
+        FORMULA_ADJUST,
+        FORMULA_FINISHED,
+        FORMULA_SAMPLE,
+        WASTE_WEIGHT,
+        FORMULA_CHECKTOTAL
+    }
+
+    /// <summary>
+    /// 容器检查结果
+    /// </summary>
+    public enum Bucket_Status
+    {
+        Bucket_Unkown,
+        Bucket_Success,
+        Bucket_Net_Light,
+        Bucket_Net_Heavy,
+        Bucket_Tare_Light,
+        Bucket_Tare_Heavy
+    }
+
+    /// <summary>
+    /// 配方称量提示
+    /// </summary>
+    public enum FORMULA_WARNING
+    {
+        SCALE_STATUS_INVALID,
+        SCALE_CAPACITY_OVER,
+        SCALE_ZERO_UNDER,
+        SCALE_IS_MOTION,
+        SCALE_TARE_FAIL,
+        SCALE_TARE_OK,
+        REACH_TARGET_UNDER,
+        REACH_TARGET_OK,
+        REACH_TARGET_OVER,
+        MATERIAL_MATCH_OK,
+        MATERIAL_MATCH_FAIL,
+        IN_CHANGE_BATCH,
+        CHANGE_BATCH_OVER,
+        IN_BREAK_PACKAGE,
+        IN_AUTO_FORMULA,
+        IN_RENEW_FORMULA,
+        IS_PACKAGE_WEIGH,
+        USER_GRADE_ERROR
+    }
+
+    /// <summary>
+    /// 仓库作业提示
+    /// </summary>
+    public enum STORE_WARNING
+    {
+        SCALE_NONE,
+        SCALE_STATUS_INVALID,
+        SCALE_CAPACITY_OVER,
+        SCALE_ZERO_UNDER,
+        SCALE_IS_MOTION,
+        SCALE_TARE_FAIL,
+        INFO_NOT_COMPLETE,
+        CHECK_SAMPLERATE,
+        BARCODE_INVALID,
+        NO_CHECKOUT,
+        NO_REQUISITION
+    }
+
+    /// <summary>
+    /// 配料过程提示
+    /// </summary>
+    public enum MIX_WARNING
+    {
+        SCALE_STATUS_INVALID,
+        SCALE_CAPACITY_OVER,
+        SCALE_ZERO_UNDER,
+        SCALE_IS_MOTION,
+        SCALE_TARE_FAIL
+    }
+
+    /// <summary>
+    /// 投料检查提示
+    /// </summary>
+    public enum CHECK_WARNING
+    {
+        SCALE_STATUS_INVALID,
+        SCALE_CAPACITY_OVER,
+        SCALE_ZERO_UNDER,
+        SCALE_IS_MOTION,
+        SCALE_TARE_FAIL
+    }
+
+    /// <summary>
+    /// 警示灯
+    /// </summary>
+    public enum WARNLED
+    {
+        LED_NONE,
+        LED_RED,
+        LED_GREEN,
+        LED_BLUE
+    }
+
+    /// <summary>
+    /// 外接按键
+    /// </summary>
+    public enum EXTRAKEY
+    {
+        KEY_NONE,
+        KEY_TARE,
+        KEY_ENTER
+    }
+
+    /// <summary>
+    /// 一号线设置
+    /// </summary>
+    public enum LINE1_SETUP
+    {
+        LINE1_PLC1,
+        LINE1_PLC2
+    }
+
+    /// <summary>
+    /// 联机状态
+    /// </summary>
+    public enum ONOFFLINE
+    {
+        LINE_ON = 1
+    }
+
+    /// <summary>
+    /// 称量方式
+    /// </summary>
+    public enum WEIGHMODE
+    {
+        MANUAL,
+        COMBIN_M
+    }
+
+    /// <summary>
+    /// 信息状态
+    /// </summary>
+    public enum INFO_STATUS
+    {
+        STATUS_NONE
+    }
+
+    /// <summary>
+    /// 重量显示
+    /// </summary>
+    public enum HIDE_WEIGHT
+    {
+        WEIGHT_NONE
+    }
+
+    /// <summary>
+    /// 包装模式
+    /// </summary>
+    public enum PACKAGE_MODE
+    {
+        TASK_BEGIN
+    }
+
+    /// <summary>
+    /// 灌装状态
+    /// </summary>
+    public enum eFillingFlag
+    {
+        Idle
+    }
+
+    /// <summary>
+    /// 重量等级
+    /// </summary>
+    public enum WEIGHT_LEVEL
+    {
+        STALL,
+        LYOCELL
+    }
+
+    /// <summary>
+    /// 料仓类型
+    /// </summary>
+    public enum STORE_BIN_TYPE
+    {
+        DEDUST,
+        MIX
+    }
 }
