@@ -1,4 +1,4 @@
-namespace IND880_MFS.Common
+namespace WELTADOR.Common
 {
     public class scaleData
     {
