@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using ThoughtWorks.QRCode.Codec.Data;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

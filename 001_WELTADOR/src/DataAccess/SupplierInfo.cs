@@ -1,7 +1,5 @@
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using WELTADOR.Entity;
-using WELTADOR.Service;
 
 namespace DataAccess
 {

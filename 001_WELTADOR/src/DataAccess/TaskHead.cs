@@ -8,6 +8,7 @@ namespace DataAccess
         public string var_product;
         public string int_batch;
         public string var_batches;
+        public string material_batch;   //忽略标志 1:忽略
 
     }
 

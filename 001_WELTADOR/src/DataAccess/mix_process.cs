@@ -1,4 +1,3 @@
-using GoodsPicking;
 using WELTADOR.Gui;
 using WELTADOR.Server;
 using WELTADOR.Utils;

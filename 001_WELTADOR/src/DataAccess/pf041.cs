@@ -4,9 +4,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DataAccess;
-using WELTADOR.Entity;
 using WELTADOR.Utils;
-using WELTADOR.Service;
 using WELTADOR.Server;
 using Newtonsoft.Json;
 namespace DataAccess {

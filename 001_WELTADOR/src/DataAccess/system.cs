@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Management;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
-using UBLink.Utility;
 using WELTADOR.Utils;
 using WELTADOR.Server;
 using Newtonsoft.Json;

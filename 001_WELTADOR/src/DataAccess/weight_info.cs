@@ -105,7 +105,7 @@ namespace DataAccess
                     + "Material_Serial nvarchar(20),Container nvarchar(30),process_id nvarchar(80),Weight_Serial nvarchar(20),"
                     + "U_Material_Batch nvarchar(100),Material_Tare float,Material_Weight float,Material_Error float,Weight_Time datetime,"
                     + "W_User nvarchar(20),C_User nvarchar(20),Status int,upload int,IStatus int,Remark nvarchar(60),Serials int,MTFTaskBomEid nvarchar(40),MTFTaskMaterialEid nvarchar(40)"
-                    + ",BagQty float,BagType nvarchar(10),MGroup nvarchar(10))";
+                    + ",BagQty float,BagType nvarchar(10),MGroup nvarchar(10),act_unit nvarchar(20),expire nvarchar(30))";
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "CREATE TABLE weight_info_m (ID int primary Key IDENTITY,OrdNo int,Task_id nvarchar(80)," 
                     + "Process_Code nvarchar(80),Process_Name nvarchar(80),Peifang_Code nvarchar(80),Peifang_Name nvarchar(80),"
@@ -116,7 +116,7 @@ namespace DataAccess
                     + "Material_Serial nvarchar(20),Container nvarchar(30),process_id nvarchar(80),Weight_Serial nvarchar(20),"
                     + "U_Material_Batch nvarchar(100),Material_Tare float,Material_Weight float,Material_Error float,Weight_Time datetime,"
                     + "W_User nvarchar(20),C_User nvarchar(20),Status int,upload int,IStatus int,Remark nvarchar(60),Serials int,MTFTaskBomEid nvarchar(40),MTFTaskMaterialEid nvarchar(40)"
-                    + ",BagQty float,BagType nvarchar(10),MGroup nvarchar(10))";
+                    + ",BagQty float,BagType nvarchar(10),MGroup nvarchar(10),act_unit nvarchar(20),expire nvarchar(30))";
                 cmd.ExecuteNonQuery();
             }
             catch (SqlException e)

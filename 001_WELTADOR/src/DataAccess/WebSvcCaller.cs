@@ -1,0 +1,1 @@
+namespace DataAccess { public class WebSvcCaller { public static System.Xml.XmlDocument QueryGetWebService(string url, string xmlName, System.Collections.Hashtable pars) { throw new System.NotImplementedException(); } } }

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Reflection;
+using System.Windows.Forms;
+using DataAccess;
+
+namespace InitGlobalVars
+{
+    /// <summary>
+    /// 全局变量：数据层使用的部分
+    /// </summary>
+    public static partial class InitCommonVars
+    {
+        public static string MfsDirectory = Application.StartupPath + "/MFS/";
+
+        //当前终端
+        public static TerminalInfo g_CurrentTerminal = new TerminalInfo();
+        public static string g_CurrentIP = ConfigurationManager.AppSettings["LocalIp"] ?? "";
+
+        //当前称量人员、复核人员
+        public static string g_Select_User = "";
+        public static string g_Select_Check_User = "";
+
+        //料位：传送带料位总数、料位余量上传(1)、料位安全余量
+        public static string g_Line1Total = "32";
+        public static string g_line_bucket = "0";
+        public static string g_bucket_safe = "0";
+
+        //混料：槽类型、槽编码、当前混料任务明细
+        public static string g_can_Type = "";
+        public static string g_can_code = "";
+        public static List<MixTaskDetail> g_cur_mixtaskdetail = null;
+
+        /// <summary>
+        /// DataTable 转对象列表：列名与 T 的属性或字段同名（不区分大小写）时赋值
+        /// </summary>
+        public static IList<T> DataTableToIList<T>(DataTable Table) where T : new()
+        {
+            List<T> list = new List<T>();
+            if (Table == null)
+                return list;
+            foreach (DataRow dr in Table.Rows)
+            {
+                T t = new T();
+                foreach (DataColumn dc in Table.Columns)
+                {
+                    object value = dr[dc] == DBNull.Value ? null : dr[dc];
+                    try
+                    {
+                        PropertyInfo pi = typeof(T).GetProperty(dc.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        FieldInfo fi = typeof(T).GetField(dc.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        Type type = pi != null && pi.CanWrite ? pi.PropertyType : (fi != null ? fi.FieldType : null);
+                        if (type == null)
+                            continue;
+                        object v = type == typeof(string) ? value?.ToString() : (value == null ? null : Convert.ChangeType(value, type));
+                        if (pi != null && pi.CanWrite)
+                            pi.SetValue(t, v, null);
+                        else
+                            fi.SetValue(t, v);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                list.Add(t);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// 系统参数恢复出厂设置
+        /// </summary>
+        public static void InitfsysTable()
+        {
+            fsys.Clear();
+            fsys.Insert("ServerIP", "服务器地址", ConfigurationManager.AppSettings["ServerIP"] ?? "", "服务器IP地址", FSYS_TYPE.ALL);
+            fsys.Insert("OnOffline", "联网模式", "Online", "Online:联网 Offline:单机", FSYS_TYPE.ALL);
+            fsys.Insert("PrintBaud", "打印波特率", "9600", "9600,14400,19200,38400,56000,57600,115200", FSYS_TYPE.ALL);
+            fsys.Insert("WeightSerial", "称重流水号", "0", "当前称重流水号", FSYS_TYPE.ALL);
+            fsys.Insert("ChangeBatch", "换批次", "0", "称量中允许更换物料批次", FSYS_TYPE.FORMULA);
+            fsys.Insert("Line1Setup", "传送带配置", "0", "0:无 其它:传送带料位", FSYS_TYPE.FORMULA);
+            for (int i = 1; i <= 6; i++)
+                fsys.Insert("MixControl" + i, "工艺控制项" + i, "", "投料工艺控制项名称", FSYS_TYPE.MIX);
+        }
+    }
+}

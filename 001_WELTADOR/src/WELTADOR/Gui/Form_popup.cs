@@ -1,0 +1,1 @@
+namespace WELTADOR.Gui { public enum POPUP_BUTTONS { OK, OKCancel, NO } public class Form_popup { public static System.Windows.Forms.DialogResult ShowDialog(string text, POPUP_BUTTONS buttons) { throw new System.NotImplementedException(); } } }
