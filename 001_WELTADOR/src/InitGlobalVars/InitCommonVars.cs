@@ -452,9 +452,14 @@ namespace InitGlobalVars
             return weight * UnitFactor(fromUnit) / UnitFactor(toUnit);
         }
 
-        public static decimal ConvertWeight(double weight, string fromUnit, string toUnit)
+        public static double ConvertWeight(double weight, string fromUnit, string toUnit)
         {
-            return ConvertWeight((decimal)weight, fromUnit, toUnit);
+            return (double)ConvertWeight((decimal)weight, fromUnit, toUnit);
+        }
+
+        public static double ConvertWeight(int weight, string fromUnit, string toUnit)
+        {
+            return ConvertWeight((double)weight, fromUnit, toUnit);
         }
 
         public static decimal ConvertWeight(string weight, string fromUnit, string toUnit)
