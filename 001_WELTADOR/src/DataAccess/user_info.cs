@@ -24,7 +24,7 @@ namespace DataAccess
                 SqlCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "IF EXISTS (SELECT * FROM sys.tables WHERE object_id = OBJECT_ID(N'[dbo].[user_info]')) DROP TABLE user_info";
                 cmd.ExecuteNonQuery();
-                cmd.CommandText = "CREATE TABLE user_info (id int primary Key IDENTITY,name nvarchar(20),grade int,locked int)";
+                cmd.CommandText = "CREATE TABLE user_info (id int primary Key IDENTITY,name nvarchar(20),grade nvarchar(20),locked int,password nvarchar(40))";
                 cmd.ExecuteNonQuery();
             }
             catch (SqlException e)
@@ -71,7 +71,7 @@ namespace DataAccess
             {
                 conn.Open();
                 SqlCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "select " + QueryStr + " from user_info where name = @name";
+                cmd.CommandText = "select " + QueryStr + ",password from user_info where name = @name";
                 cmd.Parameters.AddWithValue("@name", name ?? "");
                 SqlDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
@@ -80,6 +80,7 @@ namespace DataAccess
                     info.Name = reader["name"].ToString();
                     info.Grade = reader["grade"].ToString();
                     info.Locked = reader["locked"].ToString();
+                    info.Password = reader["password"].ToString();
                     break;
                 }
                 reader.Close();
@@ -159,13 +160,14 @@ namespace DataAccess
             }
         }
 
-        private static bool Insert(SqlCommand cmd, string name, string grade, string locked)
+        private static bool Insert(SqlCommand cmd, string name, string grade, string locked, string password)
         {
-            cmd.CommandText = "INSERT INTO user_info(name,grade,locked) VALUES(@name,@grade,@locked)";
+            cmd.CommandText = "INSERT INTO user_info(name,grade,locked,password) VALUES(@name,@grade,@locked,@password)";
             cmd.Parameters.Clear();
             cmd.Parameters.AddWithValue("@name", name ?? "");
             cmd.Parameters.AddWithValue("@grade", string.IsNullOrEmpty(grade) ? "0" : grade);
             cmd.Parameters.AddWithValue("@locked", string.IsNullOrEmpty(locked) ? "0" : locked);
+            cmd.Parameters.AddWithValue("@password", password ?? "");
             return cmd.ExecuteNonQuery() > 0;
         }
 
@@ -191,7 +193,8 @@ namespace DataAccess
                 {
                     if (Insert(cmd, item["name"] == null ? "" : item["name"].ToString(),
                         item["grade"] == null ? "" : item["grade"].ToString(),
-                        item["locked"] == null ? "" : item["locked"].ToString()))
+                        item["locked"] == null ? "" : item["locked"].ToString(),
+                        item["password"] == null ? "" : item["password"].ToString()))
                         num++;
                 }
             }
@@ -208,7 +211,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// 从文件导入用户，每行：用户名,权限等级,锁定标志
+        /// 从文件导入用户，每行：用户名,权限等级,锁定标志,密码
         /// </summary>
         public static int InsertFromFile(string FilePath)
         {
@@ -224,7 +227,7 @@ namespace DataAccess
                     while ((line = sr.ReadLine()) != null)
                     {
                         string[] strTemp = line.Split(',');
-                        if (strTemp.Length == 3 && Insert(cmd, strTemp[0], strTemp[1], strTemp[2]))
+                        if (strTemp.Length == 4 && Insert(cmd, strTemp[0], strTemp[1], strTemp[2], strTemp[3]))
                             num++;
                     }
                 }

@@ -261,6 +261,7 @@ namespace InitGlobalVars
         public static bool g_AnalogOutput = false;
         public static bool g_printall = false;
         public static string g_Select_Grade_User = "";
+        public static string g_UserGrade = "";
         public static EXTRAKEY g_ExtraKey = EXTRAKEY.KEY_NONE;
 
         //配方称量

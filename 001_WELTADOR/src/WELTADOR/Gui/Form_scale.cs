@@ -453,7 +453,7 @@ namespace WELTADOR.Gui
 
         private void ShowError(string message)
         {
-            MessageBox.Show(message, Text);
+            Form_popup.ShowDialog(message, POPUP_BUTTONS.OK);
         }
 
         private void RunOnForm(MethodInvoker action)
