@@ -23,7 +23,7 @@ sealed class P : Dictionary<string, string>
 /// joined (Join), filtered (Where), ordered (Order) and projected (Fields). Writing: Set updates, Del deletes the rows of
 /// From that Where selects.
 /// Where  "param=col" the parameter equals the column; "param?=col" only if the parameter is sent; '^' for "starts with";
-///        "a|b" either column; "col==text" / "col!=text" a constant test.
+///        "a|b" either column; "col==text" / "col!=text" a constant test ("col!=@param" against a parameter).
 /// Join   "table:col=expr&amp;col=expr" rows of table whose columns equal the current row's expressions, merged in:
 ///        plain the last match if any, '!' prefix drops rows without a match, '*' prefix one row per match.
 /// Fields "name" or "name=expr"; expr is a column, ext_col__fk (col of the row that fk points to in col's table),
@@ -41,14 +41,17 @@ sealed class Db
     public static readonly JsonSerializerOptions Json = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     static readonly JsonSerializerOptions Indented = new(Json) { WriteIndented = true };
     static readonly JsonDocumentOptions Lenient = new() { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
-    // key column of the tables that ext_/sel_ fields look up; other tables: <table>_id
-    static readonly Dictionary<string, string> Keys = new() { ["c102"] = "c102_id_item", ["c202"] = "c202_id_supp", ["c209"] = "c209_id_supp" };
+    // key column of the tables that ext_/sel_ fields look up and of the uploaded tables that keep the terminal's field names
+    // ("a+b" a key of two columns); other tables: <table>_id, given out when an uploaded row has none
+    static readonly Dictionary<string, string> Keys = new() { ["c102"] = "c102_id_item", ["c202"] = "c202_id_supp", ["c209"] = "c209_id_supp",
+        ["bucket_info"] = "bucket_code", ["fsys"] = "var_mac+code" };
 
     readonly Dictionary<string, List<JsonObject>> tables = new(StringComparer.OrdinalIgnoreCase);
     int seq;
 
     public List<JsonObject> T(string name) => tables.TryGetValue(name, out var l) ? l : tables[name] = [];
     public static string KeyOf(string table) => Keys.GetValueOrDefault(table, table + "_id");
+    static string KeyIn(JsonObject row, string key) => string.Join("\n", key.Split('+').Select(k => S(row[k])));
 
     public static Db Load(string text)
     {
@@ -156,7 +159,7 @@ sealed class Db
         return result;
     }
 
-    static JsonObject Merge(JsonObject row, JsonObject other)
+    public static JsonObject Merge(JsonObject row, JsonObject other)
     {
         foreach (var (k, v) in other)
             if (!row.ContainsKey(k)) row[k] = v?.DeepClone();
@@ -171,7 +174,8 @@ sealed class Db
             if (c > 0 || n > 0)
             {
                 int at = c > 0 ? c : n;
-                if (Same(S(Get(row, term[..at])), term[(at + 2)..]) != c > 0) return false;
+                string text = term[(at + 2)..];
+                if (Same(S(Get(row, term[..at])), text.StartsWith('@') ? p.V(text[1..]) : text) != c > 0) return false;
                 continue;
             }
             int i = term.IndexOfAny(['=', '^']);
@@ -227,9 +231,9 @@ sealed class Db
     public JsonObject Upsert(string table, JsonObject row, Action<JsonObject, bool>? check = null)
     {
         string key = KeyOf(table);
-        if (S(row[key]) == "") row[key] = NewId(table.ToUpperInvariant());
+        if (!Keys.ContainsKey(table) && S(row[key]) == "") row[key] = NewId(table.ToUpperInvariant());
         var list = T(table);
-        int at = list.FindIndex(r => Same(S(r[key]), S(row[key])));
+        int at = list.FindIndex(r => Same(KeyIn(r, key), KeyIn(row, key)));
         var merged = at < 0 ? row : Merge((JsonObject)row.DeepClone(), list[at]);
         check?.Invoke(merged, at < 0);
         if (at < 0) list.Add(merged); else list[at] = merged;

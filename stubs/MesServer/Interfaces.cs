@@ -1,14 +1,18 @@
 // Stand-in for the MES/ERP server: its interfaces as tables — every id_qry of sys/queryInterface, every table the terminal
 // uploads through Base/updateFromTerminal and every legacy XML web service (/ws/<name>) the program calls, each one an
 // entry over the server's tables (seed.json, see Db.cs for the notation). Table prefixes are the ERP's:
-//   c101 users, c102 materials, c103 warehouses, c104 storage locations, c202 suppliers, c209 business partners,
+//   c101 users (c101_id_terminal: their terminals, empty for all), c102 materials, c103 warehouses, c104 storage locations,
+//   c202 suppliers, c209 business partners,
 //   c206 mixer control captions, c301 terminals, r001 remarks, s201 mixing tanks, sys server info,
-//   pr02 / pr021 / pr023 production tasks, their formula items and batches, pr011 / pr012 mixing lines and steps,
+//   pr02 / pr021 / pr023 production tasks, their formula items (pr021_id_terminal: weighed on another terminal than the task's)
+//   and batches (pr023_id_down: the terminal feeding or transferring it; pr023_flag_mix / _turn / _check: fed, transferred, checked),
+//   pr03 production records of weighed batches, pr011 / pr012 mixing lines and steps,
 //   pr04 packing plans (pr041 packing records), pr06 / pr061 supplement tasks, w01 weighing records, w04 bin contents,
-//   c02 check records, i31 stock by serial (read as i21 by the stock-order queries), i22 stock transactions,
+//   c01 feeding check records, c02 custom process records, i31 stock by serial (read as i21 by the stock-order queries), i22 stock transactions,
 //   p11 / p111 purchase receipts, i11 / i111 production receipts, o11 / o112 picking lists, i12 / i121 issue bills,
 //   cch / cch1 cycle counts, lock locked material batches, symbol update events for the terminals;
-//   wo_w, pack, pack_single and pack_task keep the legacy services' own field names.
+//   wo_w, pack, pack_single and pack_task keep the legacy services' own field names, and the uploaded bucket_info (containers),
+//   fsys (terminal parameters, one row per terminal and code) and log_info (terminal logs) the terminal's.
 using System.Globalization;
 using System.Text.Json.Nodes;
 using static MesServer.Db;
@@ -29,6 +33,12 @@ static class Interfaces
     const string P12 = "pr012_flag_can,pr012_flag_type,pr012_int_line,pr012_var_PH,pr012_var_conductivity,pr012_var_dura,pr012_var_max_cond,"
         + "pr012_var_max_dura,pr012_var_max_ph,pr012_var_max_speed,pr012_var_max_temp,pr012_var_min_cond,pr012_var_min_dura,pr012_var_min_ph,"
         + "pr012_var_min_speed,pr012_var_min_temp,pr012_var_speed,pr012_var_temp,pr012_var_title";
+    // a formula task line (TaskLines) in the field names of the terminal's NewTaskInfo
+    const string Line = "Id=pr021_id,id_task=pr02_id,var_task=pr02_bill_no,int_batch=pr02_int_batch,id_batch=pr023_id,var_batches=pr023_var_batches,"
+        + "id_prod_item=pr02_id_item,var_prod_item=pr02_var_item,int_line=pr021_int_line,id_material=pr021_id_item,var_material=c102_var_item,"
+        + "standard_weight=line_w,standard_pos=pr021_dec_max_w,standard_neg=pr021_dec_min_w,dec_pack_w=c102_dec_pack_w,weighMode=pr021_flag_scale,"
+        + "MUnit=pr021_id_unit_w,act_unit=pr021_id_unit_w,scale_code=pr021_var_scale,material_phase=pr021_var_phase,id_pr011=pr011_id,id_pr021=pr021_id,"
+        + "int_pr021=pr021_int_line,int_line_b=pr011_int_step,mlevel=c102_int_level,date_prod=pr02_date_prod";
     // stock state in the legacy field names (GetMaterialInventoryState*)
     const string Inv = "Material_Serial=i31_var_serial,Material_Code=i31_id_item,Material_Name=ext_c102_var_item__i31_id_item,"
         + "Position_Name=i31_id_item,Material_Batch=i31_var_batch,Expire=i31_date_expire,MState=inv:i31_flag_inv,Supplier_Code=i31_id_sup,"
@@ -36,6 +46,11 @@ static class Interfaces
         + "Tag_Weight=i31_dec_tag,MUnit=unit:i31_id_unit,IsTag=bool:i31_flag_tag,Inspect_Code='1',Qty=i31_dec_end_qty,Ori_Qty=i31_dec_in_qty,"
         + "BagType=i31_id_pack,MakeDate=i31_date_prod,Container_Code=i31_id_container,IsContainer='false',BInfo1=i31_var_batch_prod,"
         + "BInfo2=i31_var_cata,MLevel=ext_c102_int_level__i31_id_item";
+
+    // the weighings of a task batch (var_task, product_qry), of one feeding group if asked, in the field names that weight_info_m reads
+    static readonly Q Weighings = new("w01", Where: "var_task=w01_var_task|w01_id_task,product_qry=w01_product_qry,group?=pr011_var_belong|w01_var_group," + Valid,
+        Join: "pr011:pr011_id=w01_id_pr011", Order: "w01_int_line", Fields: W01 + ",w01_int_line_pr022,w01_id_source_table,w01_dec_erro,w01_id_prop,"
+            + "w01_date_create,w01_dec_bag_qty,w01_id_flow,w01_TBTotalRecord,w01_var_group,w01_status");
 
     /// <summary>sys/queryInterface, by id_qry.</summary>
     public static readonly Dictionary<string, Q> Queries = new(StringComparer.OrdinalIgnoreCase)
@@ -137,13 +152,51 @@ static class Interfaces
                 + "pr04_dec_stand,pr04_dec_tare,pr04_flag_comp,pr04_flag_weight,pr04_id_unit,pr04_int_comp,pr04_int_pack,pr04_var_material_batch,pr04_var_prod_batch"),
         ["pr04_complete"] = new("pr04", Where: "id=pr04_id", Set: "pr04_flag_comp='Y'", Empty: "包装计划不存在"),
 
-        // not sent by any code yet: for the data-layer classes still to be written (user_info, warehouse_info, lock_info, task_info)
-        ["user_qry"] = new("c101", Fields: "c101_id,c101_var_name,c101_var_pwd,c101_int_grade"),
-        ["wh_qry"] = new("c103", Fields: "c103_id,c103_var_wh"),
-        ["lock_qry"] = new("lock", Where: "lock_flag_state!=解锁", Fields: "lock_id_item,ext_c102_var_item__lock_id_item,lock_var_batch,lock_var_reason"),
-        ["task_qry"] = new("pr021", Where: "var_mac?=pr02_var_mac,pr02_flag_state!=完成", Join: "!pr02:pr02_id=pr021_id_main", Order: "pr02_bill_no,pr021_int_line",
-            Fields: "pr02_id,pr02_bill_no,pr02_id_item,pr02_var_item,pr02_int_batch,pr021_id,pr021_int_line,pr021_id_item,ext_c102_var_item__pr021_id_item,"
-                + "pr021_dec_w,pr021_dec_max_w,pr021_dec_min_w,pr021_id_unit_w,pr021_var_phase"),
+        // terminal master data
+        ["user_qry"] = new(Rows: TerminalUsers, Order: "c101_id", Fields: "name=c101_var_name,grade=c101_int_grade,locked=c101_int_locked,password=c101_var_pwd"),
+        ["wh_qry"] = new("c103", Order: "c103_id", Fields: "c103_id,c103_var_wh"),
+        ["lock_qry"] = new("lock", Where: "code?=lock_id_item,lock_flag_state!=解锁", Order: "lock_id_item,lock_var_batch",
+            Fields: "material_code=lock_id_item,material_batch=lock_var_batch"),
+        ["bucket_qry"] = new("bucket_info", Where: "bcode?=bucket_code", Order: "bucket_code", Fields: "bucket_code,min_tare,max_tare,min_net,max_net,unit,status"),
+        ["bucket_status_upd"] = new("bucket_info", Where: "bcode=bucket_code", Set: "status=@status", Empty: "容器不存在"),
+
+        // formula tasks: one line per formula item (per batch for task_info_by_batch); qty_batch is the number of batches,
+        // or the batch's index (0, 1, ...) where a batch is meant; product_qry below is always that index
+        ["task_info_qry"] = new(Rows: TaskLines, Where: "var_ip=line_ip,pr023_int_no==0,pr02_flag_state!=完成", Order: "pr02_bill_no,pr021_int_line",
+            Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done"),
+        ["task_info_by_id"] = new(Rows: TaskLines, Where: "id=pr021_id,pr023_int_no==0", Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done",
+            Empty: "任务明细不存在"),
+        ["task_info_by_batch"] = new(Rows: TaskLines, Where: "var_task=pr02_bill_no|pr02_id,product_qry?=pr023_int_no", Order: "pr023_int_no,pr021_int_line",
+            Fields: Line + ",qty_batch=pr023_int_no,var_batch=pr023_var_batch,flag_comp=line_done", Empty: "任务单或批次不存在"),
+        ["task_info_by_formula"] = new(Rows: TaskLines, Where: "var_task=pr02_bill_no|pr02_id,process_code?=pr02_id_item,var_mac=line_mac,pr023_int_no==0",
+            Order: "pr021_int_line", Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done", Empty: "任务单不存在或没有本终端的明细"),
+        ["task_detail_qry"] = new(Rows: TaskLines, Where: "code=pr02_bill_no|pr021_id_item,pr023_int_no==0,pr02_flag_state!=完成", Order: "pr02_bill_no,pr021_int_line",
+            Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done"),
+        ["task_head_qry"] = new(Rows: TaskHeads, Where: "var_task?=pr02_bill_no|pr02_id,pr02_flag_state!=完成", Order: "pr02_bill_no",
+            Fields: "Task_Id=pr02_bill_no,Formula_Code=pr02_id_item,Formula_Name=pr02_var_item,Formula_Memo=pr02_var_remark,Formula_Weight=head_weight,"
+                + "Product_Batch=head_batches,Product_Qry=head_qry,Product_Rate='1',Product_Weight=head_weight,Product_Bill=pr02_id,Mix_Batch=head_next,"
+                + "Can_Code=s201_var_value,Can_Name=s201_var_name,HasFormula=head_formula,HasGroup=head_group,MakeQty=head_make,MQUnit='kg'"),
+        ["get_task_state"] = Count("state", new("w01", Where: "tm_eid=w01_id_pr21,id_num?=w01_int_line_pr022,w01_id_pr21!=," + Valid)),
+        ["gen_prod_record"] = new(Rows: ProdRecord, Fields: "pr03_id,pr03_var_task,pr03_var_batch,pr03_dec_weight,pr03_int_count"),
+        ["task_unweighed_qry"] = Count("qty", new(Rows: TaskLines, Where: "var_task=pr02_bill_no|pr02_id,line_done==false,line_ip!=@var_ip")),
+
+        // feeding (mix) and transfer (turn) of a task batch
+        ["mix_info_qry"] = new(Rows: Batches, Where: "var_task=pr023_var_task|pr023_id_main,product_qry=pr023_int_no",
+            Join: "!pr02:pr02_id=pr023_id_main;*pr011:pr011_id_main=pr023_id_main;pr021:pr021_id_main=pr011_id_main&pr021_id_item=pr011_id_item;"
+                + "c102:c102_id_item=pr011_id_item;pr012:pr012_id_pr011=pr011_id;s201:s201_id=pr023_id_can", Order: "pr011_int_step,pr021_int_line",
+            Fields: "id=pr011_id,id_num=pr021_int_line,task_id=pr02_bill_no,process_code=pr02_id_item,process_name=pr02_var_item,material_code=pr011_id_item,"
+                + "material_name=pr011_var_item,position_name=pr011_id_item,material_weight=pr021_dec_w,material_error_pos=pr021_dec_max_w,"
+                + "material_error_neg=pr021_dec_min_w,box_weight=c102_dec_pack_w,weigh_mode=pr021_flag_scale,unit=unit:pr021_id_unit_w,used_scale=pr021_var_scale,"
+                + "material_phase=pr021_var_phase,product_qry=pr023_int_no,product_batch=pr023_var_batch,MTFTaskBomEid=pr011_id,mix_order=pr011_int_step,"
+                + "mix_interval=pr012_var_dura,interval_order=pr012_int_line,mixpos_code=s201_var_value,mixpos_name=s201_var_name,mix_instru=pr012_var_title,"
+                + "ControlValue1=pr012_var_speed,ControlValue2=pr012_var_temp,ControlValue3=pr012_var_dura,ControlValue4=pr012_var_PH,"
+                + "ControlValue5=pr012_var_conductivity,ControlValue6=pr012_var_custom,MC_Code=pr023_id_can,MC_Name=s201_var_name,MixPause=pr012_flag_can",
+            Empty: "任务单或批次不存在"),
+        ["mix_weight_qry"] = new(Rows: (db, p) => { var b = BatchAt(db, p); if (p.V("flag") == "1") Hold(p, b, true); return db.Run(Weighings, p); }),
+        ["mix_weight_qry_by_serial"] = new(Rows: WeighingsBySerial),
+        ["mix_weight_cancel"] = new(Rows: (db, p) => { Hold(p, BatchAt(db, p), false); return []; }),
+        ["mix_complete"] = new(Rows: MixComplete),
+        ["mix_check_complete"] = new("pr023", Where: "var_task=pr023_var_task|pr023_id_main,var_batch=pr023_var_batch", Set: "pr023_flag_check='Y'", Empty: "批次不存在"),
     };
 
     /// <summary>The legacy XML web services, by name (without .xml).</summary>
@@ -225,10 +278,14 @@ static class Interfaces
     public static readonly Dictionary<string, Action<Db, JsonObject, bool>?> Uploads = new(StringComparer.OrdinalIgnoreCase)
     {
         ["w01"] = WeighingIn, ["i22"] = StockMove, ["pr041"] = PackingRecord, ["pr06"] = SupplementTask,
-        ["pr061"] = null, ["w04"] = null, ["c02"] = null,
+        ["pr061"] = null, ["w04"] = null, ["c02"] = null, ["c01"] = CheckIn, ["log_info"] = null,
+        ["bucket_info"] = (_, r, _) => Need(r, "bucket_code", "容器缺少编码"), ["fsys"] = (_, r, _) => Need(r, "code", "参数缺少编码"),
     };
 
     static bool IsValid(JsonObject w) => S(w["w01_flag_valid"]) != "作废";
+    static bool Y(JsonNode? flag) => S(flag) == "Y";
+    static void Need(JsonObject row, string col, string message) { if (S(row[col]) == "") throw new Fail(message); }
+    static Q Count(string name, Q q) => new(Rows: (db, p) => [new JsonObject { [name] = db.Run(q, p).Count }]);
     static void Default(JsonObject row, string col, JsonNode? value) { if (S(row[col]) == "") row[col] = value?.DeepClone(); }
     static JsonObject? FindTask(Db db, string idOrBill) => db.T("pr02").FindLast(t => Same(S(t["pr02_id"]), idOrBill) || Same(S(t["pr02_bill_no"]), idOrBill));
     static JsonObject? Stock(Db db, string serial) => serial == "" ? null : db.T("i31").FindLast(s => Same(S(s["i31_var_serial"]), serial));
@@ -370,6 +427,145 @@ static class Interfaces
         })];
     }
 
+    // user_qry: the users of the terminal (by var_ip, else var_mac); c101_id_terminal lists a user's terminals, empty for all
+    static IEnumerable<JsonObject> TerminalUsers(Db db, P p)
+    {
+        var t = db.T("c301").FindLast(x => Same(S(x["c301_var_ip"]), p.V("var_ip"))) ?? db.Find("c301", p.V("var_mac"))
+            ?? throw new Fail($"终端 {p.V("var_ip")} 未登记");
+        return db.T("c101").Where(u => S(u["c101_id_terminal"]) == "" || S(u["c101_id_terminal"]).Split(',').Any(c => Same(c.Trim(), S(t["c301_id"]))));
+    }
+
+    // the batches of a task in their order; the index in that order (0, 1, ...) is the terminal's product_qry
+    static List<JsonObject> BatchesOf(Db db, string taskId) =>
+        db.T("pr023").Where(b => Same(S(b["pr023_id_main"]), taskId)).OrderBy(b => D(b["pr023_int_qry"])).ToList();
+
+    // every batch with its index (pr023_int_no) and the task's batch list (pr023_var_batches)
+    static IEnumerable<JsonObject> Batches(Db db, P p) => db.T("pr023").Select(b => S(b["pr023_id_main"])).Distinct().SelectMany(task =>
+    {
+        var list = BatchesOf(db, task);
+        string all = string.Join(",", list.Select(b => S(b["pr023_var_batch"])));
+        return list.Select((b, i) => { var r = (JsonObject)b.DeepClone(); r["pr023_int_no"] = i; r["pr023_var_batches"] = all; return r; });
+    });
+
+    // the batch that var_task (bill number or id) and product_qry (index) name
+    static JsonObject BatchAt(Db db, P p)
+    {
+        var task = FindTask(db, p.V("var_task")) ?? throw new Fail($"任务单 {p.V("var_task")} 不存在");
+        var list = BatchesOf(db, S(task["pr02_id"]));
+        return int.TryParse(p.V("product_qry"), out int i) && i >= 0 && i < list.Count ? list[i]
+            : throw new Fail($"任务单 {S(task["pr02_bill_no"])} 没有批次 {p.V("product_qry")}");
+    }
+
+    // a batch is fed (mix, type 0), transferred (turn, type 1); for no type either one
+    static bool Done(JsonObject b, string type) => type switch
+    {
+        "0" or "mix" => Y(b["pr023_flag_mix"]),
+        "1" or "turn" => Y(b["pr023_flag_turn"]),
+        _ => Y(b["pr023_flag_mix"]) || Y(b["pr023_flag_turn"]),
+    };
+
+    // a terminal (var_mac) takes a batch to feed or transfer it (pr023_id_down), or gives it back; another terminal's batch is refused
+    static void Hold(P p, JsonObject b, bool take)
+    {
+        string by = S(b["pr023_id_down"]), batch = S(b["pr023_var_batch"]);
+        if (by != "" && !Same(by, p.V("var_mac"))) throw new Fail($"批次 {batch} 已由终端 {by} 下载");
+        if (take && Done(b, p.V("type"))) throw new Fail($"批次 {batch} 已{(p.V("type") is "1" or "turn" ? "转料" : "投料")}完成");
+        b["pr023_id_down"] = take ? p.V("var_mac") : "";
+    }
+
+    // formula lines: task x batch x item, with the line's terminal (pr021_id_terminal, else the task's), its weight times rate (line_w)
+    // and whether the valid weighings of the batch (w01_product_qry) reach it less the minus tolerance (line_done; item_done in every batch)
+    static IEnumerable<JsonObject> TaskLines(Db db, P p)
+    {
+        decimal rate = decimal.TryParse(p.V("rate"), NumberStyles.Float, CultureInfo.InvariantCulture, out var r) && r > 0 ? r : 1;
+        var weighed = db.T("w01").Where(IsValid).GroupBy(w => S(w["w01_id_pr21"]) + "/" + S(w["w01_product_qry"]))
+            .ToDictionary(g => g.Key, g => g.Sum(w => Kg(w["w01_dec_w"], w["w01_id_unit_w"])));
+        var lines = db.Run(new Q(Rows: Batches, Join: "!pr02:pr02_id=pr023_id_main;*pr021:pr021_id_main=pr023_id_main;c102:c102_id_item=pr021_id_item;"
+            + "pr011:pr011_id_main=pr021_id_main&pr011_id_item=pr021_id_item"), p);
+        foreach (var l in lines)
+        {
+            string mac = S(l["pr021_id_terminal"]) is var t && t != "" ? t : S(l["pr02_var_mac"]);
+            l["line_mac"] = mac;
+            l["line_ip"] = db.Find("c301", mac)?["c301_var_ip"]?.DeepClone() ?? l["pr02_var_ip"]?.DeepClone();
+            l["line_w"] = D(l["pr021_dec_w"]) * rate;
+            l["line_qty"] = int.TryParse(p.V("qty_batch"), out int q) && q > 0 ? q : S(l["pr023_var_batches"]).Split(',').Length;
+            decimal got = weighed.GetValueOrDefault(S(l["pr021_id"]) + "/" + S(l["pr023_int_no"]));
+            l["line_done"] = got > 0 && got >= Kg(l["line_w"], l["pr021_id_unit_w"]) - Kg(l["pr021_dec_min_w"], l["pr021_id_unit_w"]);
+        }
+        foreach (var l in lines)
+            l["item_done"] = lines.Where(x => S(x["pr021_id"]) == S(l["pr021_id"])).All(x => S(x["line_done"]) == "true");
+        return lines;
+    }
+
+    // task_head_qry: a task's head; Mix_Batch (head_next) the first batch that no terminal holds and is not done for the type, else -1
+    static IEnumerable<JsonObject> TaskHeads(Db db, P p)
+    {
+        foreach (var t in db.T("pr02"))
+        {
+            string id = S(t["pr02_id"]);
+            var batches = BatchesOf(db, id);
+            var items = db.T("pr021").Where(i => Same(S(i["pr021_id_main"]), id)).ToList();
+            decimal kg = items.Sum(i => Kg(i["pr021_dec_w"], i["pr021_id_unit_w"]));
+            int next = batches.FindIndex(b => S(b["pr023_id_down"]) == "" && !Done(b, p.V("type")));
+            var row = (JsonObject)t.DeepClone();
+            row["head_batches"] = new JsonArray(batches.Select(b => (JsonNode?)JsonValue.Create(S(b["pr023_var_batch"]))).ToArray());
+            row["head_qry"] = batches.Count;
+            row["head_next"] = next;
+            row["head_weight"] = kg;
+            row["head_make"] = kg * batches.Count;
+            row["head_formula"] = items.Count > 0 ? "1" : "0";
+            row["head_group"] = db.T("pr011").Where(m => Same(S(m["pr011_id_main"]), id)).Select(m => S(m["pr011_var_belong"])).Distinct().Count() > 1 ? "1" : "0";
+            var can = db.Find("s201", S(batches.ElementAtOrDefault(Math.Max(next, 0))?["pr023_id_can"]));
+            yield return can == null ? row : Merge(row, can);
+        }
+    }
+
+    // mix_weight_qry_by_serial: the weighings of the batch that a weighing serial (or its material serial) belongs to; the terminal takes it
+    static IEnumerable<JsonObject> WeighingsBySerial(Db db, P p)
+    {
+        string serial = p.V("serial");
+        var w = db.T("w01").FindLast(r => IsValid(r) && (Same(S(r["w01_var_serial"]), serial) || Same(S(r["w01_var_item_serial"]), serial)))
+            ?? throw new Fail($"称量流水号 {serial} 不存在");
+        var q = new P { ["var_task"] = S(w["w01_var_task"]), ["product_qry"] = S(w["w01_product_qry"]), ["type"] = p.V("type"), ["var_mac"] = p.V("var_mac") };
+        if (FindTask(db, q.V("var_task")) != null) Hold(q, BatchAt(db, q), true);
+        return db.Run(Weighings, q);
+    }
+
+    // mix_complete: the batch is fed (mix), transferred (turn) or checked without feeding (check, which also ends its feeding);
+    // the terminal gives it back; fed batches mark their weighings fed (w01_flag_mix Y, w01_status 2)
+    static IEnumerable<JsonObject> MixComplete(Db db, P p)
+    {
+        var b = BatchAt(db, p);
+        string type = p.V("type");
+        Hold(p, b, false);
+        b[type switch { "mix" => "pr023_flag_mix", "turn" => "pr023_flag_turn", "check" => "pr023_flag_check", _ => throw new Fail($"未知的完成类型 {type}") }] = "Y";
+        if (type == "turn") return [];
+        b["pr023_flag_mix"] = "Y";
+        foreach (var w in db.T("w01").Where(w => IsValid(w) && Same(S(w["w01_var_task"]), S(b["pr023_var_task"])) && S(w["w01_product_qry"]) == p.V("product_qry")))
+        {
+            w["w01_flag_mix"] = "Y";
+            w["w01_status"] = "2";
+        }
+        return [];
+    }
+
+    // gen_prod_record: the production record of a weighed batch (pr03, one per batch): valid weighings and their weight in kg
+    static IEnumerable<JsonObject> ProdRecord(Db db, P p)
+    {
+        var t = FindTask(db, p.V("var_task")) ?? throw new Fail($"任务单 {p.V("var_task")} 不存在");
+        string id = S(t["pr02_id"]), bill = S(t["pr02_bill_no"]), batch = p.V("var_batch");
+        var b = BatchesOf(db, id).FindLast(x => Same(S(x["pr023_var_batch"]), batch)) ?? throw new Fail($"任务单 {bill} 没有批次 {batch}");
+        var ws = db.T("w01").Where(w => IsValid(w) && (Same(S(w["w01_var_task"]), bill) || Same(S(w["w01_id_task"]), id))
+            && Same(S(w["w01_var_batch"]), batch)).ToList();
+        if (ws.Count == 0) throw new Fail($"批次 {batch} 没有称量记录");
+        return [db.Upsert("pr03", new JsonObject
+        {
+            ["pr03_id"] = S(b["pr023_id"]), ["pr03_var_task"] = bill, ["pr03_var_batch"] = batch, ["pr03_id_item"] = S(t["pr02_id_item"]),
+            ["pr03_dec_weight"] = ws.Sum(w => Kg(w["w01_dec_w"], w["w01_id_unit_w"])), ["pr03_int_count"] = ws.Count,
+            ["pr03_id_terminal"] = p.V("var_mac"), ["pr03_date_create"] = Now(),
+        })];
+    }
+
     // ---- uploads ----------------------------------------------------------------------------------------------------------
 
     // w01: refused while the material batch is locked; the server adds the task id, material name, line number and flags
@@ -425,6 +621,17 @@ static class Interfaces
             cur["i31_flag_checked"] = "Y";
         }
         if (io == "3" && Stock(db, S(t["i22_var_serial_ori"])) is JsonObject ori) ori["i31_dec_end"] = D(ori["i31_dec_end"]) - D(t["i22_dec_weight"]);
+    }
+
+    // c01: a check record; a feeding or transfer check marks its weighing checked (w01_status 1) by its checker
+    static void CheckIn(Db db, JsonObject c, bool isNew)
+    {
+        Default(c, "c01_date_create", Now());
+        if (S(c["c01_flag_type"]) is not ("mix" or "turn")) return;
+        var w = db.T("w01").FindLast(r => IsValid(r) && S(c["c01_var_serial"]) != "" && Same(S(r["w01_var_serial"]), S(c["c01_var_serial"])));
+        if (w == null) return;
+        w["w01_status"] = "1";
+        if (S(c["c01_id_audit"]) != "") w["w01_id_audit"] = S(c["c01_id_audit"]);
     }
 
     // pr041: a packing record counts on its packing plan (pr041_id_main or pr041_bill_no)

@@ -3,6 +3,8 @@
 //   POST /mes/api/Base/updateFromTerminal datas=[{"table":"w01","btn":"save","rows":[...]}] -> {"int_result":0,...}
 //   POST /mes/ws/<service> (also /mes/api/ws/<service>)  form fields -> <Return xmlns="http://www.torvitor.cn">
 //        <Result>success|failure</Result><Data>rows</Data><Message>error</Message></Return>   (the legacy XML web service)
+//   GET  /mes/api/sys/upgrade?file=X&var_mac=...  and  GET /mes/files/X  -> the file X of the folder files/ beside the program
+//        (copied there from stubs/MesServer/files at build), 404 when there is no such file
 // Bodies are form-urlencoded without '+' for space; the terminal writes '&' inside values as <!---> (datas) or <!!> (serials).
 // The data starts from seed.json and takes in what the terminal uploads; it lives in memory and, when a data file is given,
 // is saved there after every change and read back at the next start.
@@ -54,8 +56,19 @@ static class Program
         using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
         var p = Form(body);
         (int status, string type, string text, string note) answer;
+        byte[]? file = null;
         string? ws = Regex.Match(path, "^/mes/(?:api/)?ws/([^/]+)$", RegexOptions.IgnoreCase) is { Success: true } m ? m.Groups[1].Value : null;
-        if (ctx.Request.HttpMethod != "POST")
+        string? fileName = ctx.Request.HttpMethod != "GET" ? null
+            : Same(path, "/mes/api/sys/upgrade") ? Form(ctx.Request.Url.Query.TrimStart('?')).V("file")
+            : path.StartsWith("/mes/files/", StringComparison.OrdinalIgnoreCase) ? Unescape(path["/mes/files/".Length..]) : null;
+        if (fileName != null)
+        {
+            string full = Path.Combine(AppContext.BaseDirectory, "files", Path.GetFileName(fileName));
+            file = Path.GetFileName(fileName) == fileName && fileName != "" && File.Exists(full) ? File.ReadAllBytes(full) : null;
+            answer = file != null ? (200, "application/octet-stream", "", $"{fileName} ({file.Length} bytes)")
+                : (404, "text/plain", "no such file: " + fileName, "no such file: " + fileName);
+        }
+        else if (ctx.Request.HttpMethod != "POST")
             answer = (405, "text/plain", "POST only", "");
         else if (Same(path, "/mes/api/sys/queryInterface"))
             answer = Answer(() => Queries(p), "id_qry=" + p.V("id_qry"));
@@ -71,9 +84,9 @@ static class Program
             answer = (404, "text/plain", "not served: " + path, "");
 
         Console.WriteLine($"{DateTime.Now:HH:mm:ss} {path} {answer.note}");
-        byte[] bytes = Encoding.UTF8.GetBytes(answer.text);
+        byte[] bytes = file ?? Encoding.UTF8.GetBytes(answer.text);
         ctx.Response.StatusCode = answer.status;
-        ctx.Response.ContentType = answer.type + "; charset=utf-8";
+        ctx.Response.ContentType = file != null ? answer.type : answer.type + "; charset=utf-8";
         ctx.Response.ContentLength64 = bytes.Length;
         ctx.Response.OutputStream.Write(bytes);
         ctx.Response.Close();
