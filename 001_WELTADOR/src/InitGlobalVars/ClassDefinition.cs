@@ -86,6 +86,9 @@ namespace InitGlobalVars
         public const int DIGITAL=6;
 
         public const int SCAN_SUB = 7;
+        public const int MAKEUP_WEIGH = 8;
+        public const int PACKAGE_WEIGH = 9;
+        public const int XUPACKAGEWEIGH = 10;
         public const int BAG_COUNT = 100;
     }
 }

@@ -102,6 +102,7 @@ namespace InitGlobalVars
             { "check_container", "FORMULA", "0", "容器检查" },
             { "check_weight_control", "FORMULA", "0", "毛重检查" },
             { "TaskProcess", "FORMULA", "0", "任务处理方式" },
+            { "AutoBack", "FORMULA", "0", "自动退料" },
             { "TaskMove", "FORMULA", "0", "任务转移" },
             { "TaskMoveRate", "FORMULA", "1", "任务转移比例" },
             { "RateEnable", "FORMULA", "0", "允许比例" },
@@ -197,6 +198,7 @@ namespace InitGlobalVars
         public static string g_check_container = "0";
         public static string g_check_weight_control = "0";
         public static string g_TaskProcess = "0";
+        public static string g_AutoBack = "0";
         public static string g_TaskMove = "0";
         public static string g_TaskMoveRate = "1";
         public static string g_RateEnable = "0";
@@ -296,7 +298,7 @@ namespace InitGlobalVars
         public static int g_ChangeBatchCount = 0;
         public static int g_BreakPackageCount = 0;
         public static double[] g_BreakWeight = null;
-        public static int g_PackageTare = 0;
+        public static decimal g_PackageTare = 0M;
         public static decimal g_PackageGross = 0M;
         public static ProcessInfo g_ProcessInfo = new ProcessInfo();
         public static TaskHead g_CurrentTaskHead = null;

@@ -228,20 +228,20 @@ namespace InitGlobalVars
     }
 
     /// <summary>
-    /// 一号线设置
+    /// 一号线设置（系统参数 Line1Setup 的值）
     /// </summary>
-    public enum LINE1_SETUP
+    public class LINE1_SETUP
     {
-        LINE1_PLC1,
-        LINE1_PLC2
+        public const string LINE1_PLC1 = "1";
+        public const string LINE1_PLC2 = "2";
     }
 
     /// <summary>
-    /// 联机状态
+    /// 联机状态（系统参数 OnOffline 的值）
     /// </summary>
-    public enum ONOFFLINE
+    public class ONOFFLINE
     {
-        LINE_ON = 1
+        public const string LINE_ON = "Online";
     }
 
     /// <summary>
@@ -254,19 +254,19 @@ namespace InitGlobalVars
     }
 
     /// <summary>
-    /// 信息状态
+    /// 记录状态
     /// </summary>
-    public enum INFO_STATUS
+    public class INFO_STATUS
     {
-        STATUS_NONE
+        public const string STATUS_NONE = "0";
     }
 
     /// <summary>
-    /// 重量显示
+    /// 重量显示（系统参数 HideWeight 的值）
     /// </summary>
-    public enum HIDE_WEIGHT
+    public class HIDE_WEIGHT
     {
-        WEIGHT_NONE
+        public const string WEIGHT_NONE = "0";
     }
 
     /// <summary>

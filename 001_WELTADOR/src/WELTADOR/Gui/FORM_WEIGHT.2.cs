@@ -4,11 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using WELTADOR;
-using IIMCommon;
-using WELTADOR.Base;
-using IND880.PeripheralDevice;
 using InitGlobalVars;
-using IIMAccess;
 
 namespace WELTADOR.Gui
 {
@@ -201,7 +197,7 @@ namespace WELTADOR.Gui
                         }
                         else
                         {
-                            if (Form_input.ShowDialog("请输入目标重量", true, InitGlobalVars.POPUP_BUTTONS.NO) == DialogResult.Yes && Form_input.ReturnString != "")
+                            if (Form_input.ShowDialog("请输入目标重量", true, POPUP_BUTTONS.NO) == DialogResult.Yes && Form_input.ReturnString != "")
                             {
                                 string[] weights = Form_input.ReturnString.Split('-');                                
                                 

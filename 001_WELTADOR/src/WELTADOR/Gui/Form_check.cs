@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Threading;
 using DataAccess;
+using InitGlobalVars;
 using System.Text;
 using System.IO;
 using System.Linq;

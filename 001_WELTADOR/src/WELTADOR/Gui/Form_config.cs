@@ -1,4 +1,4 @@
-using WELTADOR.InitGlobalVars;
+using InitGlobalVars;
 using System;
 using System.Data;
 using System.Linq;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Data;
-using WELTADOR.InitGlobalVars;
+using InitGlobalVars;
 using System.Xml.Linq;
 using WELTADOR.Server;
 

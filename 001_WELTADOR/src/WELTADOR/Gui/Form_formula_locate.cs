@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using WELTADOR.DataAccess;
+using DataAccess;
 
 namespace WELTADOR.Gui
 {

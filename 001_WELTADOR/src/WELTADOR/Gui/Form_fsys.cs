@@ -1,7 +1,7 @@
 namespace WELTADOR.Gui
 {
-    using WELTADOR.DataAccess;
-    using WELTADOR.InitGlobalVars;
+    using DataAccess;
+    using InitGlobalVars;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using System.Globalization;
-using WELTADOR.DataAccess;
+using DataAccess;
 
 namespace WELTADOR.Gui
 {

@@ -10,10 +10,10 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
-using WELTADOR.DataAccess;
-using WELTADOR.InitGlobalVars;
+using DataAccess;
+using InitGlobalVars;
 using WELTADOR.Server;
-using WELTADOR.ShareData;
+using ShareData;
 using WELTADOR.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -1230,7 +1230,7 @@ namespace WELTADOR.Gui
             InitCommonVars.g_cur_process_list = mix_process.GetProcessByTask(InitCommonVars.g_cur_MixTask.w01_id_task, InitCommonVars.g_cur_MixTask.w01_var_batch, InitCommonVars.g_cur_MixTask.w01_var_task);
 
             string formname = MFSConfig.Get("FormMix");
-            if (string.IsNullOrEmpty(formname)) formname = typeof(Form_mix).FullName;
+            if (string.IsNullOrEmpty(formname)) formname = typeof(Form_check).FullName;
             Form_tmp = (Form)Assembly.GetExecutingAssembly().CreateInstance(formname);
 
             DialogResult result = Form_tmp.ShowDialog();

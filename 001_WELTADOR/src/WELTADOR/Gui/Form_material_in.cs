@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Media;
 using DataAccess;
 using InitGlobalVars;
-using WELTADOR_UsrControls;
 using MtControls;
 
 namespace WELTADOR.Gui

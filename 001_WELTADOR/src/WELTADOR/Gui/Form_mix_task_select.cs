@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Media;
 using DataAccess;
 using InitGlobalVars;
-using WELTADOR_UsrControls;
 using MtControls;
 
 namespace WELTADOR.Gui

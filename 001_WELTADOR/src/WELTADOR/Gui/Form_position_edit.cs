@@ -1,6 +1,5 @@
 using System.Windows.Forms;
-using WELTADOR.Control;
-using WELTADOR.DataAccess;
+using DataAccess;
 
 namespace WELTADOR.Gui
 {

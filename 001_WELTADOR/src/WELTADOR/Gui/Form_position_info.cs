@@ -4,8 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Threading;
 using System.Collections;
-using WELTADOR.DataAccess;
-using WELTADOR.Control;
+using DataAccess;
 
 namespace WELTADOR.Gui
 {

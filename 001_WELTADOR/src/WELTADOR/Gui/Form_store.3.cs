@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using WELTADOR.InitGlobalVars;
-using WELTADOR.DataAccess;
+using InitGlobalVars;
+using DataAccess;
 
 namespace WELTADOR.Gui
 {

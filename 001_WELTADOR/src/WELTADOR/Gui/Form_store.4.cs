@@ -3,10 +3,7 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using DataAccess;
-using System.Transactions;
 using System.Drawing.Printing;
-using CmdProcess;
-using Plugins;
 using InitGlobalVars;
 
 namespace WELTADOR.Gui

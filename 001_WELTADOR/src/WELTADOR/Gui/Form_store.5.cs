@@ -2,14 +2,10 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.Collections;
-using UBLink;
 using InitGlobalVars;
 
-using PrintProcess;
-using HardwareProcess;
 using System.Net.NetworkInformation;
 using DataAccess;
-using NetProcess;
 using Newtonsoft.Json.Linq;
 
 namespace WELTADOR.Gui

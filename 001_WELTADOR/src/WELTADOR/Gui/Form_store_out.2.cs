@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using UB.Core;
-using UBMS.HardwareStatus;
 
 namespace WELTADOR.Gui
 {

@@ -3,9 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using WELTADOR.InitGlobalVars;
-using WELTADOR.LabelTmpProcess;
-using WELTADOR.DataAccess;
+using InitGlobalVars;
+using DataAccess;
 
 namespace WELTADOR.Gui
 {

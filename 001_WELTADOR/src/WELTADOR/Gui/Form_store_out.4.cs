@@ -1,19 +1,11 @@
 using System.Windows.Forms;
-using WELTADOR.DataAccess;
-using WELTADOR.GuiBase;
-using WELTADOR.Lang;
-using WELTADOR.Error;
+using DataAccess;
 using WELTADOR.Gui;
-using WELTADOR.Inferface;
-using WELTADOR.ScanGun;
-using UBLink;
-using UBLink.Utility;
-using WELTADOR.Bill;
 
 
 namespace WELTADOR.Gui
 {
-    public partial class Form_store_out : GuiBase.GuiBaseForm
+    public partial class Form_store_out : GuiBaseForm
     {
         bool MaterialInStore()
         {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using InitGlobalVars;
 using System.Collections.Generic;
 using System.Collections;
-using UBL.Entities;
 
 namespace WELTADOR.Gui
 {

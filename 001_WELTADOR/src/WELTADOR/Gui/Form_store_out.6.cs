@@ -3,8 +3,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using System.Collections;
-using ManagedWifi;
-using CefSharp;
 
 namespace WELTADOR.Gui
 {

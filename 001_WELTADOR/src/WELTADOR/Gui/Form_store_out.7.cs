@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using InitDevice;
 using DataAccess;
+using InitGlobalVars;
 
 namespace WELTADOR.Gui
 {

@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 
 using InitGlobalVars;
-using MyUtilityTools;
 using DataAccess;
-using ThoughtWorks.QRCode.Codec;
 
 
 namespace WELTADOR.Gui

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Data;
-using Advance.Device.IND880Control.Event;
 
 namespace WELTADOR.Gui
 {

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Data;
 using Newtonsoft.Json.Linq;
-using Advance.Device.IND880Control;
-using Advance.Device.IND880Control.Picture;
-using Advance.Device.IND880Control.Event;
 
 using DataAccess;
 using WELTADOR.Server;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Data;
 using InitGlobalVars;
 using System.Collections.Generic;
-using Advance.Device.IND880Control.Event;
 
 namespace WELTADOR.Gui
 {

@@ -1,16 +1,12 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using WELTADOR.Properties;
 using System.Threading;
 using System.Management;
-using ManagedWifi;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using DataAccess;
-using ThoughtWorks.QRCode.Codec;
 using System.Drawing.Imaging;
-using Solrivio;
 using System.Windows.Forms.Design;
 using IND880.Advance.APIClient;
 using IxteTix;

@@ -11,7 +11,6 @@ namespace WELTADOR.Gui
 {
     public partial class Form_weight : GuiBaseForm
     {
-        protected int raw_bak;
 
         protected void ShowCurrentProcess()
         {

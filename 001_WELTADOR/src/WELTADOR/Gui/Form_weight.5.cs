@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using Alignment = System.Windows.Forms.HorizontalAlignment;
 
-using UBUNTUBOARD.Output.Helper;
 
 namespace WELTADOR.Gui
 {

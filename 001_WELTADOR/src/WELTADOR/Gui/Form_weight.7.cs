@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 
-using WELTADOR.InitGlobalVars;
+using InitGlobalVars;
 
 using DataAccess;
 

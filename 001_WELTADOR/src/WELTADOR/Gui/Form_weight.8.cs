@@ -2,18 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Data.OleDb;
-using MtControls.CLed;
-using WELTADOR.UBLink;
-using WELTADOR.Protocol;
 using DataAccess;
 using WELTADOR.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WELTADOR.Gui._02_BatchChange;
 using WELTADOR.Server;
-using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using static InitGlobalVars.InitGlobalVars;
+using InitGlobalVars;
 
 namespace WELTADOR.Gui
 {

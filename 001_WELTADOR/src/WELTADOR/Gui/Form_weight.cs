@@ -1,8 +1,5 @@
-using CefSharp.WinForms;
 using DataAccess;
 using InitGlobalVars;
-using INIT;
-using MT_LS_IBP1;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,7 +8,6 @@ using System.Windows.Forms;
 using static InitGlobalVars.InitCommonVars;
 using static System.Windows.Forms.AxHost;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using static ThoughtWorks.QRCode.Codec.QRCodeEncoder;
 
 namespace WELTADOR.Gui
 {

@@ -246,7 +246,7 @@ namespace WELTADOR.Gui
             return false;
         }
 
-        public bool DoScaleSelectNextCmd(bool errorPromptFlag)
+        public bool DoScaleSelectNextCmd(bool errorPromptFlag = true)
         {
             try
             {
@@ -256,7 +256,7 @@ namespace WELTADOR.Gui
             return false;
         }
 
-        public bool DoScaleZeroCmd(int scaleNo, bool errorPromptFlag)
+        public bool DoScaleZeroCmd(int scaleNo, bool errorPromptFlag = true)
         {
             try
             {
@@ -266,7 +266,7 @@ namespace WELTADOR.Gui
             return false;
         }
 
-        public bool DoScalePushButtonTare(int scaleNo, bool errorPromptFlag)
+        public bool DoScalePushButtonTare(int scaleNo, bool errorPromptFlag = true)
         {
             try
             {
@@ -286,7 +286,7 @@ namespace WELTADOR.Gui
             return false;
         }
 
-        public bool DoScaleClearTare(int scaleNo, bool errorPromptFlag)
+        public bool DoScaleClearTare(int scaleNo, bool errorPromptFlag = true)
         {
             try
             {
