@@ -63,6 +63,25 @@ namespace WELTADOR.Gui
                 Activated += GuiBaseForm_Activated;
                 Deactivate += GuiBaseForm_Deactivate;
             }
+            if (Type.GetType("Mono.Runtime") != null)
+                FitLabelHeights(Controls);
+        }
+
+        /// <summary>
+        /// Mono 下标签高度小于一行文字高度时不显示文字：把这样的标签加高到一行
+        /// </summary>
+        private static void FitLabelHeights(Control.ControlCollection controls)
+        {
+            foreach (Control c in controls)
+            {
+                Label label = c as Label;
+                if (label != null && !label.AutoSize && label.Font.Height > label.Height)
+                {
+                    int d = label.Font.Height + 2 - label.Height;
+                    label.SetBounds(label.Left, label.Top - d / 2, label.Width, label.Height + d);
+                }
+                FitLabelHeights(c.Controls);
+            }
         }
 
         protected void CheckLockEvent(Timer timer)
