@@ -74,6 +74,8 @@ static class Interfaces
         ["w01_info_by_container"] = new("w01", Where: "con_code=w01_id_container," + Valid, Fields: "w01_id_task,w01_process_code"),
         ["w01_receive_uncheck"] = new("w01", Where: "taskid=w01_var_task|w01_id_task,batch=w01_var_batch,w01_flag_receive!=Y," + Valid,
             Join: "c102:c102_id_item=w01_id_item", Fields: "c102_var_item,w01_id_item,w01_var_serial"),
+        ["w01_receive"] = new("w01", Where: "serial=w01_var_serial,taskid=w01_var_task|w01_id_task,batch=w01_var_batch,w01_flag_receive!=Y," + Valid,
+            Set: "w01_flag_receive='Y',w01_id_receiver=@id_user", Empty: "称量流水号不属于该批次或已接收"),
         ["task_invalid_qry"] = new("w01", Where: "ids=w01_var_task", Set: "w01_flag_valid='作废',w01_var_cancel=@CancelType", Empty: "任务单没有称量记录"),
         ["serial_invalid_qry"] = new("w01", Where: "serial=w01_var_serial", Set: "w01_flag_valid='作废',w01_var_cancel=@CancelType,w01_var_remark=@remark",
             Empty: "称量流水号不存在"),

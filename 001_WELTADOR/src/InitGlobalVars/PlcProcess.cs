@@ -1,3 +1,6 @@
+using System.Collections;
+using DataAccess;
+
 namespace InitGlobalVars
 {
     /// <summary>
@@ -17,6 +20,50 @@ namespace InitGlobalVars
             data.location = position;
             data.next_location = "";
             return WELTADOR.Gui.Form_scale.formScale.SendPlcData(data);
+        }
+        /// <summary>
+        /// 投料节点命令（PLC2：不带指令单）
+        /// </summary>
+        /// <param name="mix">投料工序节点</param>
+        /// <param name="cmd">"101" 节点开始，"106" 读节点状态，"105" 着色剂输出</param>
+        public static bool MixSendCmd(MixTaskInfo mix, string cmd = "105")
+        {
+            return MixSendCmd(null, mix, cmd);
+        }
+
+        /// <summary>
+        /// 投料节点命令（PLC1：带指令单）；mix 为空时是整个指令单的命令（"004" 取消生产工艺）
+        /// </summary>
+        public static bool MixSendCmd(ProcessInfo process, MixTaskInfo mix, string cmd)
+        {
+            IxteTix.PlcDatas data = new IxteTix.PlcDatas();
+            data.flag_type = cmd;
+            data.location = (process == null ? "" : process.process_id + "@") + (mix == null ? "" : mix.interval_order + "@" + mix.MC_Code);
+            data.next_location = mix == null ? "" : mix.material_code + "@" + mix.material_weight + "@" + mix.unit;
+            return WELTADOR.Gui.Form_scale.formScale.SendPlcData(data);
+        }
+
+        /// <summary>
+        /// 生产工艺下发PLC："003" 指令单开始，再逐个下发投料节点（"100"）；配方节点下发其配料明细（"102"）
+        /// </summary>
+        public static bool MixSendCmd(ProcessInfo process, ArrayList mixInfos, ArrayList taskInfos)
+        {
+            if (process == null || !MixSendCmd(process, null, "003")) return false;
+            foreach (MixTaskInfo mix in mixInfos)
+            {
+                if (!MixSendCmd(process, mix, "100")) return false;
+                if (mix.MC_Code != MIX_PROCESS.MP_FORMULA || taskInfos == null) continue;
+                foreach (TaskInfo ti in taskInfos)
+                {
+                    if (ti.MTFTaskBomEid != mix.MTFTaskBomEid) continue;
+                    IxteTix.PlcDatas data = new IxteTix.PlcDatas();
+                    data.flag_type = "102";
+                    data.location = process.process_id + "@" + mix.interval_order + "@" + mix.MC_Code;
+                    data.next_location = ti.material_code + "@" + ti.material_weight + "@" + ti.unit;
+                    if (!WELTADOR.Gui.Form_scale.formScale.SendPlcData(data)) return false;
+                }
+            }
+            return true;
         }
     }
 }

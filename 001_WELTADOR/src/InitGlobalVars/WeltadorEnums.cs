@@ -111,19 +111,19 @@ namespace InitGlobalVars
     }
 
     /// <summary>
-    /// 投料检查模式
+    /// 投料检查模式（指令单 process_info.product_level 的值；0-2 同时是 MIX_MODE 的值，系统参数 MixFinished 的各位依次为投料后的模式）
     /// </summary>
-    public enum CHECK_MODE
+    public class CHECK_MODE
     {
-        FORMULA_PHASE,
-        FORMULA_FULL,
-        FORMULA_SUBPACKAGE,
-        FORMULA_FULLCUT,
-        FORMULA_ADJUST,
-        FORMULA_FINISHED,
-        FORMULA_SAMPLE,
-        WASTE_WEIGHT,
-        FORMULA_CHECKTOTAL
+        public const string FORMULA_PHASE = "0";        // 按序投料
+        public const string FORMULA_FULL = "1";         // 投料前全部复核
+        public const string FORMULA_FULLCUT = "2";      // 重量优先复核
+        public const string FORMULA_FINISHED = "3";
+        public const string FORMULA_SUBPACKAGE = "4";
+        public const string FORMULA_SAMPLE = "5";
+        public const string FORMULA_CHECKTOTAL = "6";
+        public const string FORMULA_ADJUST = "7";
+        public const string WASTE_WEIGHT = "8";
     }
 
     /// <summary>

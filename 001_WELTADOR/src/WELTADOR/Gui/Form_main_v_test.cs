@@ -1294,6 +1294,7 @@ namespace WELTADOR.Gui
                     InitCommonVars.g_ProcessName = p.product_name;
                 }
             }
+            ProcessInfo mp = process_info.Get(work_id, product_qry); if (mp != null) { InitCommonVars.g_ProcessInfo = mp; InitCommonVars.g_ProcessId = mp.process_id; InitCommonVars.g_CurrentMixMode = mp.product_level; }
             Label5.Text = InitCommonVars.g_ProcessName;
             TextBox7.Text = InitCommonVars.g_ProductBatch;
 

@@ -72,7 +72,7 @@ namespace WELTADOR.Gui
         {
             for (int i = 0; i < InitGlobalVars.InitCommonVars.g_MixTaskHeadList.Count; i++)
             {
-                if (InitGlobalVars.InitCommonVars.g_MixTaskHeadList[i].w01_var_task == myDataTable.Rows[GetCurrentRow()][1] && InitGlobalVars.InitCommonVars.g_MixTaskHeadList[i].w01_var_batch == myDataTable.Rows[GetCurrentRow()][4])
+                if (InitGlobalVars.InitCommonVars.g_MixTaskHeadList[i].w01_var_task == myDataTable.Rows[GetCurrentRow()][1].ToString() && InitGlobalVars.InitCommonVars.g_MixTaskHeadList[i].w01_var_batch == myDataTable.Rows[GetCurrentRow()][4].ToString())
                 {
                     InitGlobalVars.InitCommonVars.g_cur_MixTask = InitGlobalVars.InitCommonVars.g_MixTaskHeadList[i];
                     return i;
