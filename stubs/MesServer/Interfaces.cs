@@ -168,8 +168,10 @@ static class Interfaces
             Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done"),
         ["task_info_by_id"] = new(Rows: TaskLines, Where: "id=pr021_id,pr023_int_no==0", Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done",
             Empty: "任务明细不存在"),
-        ["task_info_by_batch"] = new(Rows: TaskLines, Where: "var_task=pr02_bill_no|pr02_id,product_qry?=pr023_int_no", Order: "pr023_int_no,pr021_int_line",
-            Fields: Line + ",qty_batch=pr023_int_no,var_batch=pr023_var_batch,flag_comp=line_done", Empty: "任务单或批次不存在"),
+        // the lines of a task's batches that the terminal (var_mac) weighs; none for a feeding terminal that weighs no line of the task
+        ["task_info_by_batch"] = new(Rows: (db, p) => FindTask(db, p.V("var_task")) == null ? throw new Fail("任务单或批次不存在") : TaskLines(db, p),
+            Where: "var_task=pr02_bill_no|pr02_id,product_qry?=pr023_int_no,var_mac?=line_mac", Order: "pr023_int_no,pr021_int_line",
+            Fields: Line + ",qty_batch=pr023_int_no,var_batch=pr023_var_batch,flag_comp=line_done"),
         ["task_info_by_formula"] = new(Rows: TaskLines, Where: "var_task=pr02_bill_no|pr02_id,process_code?=pr02_id_item,var_mac=line_mac,pr023_int_no==0",
             Order: "pr021_int_line", Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done", Empty: "任务单不存在或没有本终端的明细"),
         ["task_detail_qry"] = new(Rows: TaskLines, Where: "code=pr02_bill_no|pr021_id_item,pr023_int_no==0,pr02_flag_state!=完成", Order: "pr02_bill_no,pr021_int_line",
@@ -185,7 +187,7 @@ static class Interfaces
         // feeding (mix) and transfer (turn) of a task batch
         ["mix_info_qry"] = new(Rows: Batches, Where: "var_task=pr023_var_task|pr023_id_main,product_qry=pr023_int_no",
             Join: "!pr02:pr02_id=pr023_id_main;*pr011:pr011_id_main=pr023_id_main;pr021:pr021_id_main=pr011_id_main&pr021_id_item=pr011_id_item;"
-                + "c102:c102_id_item=pr011_id_item;pr012:pr012_id_pr011=pr011_id;s201:s201_id=pr023_id_can", Order: "pr011_int_step,pr021_int_line",
+                + "c102:c102_id_item=pr011_id_item;pr012:pr012_id_main=pr011_id_main&pr012_int_line=pr011_int_step;s201:s201_id=pr023_id_can", Order: "pr011_int_step,pr021_int_line",
             Fields: "id=pr011_id,id_num=pr021_int_line,task_id=pr02_bill_no,process_code=pr02_id_item,process_name=pr02_var_item,material_code=pr011_id_item,"
                 + "material_name=pr011_var_item,position_name=pr011_id_item,material_weight=pr021_dec_w,material_error_pos=pr021_dec_max_w,"
                 + "material_error_neg=pr021_dec_min_w,box_weight=c102_dec_pack_w,weigh_mode=pr021_flag_scale,unit=unit:pr021_id_unit_w,used_scale=pr021_var_scale,"

@@ -249,8 +249,8 @@ namespace InitGlobalVars
     /// </summary>
     public enum WEIGHMODE
     {
-        MANUAL,
-        COMBIN_M
+        MANUAL = 2,         // 手动输入皮重和重量
+        COMBIN_M = 4        // 整包称量,超装或少装单独计算(同一物料的几包合并复核)
     }
 
     /// <summary>
