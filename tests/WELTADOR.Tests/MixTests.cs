@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DataAccess;
+using InitGlobalVars;
+using WELTADOR.Gui;
+using Xunit;
+
+namespace WELTADOR.Tests
+{
+    /// <summary>
+    /// Feeding check (issue 11) on a feeding terminal (T002) of the stand-in's task SC20250301-01, batch 20250301A:
+    /// bags W20250301001 (M001, 10.02 kg + 0.5 kg tare) and W20250301002 (M002) in container TB0001 are fed in step 1,
+    /// W20250301004 (M004, 350.6 g) in step 2.
+    /// </summary>
+    [Collection("database")]
+    public class MixTests : IDisposable
+    {
+        const string Task = "SC20250301-01";
+        readonly List<string> popups = new List<string>();
+        readonly System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 };
+        readonly string terminal = database.TerminalCode;
+        Form_main_v_test main;
+
+        public MixTests()
+        {
+            database.CreateDataBase();
+            InitCommonVars.g_MfsType = MFS.MIX;
+            InitCommonVars.g_Select_User = "张伟";
+            InitCommonVars.g_Select_Check_User = "王强";
+            database.TerminalCode = "T002";
+            // modal popups answered with their first button, their texts kept
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    if (f is Form_popup && f.Modal)
+                    {
+                        popups.Add(string.Join("|", f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).Select(c => c.Text)));
+                        f.DialogResult = DialogResult.Yes;
+                    }
+            };
+            answer.Start();
+        }
+
+        public void Dispose()
+        {
+            answer.Stop();
+            weight_info_m.Cancel(Task, "0");        // the terminal gives the batch back
+            ProcessInfo p = process_info.Get(Task, "0");
+            if (p != null) process_info.Clear(p.process_id);
+            if (main != null) main.Dispose();
+            database.TerminalCode = terminal;
+            InitCommonVars.g_CompleteMatch = "0";
+        }
+
+        /// <summary>The task batch downloaded and selected on the main screen, as F13 and the task list do.</summary>
+        Form_check StartFeeding()
+        {
+            main = new Form_main_v_test();
+            MethodInfo byName = typeof(Form_main_v_test).GetMethod("MixTaskSelectByName", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo select = typeof(Form_main_v_test).GetMethod("MixTaskSelect", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)byName.Invoke(main, new object[] { Task, "" }));
+            select.Invoke(main, new object[] { Task + "@1" });
+            Form_check check = new Form_check();
+            check.Show();
+            Application.DoEvents();
+            return check;
+        }
+
+        static void Scale(double kg)
+        {
+            IND880.Advance.APIClient.APIClient client = new IND880.Advance.APIClient.APIClient("127.0.0.1", 19002);
+            client.ConnectToServer("");
+            client.Terminal.Scale(1).SimulatedLoad = kg;
+            Thread.Sleep(600);
+        }
+
+        static void Scan(Form_check check, string serial)
+        {
+            TextBox box = (TextBox)typeof(Form_check).GetField("TextBox1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(check);
+            box.Text = serial;
+            box.Focus();
+            Application.DoEvents();
+            typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(check, new object[] { new KeyEventArgs(Keys.Return) });
+            Application.DoEvents();
+        }
+
+        static MixProcess Mix(Form_check check)
+        {
+            return (MixProcess)typeof(Form_check).GetField("g_MixProcess", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(check);
+        }
+
+        [Fact]
+        public void A_bag_checked_on_the_scale_is_refused_over_its_tolerance_and_taken_within_it()
+        {
+            Form_check check = StartFeeding();
+            Assert.Equal(CHECK_MODE.FORMULA_FULL, InitCommonVars.g_CurrentMixMode);
+            InitCommonVars.g_WeightMatchMode = "1";     // gross weight of each bag checked, 2 %
+            InitCommonVars.g_WeightMatchError = "2";
+            try
+            {
+                Scale(11.5);
+                Scan(check, "W20250301001");
+                Assert.Contains(popups, p => p.Contains(LangString.Get(LANG_ID.FORM_POPUP_OVERTARGET_CAPTION)));
+                Assert.Equal(0, Mix(check).GetCheckedTotal());
+
+                Scale(10.52);
+                Scan(check, "W20250301001");
+                Assert.Equal(2, Mix(check).GetCheckedTotal());   // with W20250301002 in the same container
+                Assert.Equal(1, Mix(check).GetUncheckTotal());
+            }
+            finally
+            {
+                InitCommonVars.g_WeightMatchMode = "0";
+                InitCommonVars.g_WeightMatchError = "";
+                check.Close();
+            }
+        }
+
+        [Fact]
+        public void A_bag_of_a_later_step_fed_first_is_refused_and_not_recorded()
+        {
+            InitCommonVars.g_CompleteMatch = "1";       // fed without checking all bags first
+            Form_check check = StartFeeding();
+            Assert.Equal(CHECK_MODE.FORMULA_PHASE, InitCommonVars.g_CurrentMixMode);
+            try
+            {
+                Scan(check, "W20250301004");
+                Assert.Contains(popups, p => p.Contains(LangString.Get(LANG_ID.FORM_POPUP_MIXORDER_ERROR)));
+                Assert.Equal(0, Mix(check).GetCheckedTotal());
+                Assert.Empty(check_info.Load(InitCommonVars.g_ProcessId, Task));
+            }
+            finally
+            {
+                check.Close();
+            }
+        }
+    }
+}
