@@ -128,10 +128,12 @@ static class Interfaces
 
         // mixing
         ["getProcessByTask"] = new("pr012", Where: "id_task=pr012_id_main", Order: "pr012_int_line", Fields: P12),
-        ["getProcessByTaskNo"] = new("pr012", Where: "id_task=pr012_id_main", Join: "pr011:pr011_id=pr012_id_pr011", Order: "pr012_int_line",
+        ["getProcessByTaskNo"] = new(Rows: ProcessSteps, Where: "id_task=pr02_bill_no|pr02_id", Order: "pr012_int_line,pr011_int_mix",
             Fields: P12 + ",pr011_id_item,pr011_int_mix,pr012_flag_custom,pr012_flag_custom_comp,pr012_flag_mix,pr012_flag_mix_comp,pr012_var_custom"),
-        ["ResetMix"] = new("pr023", Where: "id_task=pr023_id_main,var_batch=pr023_var_batch", Set: "pr023_int_step='1',pr023_flag_finish='N'", Empty: "批次不存在"),
-        ["updateProcessStep"] = new("pr023", Where: "id_task=pr023_id_main,var_batch=pr023_var_batch", Set: "pr023_int_step=@step", Empty: "批次不存在"),
+        ["ResetMix"] = new("pr023", Where: "id_task=pr023_var_task|pr023_id_main,var_batch=pr023_var_batch", Set: "pr023_int_step='1',pr023_flag_finish='N'",
+            Empty: "批次不存在"),
+        ["updateProcessStep"] = new("pr023", Where: "id_task=pr023_var_task|pr023_id_main,var_batch=pr023_var_batch", Set: "pr023_int_step=@step",
+            Empty: "批次不存在"),
         ["app_pr023_finish_ante"] = new("pr023", Where: "ids=pr023_var_task|pr023_id_main,batch=pr023_var_batch",
             Set: "pr023_flag_finish='Y',pr023_flag_state=@state,pr023_var_remark=@var_remark,pr023_id_finisher=@id_user", Empty: "批次不存在"),
         ["mix_task_info_qry"] = new("pr023", Where: "pr023_flag_finish!=Y,canCode?=s201_var_value,canType?=s201_var_type",
@@ -437,6 +439,38 @@ static class Interfaces
         var t = db.T("c301").FindLast(x => Same(S(x["c301_var_ip"]), p.V("var_ip"))) ?? db.Find("c301", p.V("var_mac"))
             ?? throw new Fail($"终端 {p.V("var_ip")} 未登记");
         return db.T("c101").Where(u => S(u["c101_id_terminal"]) == "" || S(u["c101_id_terminal"]).Split(',').Any(c => Same(c.Trim(), S(t["c301_id"]))));
+    }
+
+    // the windows of a mixing step (pr012): label, standard value, minimum, maximum
+    static readonly string[][] Windows =
+    [
+        ["时长(min)", "pr012_var_dura", "pr012_var_min_dura", "pr012_var_max_dura"], ["温度(℃)", "pr012_var_temp", "pr012_var_min_temp", "pr012_var_max_temp"],
+        ["转速(rpm)", "pr012_var_speed", "pr012_var_min_speed", "pr012_var_max_speed"], ["pH", "pr012_var_PH", "pr012_var_min_ph", "pr012_var_max_ph"],
+        ["电导率(μS/cm)", "pr012_var_conductivity", "pr012_var_min_cond", "pr012_var_max_cond"],
+    ];
+
+    // getProcessByTaskNo: a task's mixing steps with its bill number, a 投料 step once per material fed in it (pr011 of that step).
+    // A step's windows make its custom process (pr012_flag_custom 1; pr012_var_custom: label, range, value and the actualValue that
+    // the operator records); a feeding row sends its window columns empty, as the terminal keeps the material's two weighings in them.
+    static IEnumerable<JsonObject> ProcessSteps(Db db, P p)
+    {
+        foreach (var s in db.T("pr012"))
+        {
+            var step = Merge((JsonObject)s.DeepClone(), db.Find("pr02", S(s["pr012_id_main"])) ?? []);
+            var custom = Windows.Where(w => S(s[w[2]]) + S(s[w[3]]) != "").Select(w => (JsonNode)new JsonObject
+                { ["label"] = w[0], ["range"] = S(s[w[2]]) + "-" + S(s[w[3]]), ["value"] = S(s[w[1]]), ["actualValue"] = "" }).ToArray();
+            step["pr012_flag_custom"] = custom.Length > 0 ? "1" : "0";
+            step["pr012_var_custom"] = custom.Length > 0 ? new JsonArray(custom).ToJsonString(Json) : "";
+            var fed = S(s["pr012_flag_type"]) != "投料" ? [] : db.T("pr011")
+                .Where(m => Same(S(m["pr011_id_main"]), S(s["pr012_id_main"])) && S(m["pr011_int_step"]) == S(s["pr012_int_line"])).ToList();
+            if (fed.Count == 0) yield return step;
+            foreach (var m in fed)
+            {
+                var row = Merge((JsonObject)step.DeepClone(), m);
+                foreach (var w in Windows) { row.Remove(w[2]); row.Remove(w[3]); }
+                yield return row;
+            }
+        }
     }
 
     // the batches of a task in their order; the index in that order (0, 1, ...) is the terminal's product_qry

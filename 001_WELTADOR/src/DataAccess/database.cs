@@ -134,7 +134,7 @@ namespace DataAccess
                     + "pr012_var_dura nvarchar(40),pr012_var_PH nvarchar(40),pr012_var_conductivity nvarchar(40),pr012_var_speed nvarchar(40),pr012_var_temp nvarchar(40),"
                     + "pr012_var_min_dura nvarchar(40),pr012_var_max_dura nvarchar(40),pr012_var_min_temp nvarchar(40),pr012_var_max_temp nvarchar(40),"
                     + "pr012_var_min_speed nvarchar(40),pr012_var_max_speed nvarchar(40),pr012_var_min_ph nvarchar(40),pr012_var_max_ph nvarchar(40),"
-                    + "pr012_var_min_cond nvarchar(40),pr012_var_max_cond nvarchar(40),pr012_var_custom nvarchar(100),"
+                    + "pr012_var_min_cond nvarchar(40),pr012_var_max_cond nvarchar(40),pr012_var_custom nvarchar(max),"
                     + "pr012_flag_mix nvarchar(2),pr012_flag_custom nvarchar(2),pr012_flag_custom_comp nvarchar(2),pr012_flag_mix_comp nvarchar(2))";
                 cmd.ExecuteNonQuery();
 
