@@ -446,7 +446,7 @@ static class Interfaces
     [
         ["时长(min)", "pr012_var_dura", "pr012_var_min_dura", "pr012_var_max_dura"], ["温度(℃)", "pr012_var_temp", "pr012_var_min_temp", "pr012_var_max_temp"],
         ["转速(rpm)", "pr012_var_speed", "pr012_var_min_speed", "pr012_var_max_speed"], ["pH", "pr012_var_PH", "pr012_var_min_ph", "pr012_var_max_ph"],
-        ["电导率(μS/cm)", "pr012_var_conductivity", "pr012_var_min_cond", "pr012_var_max_cond"],
+        ["电导率", "pr012_var_conductivity", "pr012_var_min_cond", "pr012_var_max_cond"],
     ];
 
     // getProcessByTaskNo: a task's mixing steps with its bill number, a 投料 step once per material fed in it (pr011 of that step).
