@@ -130,7 +130,7 @@ namespace WELTADOR.Gui
                         }
                     }
 
-                    if (DataAccess.material_inventory.CompleteMaterialInBill(InitGlobalVars.InitCommonVars.g_MaterialInBillList[0].BillDetailEid) == true)
+                    if (DataAccess.material_inventory.CompleteMaterialInBill(InitGlobalVars.InitCommonVars.g_MaterialInBillList[0].MIOBillNo) == true)
                     {
                         if (InitGlobalVars.InitCommonVars.g_PrintLabel != "0" && InitGlobalVars.InitCommonVars.g_MaterialInBillList[0].InStockType == "4") 
                         {

@@ -119,7 +119,7 @@ namespace WELTADOR.Gui {
                 if (Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_INSTOREBILL_COMPLETE,
                     POPUP_BUTTONS.OKCancel) == DialogResult.Yes) {
                     DataAccess.material_inventory.CompleteMaterialOutBill(InitGlobalVars.
-                        InitCommonVars.g_MaterialOutBillList[0].BillDetailEid);
+                        InitCommonVars.g_MaterialOutBillList[0].MIOBillNo);
                     InitGlobalVars.InitCommonVars.g_MaterialOutBillList = null;
                     myDataTable.Rows.Clear();
                     UpdateView(myDataTable);

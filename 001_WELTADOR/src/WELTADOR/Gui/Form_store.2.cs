@@ -55,7 +55,7 @@ namespace WELTADOR.Gui
         private void ClearAllInput()
         {
             MaterialInfo = null;
-            foreach (Control o in panel1.Controls)
+            foreach (Control o in Controls)
             {
                 if (o is TextBox || o is ComboBox)
                 {

@@ -295,9 +295,9 @@ namespace WELTADOR.Gui
                         ClearAllInput();
                         return true;
                     }
-                    else if (this.MaterialInfo.Bal_Weight == "0")
+                    else if (ms.Bal_Weight == "0")
                     {
-                        Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALOUTALREADY_CAPTION, POPUP_BUTTONS.OK);
+                        Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_ALREADYOUT_OUTUNABLE, POPUP_BUTTONS.OK);
                         return false;
                     }
                     else

@@ -457,7 +457,7 @@ namespace WELTADOR.Gui
             else
                 MaterialInfo.IO_Flag = "0";
 
-            if (!SaveMaterialStore(MaterialInfo))
+            if (!SaveMaterialStore(MaterialInfo, true))
             {
                 Form_popup.ShowClose();
                 return false;
@@ -590,7 +590,7 @@ namespace WELTADOR.Gui
 
             MaterialInfo.IO_Flag = "0";
 
-            if (!SaveMaterialStore(MaterialInfo))
+            if (!SaveMaterialStore(MaterialInfo, true))
             {
                 Form_popup.ShowClose();
                 return false;
@@ -689,7 +689,7 @@ namespace WELTADOR.Gui
                 MaterialInfoArray[i].Weight_Time = InitGlobalVars.InitCommonVars.GetCurrentTime();
                 MaterialInfoArray[i].IO_Flag = "0";
 
-                if (!SaveMaterialStore(MaterialInfoArray[i]))
+                if (!SaveMaterialStore(MaterialInfoArray[i], true))
                 {
                     Form_popup.ShowClose();
                     return false;
@@ -747,7 +747,7 @@ namespace WELTADOR.Gui
             MaterialInfo_m.Weight_Time = InitGlobalVars.InitCommonVars.GetCurrentTime();
             MaterialInfo_m.IO_Flag = "2";
             MaterialInfo_m.Qty = (CheckWeight > 0 ? count + 1 : count).ToString();
-            if (!SaveMaterialStore(MaterialInfo_m))
+            if (!SaveMaterialStore(MaterialInfo_m, true))
             {
                 Form_popup.ShowClose();
                 return false;

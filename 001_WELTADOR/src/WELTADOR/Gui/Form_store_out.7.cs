@@ -321,7 +321,7 @@ namespace WELTADOR.Gui
             return true;
         }
 
-        void ReprintStoreLabel()
+        internal static void ReprintStoreLabel(MaterialInventory LastMaterialInfo)
         {
             var result = System.Windows.Forms.DialogResult.Yes;
             if (LastMaterialInfo != null)
@@ -374,7 +374,7 @@ namespace WELTADOR.Gui
         #endregion
 
         #region StoreModel
-        void InitStoreMode()
+        internal static void InitStoreMode(Dictionary<STORE_MODE, string> g_StoreModeMap, ref string g_StoreMode, Action ShowCurrentStoreMode)
         {
             g_StoreModeMap.Add(InitGlobalVars.STORE_MODE.IN_MANU, "入库");
             g_StoreModeMap.Add(InitGlobalVars.STORE_MODE.IN_BILL, "入库");
@@ -406,7 +406,7 @@ namespace WELTADOR.Gui
             }
             ShowCurrentStoreMode();
         }
-        void SwitchStoreMode()
+        internal static void SwitchStoreMode(Dictionary<STORE_MODE, string> g_StoreModeMap, ref string g_StoreMode, bool AutoPrintLabelFlag, ref int AutoPrintLabelType, Action ShowCurrentStoreMode)
         {
             bool flag = false;
             if (g_StoreMode == "入库" && AutoPrintLabelFlag)
@@ -438,7 +438,7 @@ namespace WELTADOR.Gui
                 ShowCurrentStoreMode();
             }
         }
-        bool CheckStoreMode(InitGlobalVars.STORE_MODE mode)
+        internal static bool CheckStoreMode(Dictionary<STORE_MODE, string> g_StoreModeMap, InitGlobalVars.STORE_MODE mode)
         {
             foreach (var item in g_StoreModeMap.Keys)
             {
@@ -448,7 +448,8 @@ namespace WELTADOR.Gui
             return false;
         }
 
-        bool AssertWarning(List<STORE_WARNING> warning, string tip)
+        internal static bool AssertWarning(GuiBaseForm form, Func<bool> CheckInputComplete, MaterialInventory MaterialInfo, string g_StoreMode,
+            MaterialBill SelectMaterialBill, MaterialInBill SelectMaterialInBill, int ScaleCount, List<STORE_WARNING> warning, string tip)
         {
             string warning_str = "";
             foreach (var item in warning)
@@ -475,7 +476,7 @@ namespace WELTADOR.Gui
                             warning_str = "该物料需要全部重量检查," + tip;
                         else if (SelectMaterialInBill == null)
                         {
-                            foreach (var item_t in InitGlobalVars.InitCommonVars.g_MaterialList)
+                            foreach (MaterialInfo item_t in InitGlobalVars.InitCommonVars.g_MaterialList)
                             {
                                 if (String.Compare(item_t.Material_Code, MaterialInfo.Material_Code, true) == 0)
                                 {
@@ -491,23 +492,23 @@ namespace WELTADOR.Gui
                             warning_str = "无秤体,请使用数字称量" + tip;
                         break;
                     case STORE_WARNING.SCALE_TARE_FAIL:
-                        if (!IsScaleNetMode())
+                        if (!form.IsScaleNetMode())
                             warning_str = InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_NOTARE_CAPTION) + tip;
                         break;
                     case STORE_WARNING.SCALE_IS_MOTION:
-                        if (IsScaleMotion())
+                        if (form.IsScaleMotion())
                             warning_str = InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_SCALEMOTION_CAPTION) + tip;
                         break;
                     case STORE_WARNING.SCALE_CAPACITY_OVER:
-                        if (IsScaleOverCapacity())
+                        if (form.IsScaleOverCapacity())
                             warning_str = InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_SCALEOVER_CAPTION) + tip;
                         break;
                     case STORE_WARNING.SCALE_ZERO_UNDER:
-                        if (IsScaleUnderZero())
+                        if (form.IsScaleUnderZero())
                             warning_str = InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_SCALEUNDERZERO_CAPTION) + tip;
                         break;
                     case STORE_WARNING.SCALE_STATUS_INVALID:
-                        if (IsScaleInvalidStatus())
+                        if (form.IsScaleInvalidStatus())
                             warning_str = InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_SCALEINVALID_CAPTION) + tip;
                         break;
                     default:
@@ -518,7 +519,7 @@ namespace WELTADOR.Gui
             }
             if (!string.IsNullOrEmpty(warning_str))
             {
-                ShowWarningLed(InitGlobalVars.WARNLED.LED_RED);
+                form.ShowWarningLed(InitGlobalVars.WARNLED.LED_RED);
                 Form_popup.ShowDialog(warning_str, POPUP_BUTTONS.OK);
                 log_info.Insert(new LogInfo("仓库管理", string.Format("{0},{1}", warning_str, tip),
                     InitGlobalVars.InitCommonVars.g_Select_User, InitGlobalVars.InitCommonVars.g_Select_Check_User)
@@ -526,7 +527,7 @@ namespace WELTADOR.Gui
                 return true;
             }
 
-            ShowWarningLed(InitGlobalVars.WARNLED.LED_GREEN);
+            form.ShowWarningLed(InitGlobalVars.WARNLED.LED_GREEN);
             return false;
         }
         #endregion

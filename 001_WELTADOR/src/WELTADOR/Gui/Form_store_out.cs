@@ -84,6 +84,7 @@ namespace WELTADOR.Gui
                     DoScalePushButtonTare(GetActiveScaleNo(), true);
                     break;
                 case Keys.F9:
+                {
                     bool updateMaterial_Already_Check = false;//当前物料是否修改
                     if (g_StoreMode == "入库" && MaterialInfo != null && string.IsNullOrEmpty(MaterialInfo.Material_Serial))
                     {
@@ -221,6 +222,7 @@ namespace WELTADOR.Gui
                         }
                     }
                     break;
+                }
                 case Keys.F10:
                     DownloadStoreInfo();
                     break;
