@@ -92,8 +92,7 @@ static class Interfaces
                 + "i22_flag_tag,i22_id_pack,c102_flag_count"),
         ["get_i31_trans_qry"] = new("i31", Where: "var_serial=i31_var_serial", Join: "c102:c102_id_item=i31_id_item", Fields: I31 + ",i31_id_table,c102_var_item"),
         ["get_weight_sum"] = new(Rows: WeighedSinceIssue),
-        ["batch_recom"] = new("i31 as i21", Where: "id_item=i21_id_item,id_sup?=i21_id_sup,id_wh?=i21_id_wh,cata?=i21_var_cata,i21_flag_inv==in",
-            Order: "-i21_flag_half,i21_date_expire", Fields: "i21_var_serial,i21_var_batch"),
+        ["batch_recom"] = new(Rows: Recommend, Fields: "i21_var_serial,i21_var_batch"),
         ["inv21_order_wh"] = new("i31 as i21", Where: "id_item=i21_id_item,i21_flag_inv==in", Join: "c103:c103_id=i21_id_wh",
             Order: "i21_id_wh,-i21_flag_half,i21_date_expire", Fields: "c103_var_wh,i21_flag_half,i21_id_loc,i21_var_batch,i21_var_serial"),
 
@@ -154,6 +153,8 @@ static class Interfaces
 
         // terminal master data
         ["user_qry"] = new(Rows: TerminalUsers, Order: "c101_id", Fields: "name=c101_var_name,grade=c101_int_grade,locked=c101_int_locked,password=c101_var_pwd"),
+        ["terminal_qry"] = new("c301", Where: "var_mac=c301_id", Fields: "wh=c301_id_wh,stock_mode=c301_var_stock_mode,scale_names=c301_var_scales",
+            Empty: "终端未登记"),
         ["wh_qry"] = new("c103", Order: "c103_id", Fields: "c103_id,c103_var_wh"),
         ["lock_qry"] = new("lock", Where: "code?=lock_id_item,lock_flag_state!=解锁", Order: "lock_id_item,lock_var_batch",
             Fields: "material_code=lock_id_item,material_batch=lock_var_batch"),
@@ -427,6 +428,15 @@ static class Interfaces
         })];
     }
 
+    // batch_recom (first expired, first out): the opened bags (i21_flag_half Y) of the item by serial, else its first-expiring batch
+    static IEnumerable<JsonObject> Recommend(Db db, P p)
+    {
+        var stock = db.Run(new Q("i31 as i21", Where: "id_item=i21_id_item,id_sup?=i21_id_sup,id_wh?=i21_id_wh,cata?=i21_var_cata,i21_flag_inv==in",
+            Order: "i21_date_expire"), p);
+        var opened = stock.Where(s => Y(s["i21_flag_half"])).ToList();
+        return opened.Count > 0 ? opened : stock.Take(1).Select(s => new JsonObject { ["i21_var_serial"] = "", ["i21_var_batch"] = s["i21_var_batch"]?.DeepClone() });
+    }
+
     // user_qry: the users of the terminal (by var_ip, else var_mac); c101_id_terminal lists a user's terminals, empty for all
     static IEnumerable<JsonObject> TerminalUsers(Db db, P p)
     {
@@ -621,7 +631,18 @@ static class Interfaces
             cur["i31_flag_checked"] = "Y";
         }
         if (io == "3" && Stock(db, S(t["i22_var_serial_ori"])) is JsonObject ori) ori["i31_dec_end"] = D(ori["i31_dec_end"]) - D(t["i22_dec_weight"]);
+        // a receipt (0) or issue (1) against a bill line (i22_id_source: a receipt, issue bill or picking list line) counts on that line
+        if (io is "0" or "1")
+            foreach (var (table, qty, weight) in BillLines)
+                if (db.Find(table, S(t["i22_id_source"])) is JsonObject line)
+                {
+                    line[qty] = D(line[qty]) + D(t["i22_dec_qty"]);
+                    line[weight] = D(line[weight]) + D(t["i22_dec_weight"]);
+                }
     }
+
+    static readonly (string, string, string)[] BillLines = [("p111", "p111_dec_deal", "p111_dec_deal_w"), ("i111", "i111_dec_deal", "i111_dec_deal_w"),
+        ("i121", "i121_dec_deal", "i121_dec_deal_w"), ("o112", "o112_dec_qty_act", "o112_dec_weight_act")];
 
     // c01: a check record; a feeding or transfer check marks its weighing checked (w01_status 1) by its checker
     static void CheckIn(Db db, JsonObject c, bool isNew)

@@ -81,7 +81,7 @@ namespace DataAccess
                 while(rd.Read())
                 {
                     MaterialInventory info = new MaterialInventory();
-                    for (int i = 0; i < FIELD_COUNT; i++) info.info[i] = rd.GetValue(i).ToString();
+                    for (int i = 0; i < FIELD_COUNT && i < info.info.Length; i++) info.info[i] = rd.GetValue(i).ToString();
                     array.Add(info);
                 }
                 rd.Close();
@@ -140,7 +140,8 @@ namespace DataAccess
                                     "Upload nvarchar(2)," +
                                     "Tag_Flag nvarchar(2)," +
                                     "IO_Flag int," +
-                                    "Produce_Time DATETIME" +
+                                    "Produce_Time DATETIME," +
+                                    "act_unit nvarchar(10),id_supp nvarchar(80),var_supp nvarchar(80),var_store nvarchar(80),var_bill nvarchar(80),date_bill DATETIME" +
                                     ")";
                 
                 cmd.ExecuteNonQuery();

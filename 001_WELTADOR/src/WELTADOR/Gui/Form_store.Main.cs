@@ -46,6 +46,8 @@ namespace WELTADOR.Gui
             ScaleCount = GetScaleCount();
             if (ScaleCount > 0)
                 ScaleUnit = GetScaleDisplayUint();
+            if (InitCommonVars.g_OnOffLine == "Online")
+                InitCommonVars.LoadCurrentTerminal();
             InitStoreMode();
             if (CheckStoreMode(mode))
                 g_StoreMode = g_StoreModeMap[mode];
