@@ -43,6 +43,7 @@ namespace WELTADOR.Gui
         public Form_store(STORE_MODE mode)
         {
             InitializeComponent();
+            PrintProcess.Init();
             ScaleCount = GetScaleCount();
             if (ScaleCount > 0)
                 ScaleUnit = GetScaleDisplayUint();
