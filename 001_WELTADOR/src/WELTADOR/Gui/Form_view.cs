@@ -25,6 +25,7 @@ namespace WELTADOR.Gui
                 _ViewDataTable = value;
                 if (value != null && dataGrid1.TableStyles.Count == 1)
                     dataGrid1.TableStyles[0].MappingName = value.TableName;
+                dataGrid1.DataSource = null;    // 同一张表增删行后重新绑定,表格才更新行数
                 dataGrid1.DataSource = value;
                 SelectRow(0);
             }
