@@ -2017,5 +2017,40 @@ namespace DataAccess
 
             return true;
         }
+
+        /// <summary>
+        /// 自动出库物料(MLevel 3)称量后，称量重量从原物料条码上扣减：以称重流水号记一笔分取记录并上传
+        /// </summary>
+        public static Boolean convertWeightToMaterial(WeightInfo weight)
+        {
+            MaterialInventory info = new MaterialInventory();
+            info.Weight_Serial = info.Material_Serial = weight.weight_serial;
+            info.M_Serial = weight.material_serial;
+            info.Material_Code = weight.material_code;
+            info.Material_Name = weight.material_name;
+            info.Position_Name = weight.position_name;
+            info.Material_Batch = weight.u_material_batch;
+            info.Net_Weight = weight.material_weight;
+            info.Tare_Weight = weight.material_tare;
+            info.Gross_Weight = (weight_info_m.ChangeDataToD(weight.material_weight) + weight_info_m.ChangeDataToD(weight.material_tare)).ToString();
+            info.MUnit = weight.unit;
+            info.act_unit = weight.act_unit;
+            info.Expire = weight.expire;
+            info.Supplier_Code = weight.code_manufacturer;
+            info.Terminal_IP = weight.terminal_ip;
+            info.Scale_Code = weight.used_scale;
+            info.W_User = weight.w_user;
+            info.C_User = weight.c_user;
+            info.Weight_Time = weight.weight_time;
+            info.Remark = weight.task_id;
+            info.Qty = "1";
+            info.Tag_Flag = "0";
+            info.Upload = "0";
+            info.IO_Flag = "3";
+            info.BInfo5 = "称量出库";
+            if (!Insert(info))
+                return false;
+            return Upload(info) == AccessResult.SUCCESS;
+        }
     }
 }
