@@ -368,7 +368,7 @@ namespace InitGlobalVars
         /// </summary>
         public static void ClearCommonVars()
         {
-            g_TaskId = g_ProcessId = g_ProcessCode = g_ProcessName = g_ProductQry = g_ProductBatch = "";
+            g_ProcessId = g_ProcessCode = g_ProcessName = g_ProductQry = g_ProductBatch = "";
             g_MaterialSerial = g_MaterialBatch = g_MaterialExpire = g_ContainerNum = g_CanCode = "";
             g_MaterialWeight = g_MaterialErrorPos = g_MaterialErrorNeg = g_InfactNet = g_InfactTare = g_InfactError = "0";
             g_TaskTotalBatch = 1;

@@ -72,6 +72,7 @@ namespace WELTADOR.Gui
                 InitCommonVars.InitfsysTable();
             }
             InitCommonVars.LoadCommonVars();
+            PrintProcess.Init();
             if (InitCommonVars.g_OnOffLine == "Online")
                 user_info.Download("");
             LabelInfo.Text = LangString.Get(LANG_ID.FORM_LOGIN_LOADED);

@@ -341,8 +341,7 @@ namespace WELTADOR.Gui
             this.Label5.Text += line1 ? textLackLine : "";
             this.Label5.Text += line2 ? textLackSafe : "";
             #endregion
-            if (InitCommonVars.g_ChangeBatch == "3" || InitCommonVars.g_ChangeBatch == "4")
-                MaterialStateList = new List<MaterialInventoryState>();
+            MaterialStateList = new List<MaterialInventoryState>();
 
 
         }
@@ -557,6 +556,7 @@ namespace WELTADOR.Gui
                 {"换包.PNG",125},
                 {"换容器.PNG",126},
                 {"PROGRESSBAR.PNG",127},
+                {"详情",127},
                 {"补打.PNG",128},
                 {"学习.PNG",129},
                 {"选择.PNG",130},
