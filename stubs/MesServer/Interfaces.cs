@@ -336,12 +336,14 @@ static class Interfaces
         return [new JsonObject { ["result_code"] = ready ? 1 : 0 }];
     }
 
-    // proc_task_move: -1 the task has weighings, -2 the target terminal's range (c301_dec_max) is below the largest item x rate, 1 moved
+    // proc_task_move: -1 the task has weighings, -2 the target terminal's range (c301_dec_max) is below the largest item x rate, 1 moved;
+    // the target terminal (var_ip) by its IP, code or name (the terminal offers the names of c301_qry_all)
     static IEnumerable<JsonObject> MoveTask(Db db, P p)
     {
         var task = FindTask(db, p.V("bill_no")) ?? throw new Fail("任务单不存在");
         string id = S(task["pr02_id"]);
-        var to = db.T("c301").FindLast(t => Same(S(t["c301_var_ip"]), p.V("var_ip")) || Same(S(t["c301_id"]), p.V("var_ip")));
+        var to = db.T("c301").FindLast(t => Same(S(t["c301_var_ip"]), p.V("var_ip")) || Same(S(t["c301_id"]), p.V("var_ip"))
+            || Same(S(t["c301_var_terminal"]), p.V("var_ip")));
         decimal rate = decimal.TryParse(p.V("rate"), NumberStyles.Float, CultureInfo.InvariantCulture, out var r) ? r : 1;
         decimal need = db.T("pr021").Where(i => Same(S(i["pr021_id_main"]), id)).Select(i => Kg(i["pr021_dec_w"], i["pr021_id_unit_w"]))
             .DefaultIfEmpty(0).Max() * rate;

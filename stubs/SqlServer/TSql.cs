@@ -216,6 +216,11 @@ namespace SqlServerStandIn
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)|\bSYSDATETIME\s*\(\s*\)|\bCURRENT_TIMESTAMP\b", local + "," + Lit(lits, "localtime") + ")", I);
             s = Regex.Replace(s, @"\bGETUTCDATE\s*\(\s*\)|\bSYSUTCDATETIME\s*\(\s*\)", local + ")", I);
             s = RewriteCalls(s, lits);
+            // a literal in SQL Server's unseparated date layout ('yyyyMMdd HH:mm:ss') compared with a value is a date to SQL Server:
+            // written as the dates are stored here, so that it compares as a date
+            s = Regex.Replace(s, @"(?<=[<>=]\s*)" + L0 + @"(\d+)" + L1, m =>
+                DateTime.TryParseExact(lits[int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)], new[] { "yyyyMMdd HH:mm:ss", "yyyyMMdd HH:mm:ss.fff", "yyyyMMdd HH:mm" },
+                    CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? Lit(lits, d.ToString(Engine.DateFormat, CultureInfo.InvariantCulture)) : m.Value);
             s = Top(s);
             // '+' next to a non-numeric string literal is string concatenation
             s = Regex.Replace(s, L0 + @"(\d+)" + L1 + @"\s*\+(?!=)", m => IsNumber(lits, m) ? m.Value : L0 + m.Groups[1].Value + L1 + " ||");

@@ -34,11 +34,12 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// 服务器地址，如 http://127.0.0.1:8080/
+        /// 服务器地址，如 http://127.0.0.1:8080/；服务器IP取系统参数 ServerIP（Form_ip_setup 设置），未设置时取 App.config
         /// </summary>
         public static string GetWebServiceUrl()
         {
-            return "http://" + ConfigurationManager.AppSettings["ServerIP"] + ":" + ConfigurationManager.AppSettings["ServerPort"] + "/";
+            string ip = fsys.Get("ServerIP");
+            return "http://" + (ip != "" ? ip : ConfigurationManager.AppSettings["ServerIP"]) + ":" + ConfigurationManager.AppSettings["ServerPort"] + "/";
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace DataAccess
                                                                                                                   {"remark","备注"} };
         public static void Load(ref DataTable Table)
         {
-            Load_pro_material(ref Table, "id>0");
+            Load(ref Table, "id>0");
         }
 
         public static void Load_pro_material(ref DataTable Table,string bill_no)
@@ -40,6 +40,8 @@ namespace DataAccess
         public static void Load_pro_material(ref DataTable Table, string bill_no,bool buerma)
         {
             Table = new DataTable();
+            foreach (string column in "id,material_code,material_name,position_name,box_weight,box_tare,wunit,ValidDays,SamplingRate,bag_type,minfo1,minfo2,minfo3,minfo4,minfo5,remark".Split(','))
+                Table.Columns.Add(column);
             database.UpdateFieldName(ref Table, FieldName);
             try
             {

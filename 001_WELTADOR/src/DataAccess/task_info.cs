@@ -13,7 +13,7 @@ namespace DataAccess
     /// <summary>
     /// 配料任务明细（本地表 peifang_info_，列与 TaskInfo.info 一一对应）
     /// </summary>
-    public class task_info
+    public partial class task_info
     {
         public const int FIELD_COUNT = 37;
         public static string QueryStr = "ID,OrdNo,Task_id,Process_Code,Process_Name,Peifang_Code,Peifang_Name,Material_Code,Material_Name,Position_Name,Material_Batch,"

@@ -172,6 +172,30 @@ namespace DataAccess
         }
 
         /// <summary>
+        /// 新增用户
+        /// </summary>
+        public static bool Insert(UserInfo info)
+        {
+            SqlConnection conn = database.NewSqlConnection();
+            try
+            {
+                conn.Open();
+                return Insert(conn.CreateCommand(), info.Name, info.Grade, info.Locked, info.Password);
+            }
+            catch (SqlException e)
+            {
+                Log.WriteLog("user_info.Insert", e.Message);
+                Log.WriteLog("user_info.Insert", e.ErrorCode.ToString());
+                return false;
+            }
+            finally
+            {
+                conn.Close();
+                database.DisposeSqlConnection(conn);
+            }
+        }
+
+        /// <summary>
         /// 从服务器下载本终端用户
         /// </summary>
         /// <param name="LocalIP">终端IP</param>

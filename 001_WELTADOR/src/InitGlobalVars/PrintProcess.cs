@@ -2365,6 +2365,8 @@ namespace InitGlobalVars
                 RawPrinterHelper.SendBytesToPrinter(dialog.PrinterSettings.PrinterName, iptr, bytes.Length);
                 Marshal.FreeCoTaskMem(iptr);
             }
+            else if (InitCommonVars.g_PrintUart == "-1")    //网络打印：经网关
+                WELTADOR.Gui.Form_scale.formScale.Doprint(Newtonsoft.Json.JsonConvert.SerializeObject(new IxteTix.PrtModel() { template = "prn", data = str }));
             else
             {
                 try

@@ -146,14 +146,14 @@ namespace WELTADOR.Gui
                             return;
                         }
 
-                        if (Form_popup.ShowDialog("请空秤台放置水平状态", POPUP_BUTTONS.OKCancel) == DialogResult.No)
+                        if (Form_popup.ShowDialog("请空秤台放置水平状态", POPUP_BUTTONS.OKCancel) != DialogResult.Yes)
                         {
                             return;
                         }
 
                         Form_scale.formScale.DoScaleZeroStdCmd(cb_scale.SelectedIndex);
 
-                        if (Form_popup.ShowDialog("请放置标定重量砝码至秤台", POPUP_BUTTONS.OKCancel) == DialogResult.No)
+                        if (Form_popup.ShowDialog("请放置标定重量砝码至秤台", POPUP_BUTTONS.OKCancel) != DialogResult.Yes)
                         {
                             return;
                         }

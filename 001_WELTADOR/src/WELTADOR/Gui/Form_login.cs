@@ -89,6 +89,7 @@ namespace WELTADOR.Gui
                 LabelInfo.Text = LangString.Get(LANG_ID.FORM_LOGIN_USER_NONE);
                 return;
             }
+            if (user.Locked == "1") { LabelInfo.Text = "该用户已锁定"; return; }
             if (user.Password != TextBox2.Text)
             {
                 LabelInfo.Text = LangString.Get(LANG_ID.FORM_LOGIN_PASSWORD_ERROR);

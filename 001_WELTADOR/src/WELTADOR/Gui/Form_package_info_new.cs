@@ -74,6 +74,7 @@ namespace WELTADOR.Gui
 		{
 			Form_popup.Show(InitGlobalVars.LANG_ID.FORM_POPUP_UPLOADDATA_CAPTION);
 			DataAccess.pr041s.checkupload();
+			Form_popup.ShowClose();
 			
 		}
 	}

@@ -116,4 +116,123 @@ namespace WELTADOR.Gui
             }
         }
     }
+
+    public class Form_taskinfo_edit : Form_edit
+    {
+        //可编辑的列：任务单号、配方、物料、物料重量和正负误差
+        public static readonly string[] EditColumns = { "任务单号", "配方编码", "配方名称", "物料编码", "物料名称", "物料重量", "正误差", "负误差" };
+        private DataRow EditRow;
+
+        /// <summary>
+        /// edit为false(联网)时只查看，任务明细以服务器为准
+        /// </summary>
+        public Form_taskinfo_edit(DataRow row, bool edit)
+        {
+            AppFormSetSoftKeys("关闭.PNG", "选择.PNG", edit ? "保存.png" : "", "", "");
+            EditRow = row;
+            EditData = new edit_struct[EditColumns.Length];
+            for (int i = 0; i < EditColumns.Length; i++)
+            {
+                EditData[i].label = EditColumns[i];
+                EditData[i].edit = row[EditColumns[i]].ToString();
+                EditData[i].edit_disable = !edit || i == 0;
+            }
+            FormInfo = "任务明细" + (edit ? "编辑" : "查看");
+            FormTip = edit ? "提示:离线时修改任务明细" : "提示:联网时任务明细由服务器下达,不能修改";
+        }
+
+        public override void Button2_Func()
+        {
+            UpdateEditData();
+            if (EditData[1].edit_disable)
+                return;
+            if (EditData[3].edit == "")
+            {
+                Form_popup.ShowDialog(LANG_ID.FORM_POPUP_MATERIALCODE_NONE);
+                return;
+            }
+            if (!InitCommonVars.IsNumber(EditData[5].edit) || !InitCommonVars.IsNumber(EditData[6].edit) || !InitCommonVars.IsNumber(EditData[7].edit))
+            {
+                Form_popup.ShowDialog(LANG_ID.FORM_POPUP_INPUTNUMBER_CAPTION, POPUP_BUTTONS.OK);
+                return;
+            }
+            DataAccess.TaskInfo ti = ToTaskInfo(EditData);
+            ti.id = EditRow[0].ToString();
+            if (DataAccess.task_info.Update(ti))
+            {
+                for (int i = 0; i < EditColumns.Length; i++)
+                    EditRow[EditColumns[i]] = EditData[i].edit;
+            }
+            Close();
+        }
+
+        public static DataAccess.TaskInfo ToTaskInfo(edit_struct[] data)
+        {
+            DataAccess.TaskInfo ti = new DataAccess.TaskInfo();
+            ti.task_id = data[0].edit;
+            ti.process_code = data[1].edit;
+            ti.process_name = data[2].edit;
+            ti.material_code = ti.position_name = data[3].edit;
+            ti.material_name = data[4].edit;
+            ti.material_weight = data[5].edit;
+            ti.material_error_pos = data[6].edit;
+            ti.material_error_neg = data[7].edit;
+            return ti;
+        }
+    }
+
+    public class Form_taskinfo_add : Form_edit
+    {
+        private DataTable myDataTable;
+
+        public Form_taskinfo_add(DataTable table)
+        {
+            AppFormSetSoftKeys("关闭.PNG", "选择.PNG", "保存.png", "", "");
+            myDataTable = table;
+            EditData = new edit_struct[Form_taskinfo_edit.EditColumns.Length];
+            for (int i = 0; i < EditData.Length; i++)
+            {
+                EditData[i].label = Form_taskinfo_edit.EditColumns[i];
+                EditData[i].edit = i >= 5 ? "0" : "";
+            }
+            FormInfo = "任务明细新增";
+            FormTip = "提示:离线时新增任务明细";
+        }
+
+        public override void Button2_Func()
+        {
+            UpdateEditData();
+            if (EditData[0].edit == "")
+            {
+                Form_popup.ShowDialog("请输入任务单号", POPUP_BUTTONS.OK);
+                return;
+            }
+            if (EditData[3].edit == "")
+            {
+                Form_popup.ShowDialog(LANG_ID.FORM_POPUP_MATERIALCODE_NONE);
+                return;
+            }
+            if (!InitCommonVars.IsNumber(EditData[5].edit) || !InitCommonVars.IsNumber(EditData[6].edit) || !InitCommonVars.IsNumber(EditData[7].edit))
+            {
+                Form_popup.ShowDialog(LANG_ID.FORM_POPUP_INPUTNUMBER_CAPTION, POPUP_BUTTONS.OK);
+                return;
+            }
+            DataAccess.TaskInfo ti = Form_taskinfo_edit.ToTaskInfo(EditData);
+            ti.id_num = (myDataTable.Rows.Count + 1).ToString();
+            ti.unit = "1";
+            ti.product_qry = "1";
+            ti.status = ti.closed = "0";
+            ti.terminal_ip = InitCommonVars.g_CurrentIP;
+            ti.terminal_name = DataAccess.database.TerminalCode;
+            if (DataAccess.task_info.Insert(ti))
+            {
+                DataTable table = null;
+                DataAccess.task_info.Load(ref table);
+                myDataTable.Rows.Clear();
+                foreach (DataRow row in table.Rows)
+                    myDataTable.ImportRow(row);
+            }
+            Close();
+        }
+    }
 }

@@ -112,6 +112,7 @@ namespace WELTADOR.Gui
                             DataAccess.task_info.move_del(id);
                             Form_popup.ShowDialog("任务单调动成功", POPUP_BUTTONS.OK);
                             DataAccess.log_info.Insert(new DataAccess.LogInfo("任务单转移", string.Format("{0}从{1}转移到{2}", id, InitCommonVars.g_DevieId, ip), InitCommonVars.g_Select_User, InitCommonVars.g_Select_Check_User), true, InitCommonVars.g_OnOffLine == "Online" && InitCommonVars.g_OnOffLineFlag);
+                            myDataTable.Rows.RemoveAt(GetCurrentRow());
                             UpdateView();
                             return;
                         }

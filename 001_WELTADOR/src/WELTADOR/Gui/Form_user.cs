@@ -154,4 +154,90 @@ namespace WELTADOR.Gui
             }
         }
     }
+
+    public class Form_user_edit : Form_edit
+    {
+        private DataRow EditRow;
+
+        public Form_user_edit(DataRow row)
+        {
+            base.AppFormSetSoftKeys("关闭.PNG", "选择.PNG", "保存.png", "", "");
+            this.EditRow = row;
+            base.EditData = new edit_struct[3];
+            for (int i = 0; i < 3; i++)
+            {
+                base.EditData[i].label = row.Table.Columns[i].ColumnName;
+                base.EditData[i].edit = row[i].ToString();
+                base.EditData[i].edit_disable = false;
+            }
+            base.EditData[0].edit_disable = true;
+            base.FormInfo = LangString.Get(LANG_ID.FORM_USER_EDIT_TITLE);
+            base.FormTip = LangString.Get(LANG_ID.FORM_USER_EDIT_TIP);
+        }
+
+        public override void Button2_Func()
+        {
+            base.UpdateEditData();
+            if (base.EditData[1].edit == "")
+            {
+                Form_popup.ShowDialog("请输入权限等级", POPUP_BUTTONS.OK);
+                return;
+            }
+            if ((base.EditData[2].edit != "0") && (base.EditData[2].edit != "1"))
+            {
+                Form_popup.ShowDialog("锁定标志为0(正常)或1(锁定)", POPUP_BUTTONS.OK);
+                return;
+            }
+            UserInfo info = new UserInfo { Name = base.EditData[0].edit, Grade = base.EditData[1].edit, Locked = base.EditData[2].edit };
+            if (user_info.Set(info))
+            {
+                log_info.Insert(new LogInfo("用户操作", string.Format("用户{0}权限由{1}改为{2}", info.Name, this.EditRow[1].ToString(), info.Grade), InitCommonVars.g_Select_Grade_User, InitCommonVars.g_Select_Grade_User), true, (InitCommonVars.g_OnOffLine == "Online") && InitCommonVars.g_OnOffLineFlag);
+                this.EditRow[1] = info.Grade;
+                this.EditRow[2] = info.Locked;
+            }
+            base.Close();
+        }
+    }
+
+    public class Form_user_add : Form_edit
+    {
+        private DataTable myDataTable;
+
+        public Form_user_add(DataTable table)
+        {
+            base.AppFormSetSoftKeys("关闭.PNG", "选择.PNG", "保存.png", "", "");
+            this.myDataTable = table;
+            base.EditData = new edit_struct[4];
+            for (int i = 0; i < 3; i++)
+                base.EditData[i].label = table.Columns[i].ColumnName;
+            base.EditData[3].label = "密码";
+            base.EditData[0].edit = base.EditData[3].edit = "";
+            base.EditData[1].edit = "操作员";
+            base.EditData[2].edit = "0";
+            base.FormInfo = LangString.Get(LANG_ID.FORM_USER_ADD_TITLE);
+            base.FormTip = LangString.Get(LANG_ID.FORM_USER_EDIT_TIP);
+        }
+
+        public override void Button2_Func()
+        {
+            base.UpdateEditData();
+            if (base.EditData[0].edit.Trim() == "")
+            {
+                Form_popup.ShowDialog("请输入用户名", POPUP_BUTTONS.OK);
+                return;
+            }
+            if (user_info.Get(base.EditData[0].edit.Trim()) != null)
+            {
+                Form_popup.ShowDialog("用户名已存在", POPUP_BUTTONS.OK);
+                return;
+            }
+            UserInfo info = new UserInfo { Name = base.EditData[0].edit.Trim(), Grade = base.EditData[1].edit, Locked = base.EditData[2].edit == "1" ? "1" : "0", Password = base.EditData[3].edit };
+            if (user_info.Insert(info))
+            {
+                log_info.Insert(new LogInfo("用户操作", "新增用户" + info.Name, InitCommonVars.g_Select_Grade_User, InitCommonVars.g_Select_Grade_User), true, (InitCommonVars.g_OnOffLine == "Online") && InitCommonVars.g_OnOffLineFlag);
+                this.myDataTable.Rows.Add(info.Name, info.Grade, info.Locked);
+            }
+            base.Close();
+        }
+    }
 }

@@ -215,6 +215,8 @@ namespace WELTADOR.Gui
                     form = new Form_task_restart();
                 else if (str == "物料信息")
                     form = new Form_material_info();
+                else if (str == "半成品信息")
+                    form = new Form_processmaterial_info();
                 else if (str == "供应商信息")
                     form = new Form_supplier_info();
                 else if (str == "容器信息")
