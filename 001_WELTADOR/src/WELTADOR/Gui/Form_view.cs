@@ -26,6 +26,7 @@ namespace WELTADOR.Gui
                 if (value != null && dataGrid1.TableStyles.Count == 1)
                     dataGrid1.TableStyles[0].MappingName = value.TableName;
                 dataGrid1.DataSource = value;
+                dataGrid1.TabStop = value != null && value.Rows.Count > 0;     // Mono的DataGrid在空表获得焦点时出错
                 SelectRow(0);
             }
         }

@@ -1,0 +1,369 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DataAccess;
+using InitGlobalVars;
+using WELTADOR.Gui;
+using Xunit;
+
+namespace WELTADOR.Tests
+{
+    /// <summary>
+    /// The system menu (F20) and the master data and records (F21) jobs, through their screens.
+    /// </summary>
+    [Collection("database")]
+    public class MenuTests
+    {
+        public MenuTests()
+        {
+            // the program reads its LANG, Config and MFS folders beside itself: here beside the tests, not the test host
+            string home = AppDomain.CurrentDomain.BaseDirectory;
+            typeof(LangString).GetField("g_LangFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(home, "LANG/MFS2052.lang"));
+            typeof(MFSConfig).GetField("ConfigFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(home, "Config/MFS.cfg"));
+            InitCommonVars.MfsDirectory = Path.Combine(home, "MFS") + "/";
+            if (fsys.Load(FSYS_TYPE.ALL).Rows.Count == 0)
+            {
+                database.CreateDataBase();
+                InitCommonVars.InitfsysTable();
+            }
+            InitCommonVars.g_OnOffLine = "Online";
+        }
+
+        // ---- system menu -------------------------------------------------------------------------------------------
+
+        [Fact]
+        public void A_changed_system_setting_is_logged_and_loaded_again_after_a_restart()
+        {
+            fsys.Set("PrintLabelCount", "1");
+            Form_fsys list = new Form_fsys();
+            Select(list, Rows(list).FindIndex(r => r["code"].ToString() == "PrintLabelCount"));
+            try
+            {
+                using (new Dialogs().On<Form_fsys_edit>(f => { Edit(f, 3, "3"); f.Button2_Func(); }))
+                    list.Button1_Func();
+
+                Assert.Equal("3", fsys.Get("PrintLabelCount"));
+                Assert.Contains("PrintLabelCount由1改为3", log_info.GetLast("参数修改").info);
+                InitCommonVars.g_PrintLabelCount = "1";
+                InitCommonVars.LoadCommonVars();
+                Assert.Equal("3", InitCommonVars.g_PrintLabelCount);
+            }
+            finally
+            {
+                fsys.Set("PrintLabelCount", "1");
+                InitCommonVars.g_PrintLabelCount = "1";
+            }
+        }
+
+        [Fact]
+        public void A_user_added_and_locked_on_the_user_screen_cannot_log_in_and_an_empty_name_is_refused()
+        {
+            string name = "测试" + DateTime.Now.Ticks % 100000;
+            Form_user list = new Form_user();
+            int count = list.ViewDataTable.Rows.Count;
+            Dialogs refused = new Dialogs().On<Form_user_add>(f => { Edit(f, 0, ""); f.Button2_Func(); f.Close(); });
+            using (refused)
+                list.Button2_Func();
+            Assert.Contains(refused.Seen, s => s.Contains("请输入用户名"));
+            Assert.Equal(count, list.ViewDataTable.Rows.Count);
+
+            using (new Dialogs().On<Form_user_add>(f => { Edit(f, 0, name); Edit(f, 3, "999"); f.Button2_Func(); }))
+                list.Button2_Func();
+            Assert.Equal(count + 1, list.ViewDataTable.Rows.Count);
+            Select(list, Rows(list).FindIndex(r => r[0].ToString() == name));
+            using (new Dialogs())
+                list.Button6_Func();
+            Assert.Equal("1", list.ViewDataTable.Rows.Cast<DataRow>().First(r => r[0].ToString() == name)["锁定标志"].ToString());
+
+            Form_login login = new Form_login();
+            Field<TextBox>(login, "TextBox1").Text = name;
+            Field<TextBox>(login, "TextBox2").Text = "999";
+            Call(login, "Login");
+            Assert.Equal("该用户已锁定", Field<Label>(login, "LabelInfo").Text);
+            user_info.Clear(name);
+        }
+
+        [Fact]
+        public void The_log_list_shows_a_new_entry_and_filters_it_by_date()
+        {
+            log_info.Insert(new LogInfo("测试操作", "以前的记录", "张伟", "张伟") { time = "2020-01-15 10:00:00" }, true);
+            Form_log list = new Form_log();
+            int count = list.ViewDataTable.Rows.Count;
+            using (new Dialogs())
+                new Form_user_edit(UserRow("张伟")).Button2_Func();   // a logged action
+            Assert.Equal(count + 1, new Form_log().ViewDataTable.Rows.Count);
+
+            using (new Dialogs { Input = "200115-200115" })
+                list.Button1_Func();
+            Assert.Contains(Rows(list), r => r["内容"].ToString() == "以前的记录");
+            Assert.All(Rows(list), r => Assert.Equal(new DateTime(2020, 1, 15), Convert.ToDateTime(r["时间"]).Date));
+            log_info.Clear("l_type='测试操作'");
+        }
+
+        [Fact]
+        public void A_server_IP_saved_on_the_IP_screen_is_the_server_address()
+        {
+            try
+            {
+                using (new Dialogs().On<Form_ip_setup>(f => { Edit(f, 2, "127.0.0.2"); f.Button2_Func(); }))
+                    new Form_update().Button_Func(1);
+                Assert.Equal("127.0.0.2", fsys.Get("ServerIP"));
+                Assert.StartsWith("http://127.0.0.2:", database.GetWebServiceUrl());
+            }
+            finally
+            {
+                fsys.Set("ServerIP", "127.0.0.1");
+            }
+        }
+
+        [Fact]
+        public void An_invalid_server_IP_is_refused()
+        {
+            Dialogs dialogs = new Dialogs().On<Form_ip_setup>(f => { Edit(f, 2, "192.168.300.1"); f.Button2_Func(); f.Close(); });
+            using (dialogs)
+                new Form_update().Button_Func(1);
+            Assert.Contains(dialogs.Seen, s => s.Contains(LangString.Get(LANG_ID.FORM_POPUP_NOVALIDIP_CAPTION)));
+            Assert.Equal("127.0.0.1", fsys.Get("ServerIP"));
+        }
+
+        [Fact]
+        public void A_factory_reset_empties_the_tables_and_brings_back_the_default_parameters()
+        {
+            material_info.Insert(new MaterialInfo { Material_Code = "MR01", Material_Name = "重置前的物料", Box_Weight = "1", Box_Tare = "0" });
+            fsys.Set("PrintLabelCount", "5");
+            Form_menu menu = new Form_menu();
+            using (new Dialogs())
+                menu.Button_Func(4);
+
+            DataTable materials = null;
+            material_info.Load(ref materials);
+            Assert.Empty(materials.Rows);
+            Assert.Equal("1", fsys.Get("PrintLabelCount"));
+            Assert.Equal("重置数据库到初始状态", log_info.GetLast("重置操作").info);
+        }
+
+        [Fact]
+        public void A_scale_standard_saved_on_the_scale_screen_is_read_back()
+        {
+            Form_Scale_Cfg cfg = new Form_Scale_Cfg();
+            Field<ComboBox>(cfg, "cb_scale").SelectedIndex = 1;
+            Field<TextBox>(cfg, "tb_max").Text = "30";
+            Field<ComboBox>(cfg, "cb_unit").SelectedIndex = 0;
+            Field<ComboBox>(cfg, "cb_digital").SelectedIndex = 7;   // 0.02
+            Call(cfg, "Form_Scale_Cfg_KeyUp", cfg, new KeyEventArgs(Keys.F9));
+
+            Form_Scale_Cfg again = new Form_Scale_Cfg();
+            Field<ComboBox>(again, "cb_scale").SelectedIndex = 1;
+            Assert.Equal("30", Field<TextBox>(again, "tb_max").Text);
+            Assert.Equal(7, Field<ComboBox>(again, "cb_digital").SelectedIndex);
+        }
+
+        [Fact]
+        public void The_printer_test_prints_through_the_gateway()
+        {
+            string mark = Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(InitCommonVars.MfsDirectory);
+            File.WriteAllText(InitCommonVars.MfsDirectory + "output.prn", "^XA^FD" + mark + "^FS^XZ");
+            InitCommonVars.g_PrintUart = "-1";
+            PrintProcess.LoadPrintFile();
+            using (new Dialogs())
+                new Form_test().Button_Func(1);
+            Assert.Equal("prn", (string)Stubs.WaitForLine(Path.Combine(Stubs.DataDirectory, "prints.jsonl"), mark)["template"]);
+        }
+
+        // ---- master data and records -------------------------------------------------------------------------------
+
+        [Fact]
+        public void Every_F21_list_opens_with_its_rows()
+        {
+            Form_total total = new Form_total();
+            var opened = new List<Form>();
+            using (new Dialogs().On<Form_view>(f => { opened.Add(f); f.Close(); }).On<Form_func>(f => { opened.Add(f); f.Close(); }))
+                for (int i = 0; i < Field<Form_func.menu_struct[]>(total, "MenuData").Length; i++)
+                    total.Button_Func(i);
+            foreach (Type t in new[] { typeof(Form_task_info), typeof(Form_task_move), typeof(Form_task_restart), typeof(Form_material_info),
+                typeof(Form_supplier_info), typeof(Form_bucket_info), typeof(Form_package_info_new), typeof(Form_download) })
+                Assert.Contains(opened, f => f.GetType() == t);
+            Assert.All(opened.OfType<Form_view>(), f => Assert.NotNull(f.ViewDataTable));
+        }
+
+        [Fact]
+        public void A_download_from_the_server_fills_the_local_tables()
+        {
+            Form_download download = new Form_download();
+            using (new Dialogs())
+                for (int i = 0; i < 3; i++)
+                    download.Button_Func(i);
+
+            DataTable table = null;
+            material_info.Load(ref table);
+            Assert.Contains(table.Rows.Cast<DataRow>(), r => r["物料编码"].ToString() == "M001" && r["物料名称"].ToString() == "白砂糖");
+            Assert.Equal("管理员", user_info.Get("张伟").Grade);
+            Assert.Equal("123456", user_info.Get("张伟").Password);
+            task_info.Load(ref table);
+            Assert.Contains(table.Rows.Cast<DataRow>(), r => r["任务单号"].ToString() == "SC20250301-01");
+        }
+
+        [Fact]
+        public void A_material_edited_on_its_list_is_saved_and_an_empty_position_is_refused()
+        {
+            material_info.Clear("ME01");
+            material_info.Insert(new MaterialInfo { Material_Code = "ME01", Material_Name = "编辑前", Position_Name = "ME01", Box_Weight = "25", Box_Tare = "0.2" });
+            Form_material_info list = new Form_material_info();
+            Select(list, Rows(list).FindIndex(r => r["物料编码"].ToString() == "ME01"));
+
+            Dialogs refused = new Dialogs().On<Form_material_edit>(f => { Edit(f, 2, ""); f.Button2_Func(); f.Close(); });
+            using (refused)
+                list.Button1_Func();
+            Assert.Contains(refused.Seen, s => s.Contains(LangString.Get(LANG_ID.FORM_POPUP_MATERIALNAME_NONE)));
+            Assert.Equal("编辑前", material_info.Get("ME01").Material_Name);
+
+            using (new Dialogs().On<Form_material_edit>(f => { Edit(f, 1, "编辑后"); Edit(f, 3, "20"); f.Button2_Func(); }))
+                list.Button1_Func();
+            Assert.Equal("编辑后", material_info.Get("ME01").Material_Name);
+            Assert.Equal(20.0, double.Parse(material_info.Get("ME01").Box_Weight));
+            Assert.Equal("编辑后", Rows(list).First(r => r["物料编码"].ToString() == "ME01")["物料名称"].ToString());
+            material_info.Clear("ME01");
+        }
+
+        [Fact]
+        public void A_task_line_added_offline_shows_in_the_task_list_and_is_moved_to_another_terminal()
+        {
+            task_info.Clear("SC20250301-02");
+            InitCommonVars.g_OnOffLine = "Offline";
+            Form_task_info tasks = new Form_task_info();
+            using (new Dialogs().On<Form_taskinfo_add>(f => { Edit(f, 0, "SC20250301-02"); Edit(f, 3, "M001"); Edit(f, 4, "白砂糖"); Edit(f, 5, "8"); f.Button2_Func(); }))
+                tasks.Button3_Func();
+            InitCommonVars.g_OnOffLine = "Online";
+            Assert.Contains(Rows(tasks), r => r["任务单号"].ToString() == "SC20250301-02" && r["物料编码"].ToString() == "M001");
+
+            Form_task_move move = new Form_task_move();
+            Select(move, Rows(move).FindIndex(r => r["任务单号"].ToString() == "SC20250301-02"));
+            Dialogs dialogs = new Dialogs().On<Form_cb>(f => { Field<ComboBox>(f, "cb_reason").Text = "2号配料秤"; Call(f, "Button1_Click", f, EventArgs.Empty); });
+            using (dialogs)
+                move.Button2_Func();
+            Assert.Contains(dialogs.Seen, s => s.Contains("任务单调动成功"));
+            Assert.DoesNotContain(Rows(move), r => r["任务单号"].ToString() == "SC20250301-02");
+            Assert.Empty(task_info.Load("SC20250301-02", 0));
+        }
+
+        [Fact]
+        public void A_restarted_task_has_its_weighings_voided_and_leaves_the_restart_list()
+        {
+            string task = "RT" + DateTime.Now.Ticks;
+            Assert.Equal(AccessResult.SUCCESS, weight_info.Upload(new WeightInfo { weight_serial = "W" + DateTime.Now.Ticks, task_id = task, product_batch = "RB1", material_code = "M001",
+                material_weight = "1", material_tare = "0", unit = "1", product_qry = "0", w_user = "张伟", weight_time = InitCommonVars.GetCurrentTime() }));
+            process_info.Insert("P" + task, task, "P001", "复合调味粉", "RB1", 1, 1);
+            Form_task_restart list = new Form_task_restart();
+            Select(list, Rows(list).FindIndex(r => r[0].ToString() == task));
+            using (new Dialogs())
+                list.Button2_Func();
+
+            DataTable table = null;
+            process_info.Load_task_restart(ref table);
+            Assert.DoesNotContain(table.Rows.Cast<DataRow>(), r => r[0].ToString() == task);
+            Assert.Contains(task, log_info.GetLast("任务重做").info);
+            Assert.Empty(database.Query("id_qry=weight_info_by_task_batch&var_task=" + task + "&var_batch=RB1"));
+        }
+
+        // ---- helpers -----------------------------------------------------------------------------------------------
+
+        static List<DataRow> Rows(Form_view view) => view.ViewDataTable.Rows.Cast<DataRow>().ToList();
+
+        static DataRow UserRow(string name)
+        {
+            DataTable table = null;
+            user_info.Load(ref table);
+            return table.Rows.Cast<DataRow>().First(r => r[0].ToString() == name);
+        }
+
+        /// <summary>Selects a row of a list screen as a touch on it does.</summary>
+        static void Select(Form_view view, int row)
+        {
+            Assert.True(row >= 0, "row not in the list");
+            Call(view, "SelectRow", row);
+        }
+
+        /// <summary>Types a value into the i-th input box of an edit screen.</summary>
+        static void Edit(Form_edit form, int i, string value) => Field<List<TextBox>>(form, "EditBoxes", typeof(Form_edit))[i].Text = value;
+
+        static T Field<T>(object o, string name, Type type = null) =>
+            (T)(type ?? o.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+        static object Call(object o, string name, params object[] args)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+                if (m != null)
+                    return m.Invoke(o, args);
+            }
+            throw new MissingMethodException(o.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// Answers the modal dialogs that open while it lives: a registered screen gets its action, a popup is confirmed (its
+        /// text kept in Seen), an authorisation is granted, an input gets Input.
+        /// </summary>
+        sealed class Dialogs : IDisposable
+        {
+            readonly Timer timer = new Timer { Interval = 100 };
+            readonly List<Form> answered = new List<Form>();
+            readonly List<KeyValuePair<Type, Action<Form>>> actions = new List<KeyValuePair<Type, Action<Form>>>();
+            public readonly List<string> Seen = new List<string>();
+            public string Input = "";
+
+            public Dialogs()
+            {
+                timer.Tick += (sender, e) => Answer();
+                timer.Start();
+            }
+
+            public Dialogs On<T>(Action<T> action) where T : Form
+            {
+                actions.Add(new KeyValuePair<Type, Action<Form>>(typeof(T), f => action((T)f)));
+                return this;
+            }
+
+            void Answer()
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!f.Visible || !f.Modal || answered.Contains(f))
+                        continue;
+                    answered.Add(f);
+                    Action<Form> action = actions.Where(a => a.Key.IsInstanceOfType(f)).Select(a => a.Value).FirstOrDefault();
+                    if (action != null)
+                        f.BeginInvoke(action, f);
+                    else if (f is Form_popup)
+                    {
+                        Seen.Add(string.Join(" ", Texts(f)));
+                        f.DialogResult = DialogResult.Yes;
+                    }
+                    else if (f is Form_select)
+                        f.DialogResult = DialogResult.Yes;
+                    else if (f is Form_input)
+                    {
+                        Controls(f).OfType<TextBox>().First().Text = Input;
+                        Call(f, "InputOK");
+                    }
+                }
+            }
+
+            static IEnumerable<Control> Controls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
+
+            static IEnumerable<string> Texts(Form f) => Controls(f).OfType<Label>().Select(l => l.Text);
+
+            public void Dispose()
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+        }
+    }
+}
