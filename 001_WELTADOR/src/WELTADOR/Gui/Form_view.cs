@@ -27,6 +27,7 @@ namespace WELTADOR.Gui
                     dataGrid1.TableStyles[0].MappingName = value.TableName;
                 dataGrid1.DataSource = null;    // 同一张表增删行后重新绑定,表格才更新行数
                 dataGrid1.DataSource = value;
+                dataGrid1.TabStop = value != null && value.Rows.Count > 0;     // Mono的DataGrid在空表获得焦点时出错
                 SelectRow(0);
             }
         }
