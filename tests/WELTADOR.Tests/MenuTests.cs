@@ -180,6 +180,7 @@ namespace WELTADOR.Tests
         [Fact]
         public void Every_F21_list_opens_with_its_rows()
         {
+            InitGlobalVars.InitCommonVars.g_MfsType = InitGlobalVars.MFS.FORMULA;
             Form_total total = new Form_total();
             var opened = new List<Form>();
             using (new Dialogs().On<Form_view>(f => { opened.Add(f); f.Close(); }).On<Form_func>(f => { opened.Add(f); f.Close(); }))

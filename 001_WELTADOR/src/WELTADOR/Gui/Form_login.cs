@@ -92,7 +92,7 @@ namespace WELTADOR.Gui
             }
             if (user.Locked == "1")
             {
-                LabelInfo.Text = "用户已锁定";
+                LabelInfo.Text = "该用户已锁定";
                 return;
             }
             if (user.Password != TextBox2.Text)
