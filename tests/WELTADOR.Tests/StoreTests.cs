@@ -25,6 +25,14 @@ namespace WELTADOR.Tests
 
             public Store(STORE_MODE mode)
             {
+                // the local database as the login screen leaves it (Form_login_Load): without the fsys table the weighing
+                // serial (fsys WeightSerial) is never counted up and every stock transaction of the process gets the same id
+                if (fsys.Load(FSYS_TYPE.ALL).Rows.Count == 0)
+                {
+                    database.CreateDataBase();
+                    InitCommonVars.InitfsysTable();
+                }
+                InitCommonVars.LoadCommonVars();
                 material_inventory.Create();
                 InitCommonVars.g_MaterialInBillList = null;
                 InitCommonVars.g_MaterialOutBillList = null;
