@@ -7,13 +7,17 @@ root="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
 export STUBS_DATA="${STUBS_DATA:-$root/data}"
 mkdir -p "$STUBS_DATA"
 STUBS_PIDS=""
-start() {  # name port command...
-    local name=$1 port=$2; shift 2
-    "$@" > "$STUBS_DATA/$name.log" 2>&1 &
-    STUBS_PIDS="$STUBS_PIDS $!"
-    for i in $(seq 1 100); do
-        (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && return 0
-        sleep 0.1
+start() {  # name port command...; started again if it dies while it starts
+    local name=$1 port=$2 try pid; shift 2
+    for try in 1 2 3; do
+        "$@" > "$STUBS_DATA/$name.log" 2>&1 &
+        pid=$!
+        for i in $(seq 1 100); do
+            (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null && break
+            sleep 0.1
+        done
+        sleep 0.3
+        if kill -0 $pid 2>/dev/null; then STUBS_PIDS="$STUBS_PIDS $pid"; return 0; fi
     done
     echo "$name did not start on port $port" >&2
 }
