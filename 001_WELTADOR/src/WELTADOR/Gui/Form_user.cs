@@ -101,7 +101,7 @@ namespace WELTADOR.Gui
                 }
                 else
                 {
-                    string filename = "UserInfo.csv";
+                    string filename = "UserInfo.mfs";
                     InitCommonVars.StartDownload(filename);
                     if (System.IO.File.Exists(InitCommonVars.MfsDirectory + filename))
                     {
