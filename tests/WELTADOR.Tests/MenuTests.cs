@@ -167,7 +167,7 @@ namespace WELTADOR.Tests
         {
             string mark = Guid.NewGuid().ToString("N");
             Directory.CreateDirectory(InitCommonVars.MfsDirectory);
-            File.WriteAllText(InitCommonVars.MfsDirectory + "output.prn", "^XA^FD" + mark + "^FS^XZ");
+            File.WriteAllText(InitCommonVars.MfsDirectory + "OUTPUT.prn", "^XA^FD" + mark + "^FS^XZ");
             InitCommonVars.g_PrintUart = "-1";
             PrintProcess.LoadPrintFile();
             using (new Dialogs())
