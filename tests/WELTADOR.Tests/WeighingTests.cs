@@ -199,6 +199,7 @@ namespace WELTADOR.Tests
             {
                 try { action(); }
                 catch (Exception e) { failure = e; }
+                finally { Form_scale.formScale.showtest(false, null); }
             }));
             if (!done.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(60)))
                 throw new TimeoutException("界面线程60秒未完成（有未关闭的模态窗口？）");

@@ -506,7 +506,7 @@ namespace InitGlobalVars
         }
 
         /// <summary>
-        /// 按当前目标重量与误差计算进度条：返回宽度，color 为颜色，dir 为 -1 不足、0 合格、1 超出
+        /// 按当前目标重量与误差计算进度条：返回宽度，color 为颜色，dir 为 1 不足、0 合格、2 超出
         /// </summary>
         public static int ShowProgressBar(string weight, ref Color color, ref int dir)
         {
@@ -514,8 +514,8 @@ namespace InitGlobalVars
             decimal target = weight_info_m.ChangeDataToD(g_MaterialWeight);
             decimal min = target - weight_info_m.ChangeDataToD(g_MaterialErrorNeg);
             decimal max = target + weight_info_m.ChangeDataToD(g_MaterialErrorPos);
-            dir = net < min ? -1 : (net > max ? 1 : 0);
-            color = GetProgressBarColor(dir + 1 == 0 ? 0 : (dir == 0 ? 1 : 2));
+            dir = net < min ? 1 : (net > max ? 2 : 0);
+            color = GetProgressBarColor(dir == 1 ? 0 : (dir == 0 ? 1 : 2));
             if (target <= 0)
                 return 0;
             return (int)Math.Max(0, net / target * ProgressBarFullWidth);
