@@ -14,6 +14,7 @@
 //   wo_w, pack, pack_single and pack_task keep the legacy services' own field names, and the uploaded bucket_info (containers),
 //   fsys (terminal parameters, one row per terminal and code) and log_info (terminal logs) the terminal's.
 using System.Globalization;
+using System.Text;
 using System.Text.Json.Nodes;
 using static MesServer.Db;
 
@@ -59,7 +60,7 @@ static class Interfaces
         ["get_time_qry"] = new(Rows: (_, _) => [new JsonObject { ["SysTime"] = Now() }]),
         ["get_MixControl"] = new("c206", Fields: "c206_var_caption1,c206_var_caption2,c206_var_caption3,c206_var_caption4,c206_var_caption5,c206_var_caption6"),
         ["get_material_by_code"] = new("c102", Where: "code=c102_id_item", Fields: C102),
-        ["get_material_qry"] = new("c102", Fields: C102 + ",c102_int_level"),
+        ["get_material_qry"] = new("c102", Fields: C102 + ",c102_int_expire,c102_int_level"),
         ["get_task_process_item"] = new("pr021", Where: "bill_no=pr02_bill_no", Join: "!pr02:pr02_id=pr021_id_main;c102:c102_id_item=pr021_id_item",
             Order: "pr021_int_line", Fields: C102 + ",c102_int_expire,pr021_id,pr021_id_unit_w"),
         ["sup_qry"] = new("c202", Join: "c103:c103_id=c202_id_wh", Fields: "c103_id,c103_var_wh,c202_id_supp,c202_var_supp"),
@@ -70,7 +71,7 @@ static class Interfaces
         ["weight_info_by_task_batch"] = new("w01", Where: "var_task=w01_var_task,var_batch=w01_var_batch," + Valid, Order: "w01_int_line",
             Fields: W01 + ",w01_int_line_pr022,w01_status"),
         ["weight_info_qry"] = new(Rows: RecordsOfTask, Join: "c102:c102_id_item=w01_id_item;i31:i31_var_serial=w01_var_item_serial", Order: "w01_int_line",
-            Fields: W01 + ",w01_int_line,w01_bill_no,w01_date_create,w01_id_prop,c102_var_store,i31_date_expire"),
+            Fields: W01 + ",w01_int_line,w01_bill_no,w01_date_create,w01_dec_erro,w01_id_prop,c102_var_store,i31_date_expire"),
         ["w01_info_by_container"] = new("w01", Where: "con_code=w01_id_container," + Valid, Fields: "w01_id_task,w01_process_code"),
         ["w01_receive_uncheck"] = new("w01", Where: "taskid=w01_var_task|w01_id_task,batch=w01_var_batch,w01_flag_receive!=Y," + Valid,
             Join: "c102:c102_id_item=w01_id_item", Fields: "c102_var_item,w01_id_item,w01_var_serial"),
@@ -167,7 +168,7 @@ static class Interfaces
 
         // formula tasks: one line per formula item (per batch for task_info_by_batch); qty_batch is the number of batches,
         // or the batch's index (0, 1, ...) where a batch is meant; product_qry below is always that index
-        ["task_info_qry"] = new(Rows: TaskLines, Where: "var_ip=line_ip,pr023_int_no==0,pr02_flag_state!=完成", Order: "pr02_bill_no,pr021_int_line",
+        ["task_info_qry"] = new(Rows: TaskLines, Where: "var_ip=line_ip,pr023_int_no==0,pr02_flag_state!=完成,task_done==false", Order: "pr02_bill_no,pr021_int_line",
             Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done"),
         ["task_info_by_id"] = new(Rows: TaskLines, Where: "id=pr021_id,pr023_int_no==0", Fields: Line + ",qty_batch=line_qty,var_batch=pr023_var_batches,flag_comp=item_done",
             Empty: "任务明细不存在"),
@@ -288,6 +289,25 @@ static class Interfaces
         ["pr061"] = null, ["w04"] = null, ["c02"] = null, ["c01"] = CheckIn, ["log_info"] = null,
         ["bucket_info"] = (_, r, _) => Need(r, "bucket_code", "容器缺少编码"), ["fsys"] = (_, r, _) => Need(r, "code", "参数缺少编码"),
     };
+
+    /// <summary>
+    /// The files of the terminal's offline downloads (GET files/X: Form_download, Form_user), made when asked from the rows of a query
+    /// for the asking terminal (var_ip its address): a line per row, the fields' values joined by commas (flags as 1/0), GB2312, as the
+    /// terminal's InsertFromFile reads them. Its reader splits at every comma, so a task line names the first batch, not the list.
+    /// </summary>
+    public static readonly Dictionary<string, (Q Rows, string Fields)> Files = new(StringComparer.OrdinalIgnoreCase)
+    {
+        ["UserInfo.mfs"] = (Queries["user_qry"], "name,grade,locked,password"),
+        ["MaterialInfo.mfs"] = (Queries["get_material_qry"], "c102_id_item,c102_var_item,c102_id_item"),
+        // peifang_info_'s columns after ID (task_info.QueryStr)
+        ["TaskInfo.mfs"] = (Queries["task_info_qry"] with { Fields = "" }, "pr021_int_line,pr02_bill_no,pr02_id_item,pr02_var_item,'','',pr021_id_item,"
+            + "c102_var_item,pr021_id_item,'',line_w,pr021_dec_max_w,pr021_dec_min_w,c102_dec_pack_w,pr021_flag_scale,unit:pr021_id_unit_w,line_ip,line_mac,"
+            + "pr021_var_scale,'',pr021_var_phase,line_qty,pr023_var_batch,'',item_done,'0','','0',c102_int_level,pr011_id,pr021_id,'0','','','','',"
+            + "pr021_id_unit_w,''"),
+    };
+
+    public static byte[] FileOf((Q Rows, string Fields) file, Db db, P p) => Encoding.GetEncoding("gb2312").GetBytes(string.Concat(db.Run(file.Rows, p)
+        .Select(r => string.Join(",", file.Fields.Split(',').Select(f => S(db.Get(r, f)) switch { "true" => "1", "false" => "0", var v => v })) + "\r\n")));
 
     static bool IsValid(JsonObject w) => S(w["w01_flag_valid"]) != "作废";
     static bool Y(JsonNode? flag) => S(flag) == "Y";
@@ -524,7 +544,8 @@ static class Interfaces
     }
 
     // formula lines: task x batch x item, with the line's terminal (pr021_id_terminal, else the task's), its weight times rate (line_w)
-    // and whether the valid weighings of the batch (w01_product_qry) reach it less the minus tolerance (line_done; item_done in every batch)
+    // and whether the valid weighings of the batch (w01_product_qry) reach it less the minus tolerance (line_done; item_done in every batch;
+    // task_done: every line of the task on that terminal)
     static IEnumerable<JsonObject> TaskLines(Db db, P p)
     {
         decimal rate = decimal.TryParse(p.V("rate"), NumberStyles.Float, CultureInfo.InvariantCulture, out var r) && r > 0 ? r : 1;
@@ -543,7 +564,10 @@ static class Interfaces
             l["line_done"] = got > 0 && got >= Kg(l["line_w"], l["pr021_id_unit_w"]) - Kg(l["pr021_dec_min_w"], l["pr021_id_unit_w"]);
         }
         foreach (var l in lines)
+        {
             l["item_done"] = lines.Where(x => S(x["pr021_id"]) == S(l["pr021_id"])).All(x => S(x["line_done"]) == "true");
+            l["task_done"] = lines.Where(x => S(x["pr02_id"]) == S(l["pr02_id"]) && S(x["line_mac"]) == S(l["line_mac"])).All(x => S(x["line_done"]) == "true");
+        }
         return lines;
     }
 
@@ -618,7 +642,8 @@ static class Interfaces
 
     // ---- uploads ----------------------------------------------------------------------------------------------------------
 
-    // w01: refused while the material batch is locked; the server adds the task id, material name, line number and flags
+    // w01: refused while the material batch is locked; the server adds the task id, material name, line number and flags;
+    // a new weighing out of a package (w01_var_item_serial) takes its weight off the package's remaining weight (i31_dec_end, in its unit)
     static void WeighingIn(Db db, JsonObject w, bool isNew)
     {
         if (S(w["w01_var_serial"]) == "") throw new Fail("称量记录缺少流水号");
@@ -633,6 +658,8 @@ static class Interfaces
         Default(w, "w01_flag_valid", "正常");
         Default(w, "w01_flag_mix", "N");
         Default(w, "w01_flag_receive", "N");
+        if (isNew && Stock(db, S(w["w01_var_item_serial"])) is JsonObject s)
+            s["i31_dec_end"] = D(s["i31_dec_end"]) - Kg(w["w01_dec_w"], w["w01_id_unit_w"]) * (S(s["i31_id_unit"]) == "g" ? 1000 : 1);
     }
 
     static readonly string[] StockCols = ["id_item", "code_item", "var_item", "var_serial", "var_batch", "var_batch_prod", "id_sup", "id_supp",

@@ -3,8 +3,8 @@
 //   POST /mes/api/Base/updateFromTerminal datas=[{"table":"w01","btn":"save","rows":[...]}] -> {"int_result":0,...}
 //   POST /mes/ws/<service> (also /mes/api/ws/<service>)  form fields -> <Return xmlns="http://www.torvitor.cn">
 //        <Result>success|failure</Result><Data>rows</Data><Message>error</Message></Return>   (the legacy XML web service)
-//   GET  /mes/api/sys/upgrade?file=X&var_mac=...  and  GET /mes/files/X  -> the file X of the folder files/ beside the program
-//        (copied there from stubs/MesServer/files at build), 404 when there is no such file
+//   GET  /mes/api/sys/upgrade?file=X&var_mac=...  and  GET /mes/files/X  -> the file X that Interfaces.Files makes from the tables
+//        for the asking terminal, 404 for another name
 // Bodies are form-urlencoded without '+' for space; the terminal writes '&' inside values as <!---> (datas) or <!!> (serials).
 // The data starts from seed.json and takes in what the terminal uploads; it lives in memory and, when a data file is given,
 // is saved there after every change and read back at the next start.
@@ -22,12 +22,14 @@ static class Program
 {
     static readonly XNamespace Ns = "http://www.torvitor.cn";
     static readonly Regex SqlDate = new(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}$");
+    static readonly Regex JsonDate = new(@"^(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})(\.\d+)?(Z|[+-]\d{2}:\d{2})?$");
     static Db db = null!;
     static string? dataFile;
     static string saved = "";
 
     static int Main(string[] args)
     {
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         int port = args.Length > 0 ? int.Parse(args[0]) : 18080;
         dataFile = args.Length > 1 ? Path.GetFullPath(args[1]) : null;
         string from = dataFile != null && File.Exists(dataFile) ? dataFile : Path.Combine(AppContext.BaseDirectory, "seed.json");
@@ -63,8 +65,9 @@ static class Program
             : path.StartsWith("/mes/files/", StringComparison.OrdinalIgnoreCase) ? Unescape(path["/mes/files/".Length..]) : null;
         if (fileName != null)
         {
-            string full = Path.Combine(AppContext.BaseDirectory, "files", Path.GetFileName(fileName));
-            file = Path.GetFileName(fileName) == fileName && fileName != "" && File.Exists(full) ? File.ReadAllBytes(full) : null;
+            var asker = Form(ctx.Request.Url.Query.TrimStart('?'));
+            asker["var_ip"] = ctx.Request.RemoteEndPoint.Address.ToString();
+            file = Interfaces.Files.TryGetValue(fileName, out var made) ? Interfaces.FileOf(made, db, asker) : null;
             answer = file != null ? (200, "application/octet-stream", "", $"{fileName} ({file.Length} bytes)")
                 : (404, "text/plain", "no such file: " + fileName, "no such file: " + fileName);
         }
@@ -149,7 +152,8 @@ static class Program
         return [];
     }
 
-    // one {table, btn, rows} block; a row's childdata holds blocks of its detail tables (pr06 -> pr061)
+    // one {table, btn, rows} block; a row's childdata holds blocks of its detail tables (pr06 -> pr061); times that come as
+    // JSON dates (2025-03-01T09:12:30) are kept as the terminal's local time in the server's form (2025-03-01 09:12:30)
     static void Store(JsonObject block)
     {
         string table = S(block["table"]);
@@ -159,6 +163,8 @@ static class Program
             var row = (JsonObject)(node as JsonObject ?? throw new Fail($"表 {table} 的行应为对象")).DeepClone();
             var children = row["childdata"] as JsonObject;
             row.Remove("childdata");
+            foreach (var (name, value) in row.ToList())
+                if (JsonDate.Match(S(value)) is { Success: true } d) row[name] = d.Groups[1].Value + " " + d.Groups[2].Value;
             db.Upsert(table, row, check == null ? null : (merged, isNew) => check(db, merged, isNew));
             foreach (var (_, child) in children ?? [])
                 if (child is JsonObject sub && sub["table"] != null) Store(sub);

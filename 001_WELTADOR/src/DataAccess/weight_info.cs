@@ -1263,6 +1263,7 @@ namespace DataAccess
                     dr["Material_Code"] = jt["w01_id_item"] == null ? "" : jt["w01_id_item"].ToString(); ;
                     dr["Material_Name"] = jt["ext_c102_var_item__w01_id_item"]== null ? "" : jt["ext_c102_var_item__w01_id_item"].ToString();
                     dr["Material_Weight"] = jt["w01_dec_w"] == null ? "" : jt["w01_dec_w"].ToString();
+                    dr["Material_Error"] = jt["w01_dec_erro"] == null ? "" : jt["w01_dec_erro"].ToString();
                     dr["Weight_Serial"] = jt["w01_bill_no"] == null ? "" : jt["w01_bill_no"].ToString();
                     dr["MUnit"] = task_info.convertUnit(jt["w01_id_unit_w"].ToString());
                     dr["Scale_Code"] = jt["w01_var_scale"] == null ? "" : jt["w01_var_scale"].ToString();
