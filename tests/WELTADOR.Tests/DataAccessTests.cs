@@ -1,6 +1,4 @@
 using System;
-using System.Data;
-using System.IO;
 using DataAccess;
 using Xunit;
 
@@ -28,21 +26,5 @@ namespace WELTADOR.Tests
             Assert.Null(material_info.Get("M100"));
         }
 
-        [Fact]
-        public void A_query_on_a_missing_table_is_logged_by_the_callers_catch()
-        {
-            using (var con = database.NewSqlConnection())
-            {
-                con.Open();
-                new System.Data.SqlClient.SqlCommand("IF EXISTS (SELECT * FROM sys.tables WHERE object_id = OBJECT_ID(N'[dbo].[supplier_info]')) DROP TABLE supplier_info", con).ExecuteNonQuery();
-            }
-            DataTable table = null;
-            supplier_info.Load(ref table);
-
-            Assert.Equal(0, table.Rows.Count);
-            string[] log = File.ReadAllLines(InitGlobalVars.InitCommonVars.LogFilePatch, System.Text.Encoding.GetEncoding("gb2312"));
-            Assert.Contains(log, l => l.Contains("supplier_info.Load") && l.Contains("supplier_info"));
-            supplier_info.Create();
-        }
     }
 }

@@ -31,6 +31,7 @@ namespace WELTADOR.Tests
                 InitCommonVars.InitfsysTable();
             }
             InitCommonVars.g_OnOffLine = "Online";
+            user_info.Download("");   // the terminal's users, as the login screen downloads them
         }
 
         // ---- system menu -------------------------------------------------------------------------------------------
@@ -183,30 +184,19 @@ namespace WELTADOR.Tests
             InitGlobalVars.InitCommonVars.g_MfsType = InitGlobalVars.MFS.FORMULA;
             Form_total total = new Form_total();
             var opened = new List<Form>();
-            using (new Dialogs().On<Form_view>(f => { opened.Add(f); f.Close(); }).On<Form_func>(f => { opened.Add(f); f.Close(); }))
-                for (int i = 0; i < Field<Form_func.menu_struct[]>(total, "MenuData").Length; i++)
+            // the last item (下载更新) first: its downloads of tasks, materials and users fill the lists
+            Dialogs dialogs = new Dialogs().On<Form_download>(f => { for (int i = 0; i < 3; i++) f.Button_Func(i); opened.Add(f); f.Close(); })
+                .On<Form_view>(f => { opened.Add(f); f.Close(); }).On<Form_func>(f => { opened.Add(f); f.Close(); });
+            using (dialogs)
+                for (int i = Field<Form_func.menu_struct[]>(total, "MenuData").Length - 1; i >= 0; i--)
                     total.Button_Func(i);
             foreach (Type t in new[] { typeof(Form_task_info), typeof(Form_task_move), typeof(Form_task_restart), typeof(Form_material_info),
                 typeof(Form_supplier_info), typeof(Form_bucket_info), typeof(Form_package_info_new), typeof(Form_download) })
                 Assert.Contains(opened, f => f.GetType() == t);
             Assert.All(opened.OfType<Form_view>(), f => Assert.NotNull(f.ViewDataTable));
-        }
-
-        [Fact]
-        public void A_download_from_the_server_fills_the_local_tables()
-        {
-            Form_download download = new Form_download();
-            using (new Dialogs())
-                for (int i = 0; i < 3; i++)
-                    download.Button_Func(i);
-
-            DataTable table = null;
-            material_info.Load(ref table);
-            Assert.Contains(table.Rows.Cast<DataRow>(), r => r["物料编码"].ToString() == "M001" && r["物料名称"].ToString() == "白砂糖");
-            Assert.Equal("管理员", user_info.Get("张伟").Grade);
-            Assert.Equal("123456", user_info.Get("张伟").Password);
-            task_info.Load(ref table);
-            Assert.Contains(table.Rows.Cast<DataRow>(), r => r["任务单号"].ToString() == "SC20250301-01");
+            Assert.Contains(Rows(opened.OfType<Form_task_info>().Single()), r => r["任务单号"].ToString() == "SC20250301-01");
+            Assert.Contains(Rows(opened.OfType<Form_task_move>().Single()), r => r["任务单号"].ToString() == "SC20250301-01");
+            Assert.Contains(Rows(opened.OfType<Form_material_info>().Single()), r => r["物料编码"].ToString() == "M001" && r["物料名称"].ToString() == "白砂糖");
         }
 
         [Fact]

@@ -26,9 +26,8 @@ namespace WELTADOR.Tests
         [Fact]
         public void A_material_weighed_within_tolerance_is_saved_uploaded_and_labelled()
         {
-            OnUiThread(() =>
+            OnUiThread(() => StartWeighing(form =>
             {
-                Form_weight form = StartWeighing();
                 Scan(form, M001Bag);
                 Key(form, Keys.F8);
                 PutOnScale("12.50", "0.5");
@@ -43,21 +42,19 @@ namespace WELTADOR.Tests
                 Assert.Equal("M001-20250105-003", w.material_serial);
                 Assert.Equal("1", w.upload);
                 Assert.Contains("M002", Control<Label>(form, "Label1").Text);
-                form.Close();
 
                 System.Data.DataTable table = null;
                 weight_info.Download(ref table, w.weight_serial);
                 Assert.Contains(table.Rows.Cast<System.Data.DataRow>(), r => r["称重流水号"].ToString() == w.weight_serial && r["物料编码"].ToString() == "M001");
                 Assert.Contains("\"material_weight\":\"12.5\"", Stubs.WaitForLine(Path.Combine(Stubs.DataDirectory, "prints.jsonl"), w.weight_serial)["data"].ToString());
-            });
+            }));
         }
 
         [Fact]
         public void A_weight_over_the_tolerance_is_refused_and_not_saved()
         {
-            OnUiThread(() =>
+            OnUiThread(() => StartWeighing(form =>
             {
-                Form_weight form = StartWeighing();
                 Scan(form, M001Bag);
                 Key(form, Keys.F8);
                 PutOnScale("12.70", "0.5");
@@ -67,27 +64,24 @@ namespace WELTADOR.Tests
                 Assert.Equal(LangString.Get(LANG_ID.FORM_POPUP_OVERTARGET_CAPTION) + LangString.Get(LANG_ID.FORM_POPUP_PRINTUNABLE_CAPTION), popup);
                 Assert.Empty(weight_info.Load("process_id = '" + InitCommonVars.g_ProcessId + "'"));
                 Assert.Contains("M001", Control<Label>(form, "Label1").Text);
-                form.Close();
-            });
+            }));
         }
 
         [Fact]
         public void The_barcode_of_another_material_is_refused()
         {
-            OnUiThread(() =>
+            OnUiThread(() => StartWeighing(form =>
             {
-                Form_weight form = StartWeighing();
                 Scan(form, "M002,20250110,M002-20250110-002");
 
                 Assert.False(InitCommonVars.g_MaterialMatchFlag);
                 Assert.Equal(LangString.Get(LANG_ID.FORM_WEIGHT_LABEL9_FAIL), Control<Label>(form, "Label9").Text);
                 Assert.Equal("", Control<TextBox>(form, "TextBox1").Text);
-                form.Close();
-            });
+            }));
         }
 
-        // 登录后的初始化，下载本终端任务，在主界面选择任务单，新建配料指令单后打开称量界面，打开模拟称
-        static Form_weight StartWeighing()
+        // 登录后的初始化，下载本终端任务，在主界面选择任务单后按开始键(F4)：程序新建配料指令单并打开称量界面；在其中打开模拟秤，做完 steps 后关闭
+        static void StartWeighing(Action<Form_weight> steps)
         {
             if (fsys.Load(FSYS_TYPE.ALL).Rows.Count == 0)
             {
@@ -101,30 +95,39 @@ namespace WELTADOR.Tests
             InitCommonVars.g_Select_User = "张伟";
             Assert.True(task_info.Download(InitCommonVars.g_CurrentIP) > 0, database.ErrorMessage);
 
-            using (Form_main_v_test main = new Form_main_v_test())
-                typeof(Form_main_v_test).GetMethod("FormulaSelect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { TaskId });
             ProcessInfo old = process_info.Get(TaskId);
             if (old != null)
                 process_info.Clear(old.process_id);
-            InitCommonVars.g_ProcessInfo = new ProcessInfo();
-            InitCommonVars.g_ProcessInfo.process_id = InitCommonVars.g_ProcessId = InitCommonVars.GetNewProcessId();
-            InitCommonVars.g_ProcessInfo.order_id = InitCommonVars.g_TaskId;
-            InitCommonVars.g_ProcessInfo.product_code = InitCommonVars.g_ProcessCode;
-            InitCommonVars.g_ProcessInfo.product_name = InitCommonVars.g_ProcessName;
-            InitCommonVars.g_ProcessInfo.product_batch = InitCommonVars.g_ProductBatch;
-            InitCommonVars.g_ProcessInfo.product_count = InitCommonVars.g_TaskTotalBatch.ToString();
-            InitCommonVars.g_ProcessInfo.product_rate = InitCommonVars.g_TaskSetRate.ToString();
-            InitCommonVars.g_ProcessInfo.product_level = "0";
-            Assert.True(process_info.Insert(InitCommonVars.g_ProcessInfo));
 
-            Form_weight form = new Form_weight();
-            form.FormulaType = FORMULA.NEW;
-            form.Show();
-            Pump(() => false, 200);
-            Assert.Contains("M001", Control<Label>(form, "Label1").Text);
-            Control<Button>(form, "bt_scale").PerformClick();
-            PutOnScale("0.5", "0");
-            return form;
+            Exception failure = new Exception("称量界面没有打开");
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form_weight form = Application.OpenForms.OfType<Form_weight>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                failure = null;
+                try
+                {
+                    Pump(() => false, 200);
+                    Assert.Contains("M001", Control<Label>(form, "Label1").Text);
+                    Control<Button>(form, "bt_scale").PerformClick();
+                    PutOnScale("0.5", "0");
+                    steps(form);
+                }
+                catch (Exception x) { failure = x; }
+                finally { form.Close(); }
+            };
+            using (Form_main_v_test main = new Form_main_v_test())
+            {
+                typeof(Form_main_v_test).GetMethod("FormulaSelect", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { TaskId });
+                timer.Start();
+                Key(main, Keys.F4);
+            }
+            timer.Dispose();
+            if (failure != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         static void Scan(Form_weight form, string barcode)
