@@ -88,6 +88,20 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
+        public void A_locked_user_cannot_unlock_the_locked_terminal()
+        {
+            user_info.Download("");   // 陈静 / 444444 is locked
+            Form_select select = new Form_select("user");
+            Field<TextBox>(select, "textUser").Text = "陈静";
+            Field<TextBox>(select, "textPassword").Text = "444444";
+            Dialogs dialogs = new Dialogs();
+            using (dialogs)
+                Call(select, "Form_select_KeyUp", select, new KeyEventArgs(Keys.Enter));
+            Assert.Contains(dialogs.Seen, s => s.Contains("该用户已锁定"));
+            Assert.NotEqual(DialogResult.Yes, select.DialogResult);
+        }
+
+        [Fact]
         public void The_log_list_shows_a_new_entry_and_filters_it_by_date()
         {
             log_info.Insert(new LogInfo("测试操作", "以前的记录", "张伟", "张伟") { time = "2020-01-15 10:00:00" }, true);

@@ -145,6 +145,8 @@ namespace WELTADOR.Gui
             DataAccess.UserInfo user = DataAccess.user_info.Get(textUser.Text.Trim());
             if (user == null)
                 Form_popup.ShowDialog(LANG_ID.FORM_LOGIN_USER_NONE);
+            else if (user.Locked == "1")
+                Form_popup.ShowDialog("该用户已锁定", POPUP_BUTTONS.OK);
             else if (user.Password != textPassword.Text)
                 Form_popup.ShowDialog(SelectType == "" ? LANG_ID.FORM_POPUP_PWDCONFIM_ERROR : LANG_ID.FORM_LOGIN_PASSWORD_ERROR);
             else if (SelectType == "" && user.Grade != "管理员")
