@@ -118,6 +118,7 @@ namespace WELTADOR.Gui
                             }
                         }
                     }
+                    LockExitTime = DateTime.Now;
                 }
             }
             timer.Enabled = true;
