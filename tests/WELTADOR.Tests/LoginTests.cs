@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using DataAccess;
 using InitGlobalVars;
 using WELTADOR.Gui;
 using Xunit;
@@ -48,6 +49,19 @@ namespace WELTADOR.Tests
             ((Button)login.Controls["Button1"]).PerformClick();
             Assert.Equal(LangString.Get(LANG_ID.FORM_LOGIN_USER_NONE), login.Controls["LabelInfo"].Text);
             login.Close();
+        }
+
+        [Fact]
+        public void The_login_screen_downloads_the_users_only_into_an_empty_user_table()
+        {
+            user_info.Clear();
+            ShowLogin("", "").Close();
+            Assert.Equal("管理员", user_info.Get("张伟").Grade);
+
+            user_info.Insert(new UserInfo { Name = "本机用户", Grade = "操作员", Locked = "0", Password = "1" });
+            ShowLogin("", "").Close();
+            Assert.NotNull(user_info.Get("本机用户"));
+            user_info.Clear("本机用户");
         }
     }
 }

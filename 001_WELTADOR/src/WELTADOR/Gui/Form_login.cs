@@ -73,7 +73,9 @@ namespace WELTADOR.Gui
             }
             InitCommonVars.LoadCommonVars();
             PrintProcess.Init();
-            if (InitCommonVars.g_OnOffLine == "Online")
+            System.Data.DataTable users = null;
+            user_info.Load(ref users);
+            if (InitCommonVars.g_OnOffLine == "Online" && users.Rows.Count == 0)
                 user_info.Download("");
             LabelInfo.Text = LangString.Get(LANG_ID.FORM_LOGIN_LOADED);
             TextBox1.Focus();
