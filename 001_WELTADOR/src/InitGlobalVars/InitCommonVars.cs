@@ -107,6 +107,7 @@ namespace InitGlobalVars
             { "line_bucket", "FORMULA", "0", "料位余量上传" },
             { "bucket_safe", "FORMULA", "0", "料位安全余量" },
             { "CalibrateError", "ALL", "0.1", "校秤允许误差" },
+            { "CheckScale", "ALL", "0", "开工校秤 3校秤" },
             { "TaskMove", "FORMULA", "0", "任务转移" },
             { "TaskMoveRate", "FORMULA", "1", "任务转移比例" },
             { "RateEnable", "FORMULA", "0", "允许比例" },
