@@ -161,6 +161,15 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
+        public void After_a_factory_reset_the_storage_locations_are_downloaded()
+        {
+            using (new Dialogs())
+                new Form_menu().Button_Func(4);
+            Assert.True(material_inventory_location.Download(""));
+            Assert.Contains("A-01-01", material_inventory_location.Load().Cast<string>());
+        }
+
+        [Fact]
         public void A_scale_standard_saved_on_the_scale_screen_is_read_back()
         {
             Form_Scale_Cfg cfg = new Form_Scale_Cfg();

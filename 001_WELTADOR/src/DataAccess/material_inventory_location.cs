@@ -75,7 +75,7 @@ namespace DataAccess
             {
                 sc.Open();
                 SqlCommand command = sc.CreateCommand();
-                command.CommandText = "DROP TABLE Material_Inventory_Location";
+                command.CommandText = "IF EXISTS (SELECT * FROM sys.tables WHERE object_id = OBJECT_ID(N'[dbo].[Material_Inventory_Location]')) DROP TABLE Material_Inventory_Location";
                 command.ExecuteNonQuery();
                 command.CommandText = "Create Table Material_Inventory_Location (id int primary Key IDENTITY,Location_Code nvarchar(80),Remark nvarchar(60))";
                 command.ExecuteNonQuery();
