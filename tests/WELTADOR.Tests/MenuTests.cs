@@ -210,14 +210,14 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
-        public void A_material_edited_on_its_list_is_saved_and_an_empty_position_is_refused()
+        public void A_material_edited_on_its_list_is_saved_and_an_empty_name_is_refused()
         {
             material_info.Clear("ME01");
             material_info.Insert(new MaterialInfo { Material_Code = "ME01", Material_Name = "编辑前", Position_Name = "ME01", Box_Weight = "25", Box_Tare = "0.2" });
             Form_material_info list = new Form_material_info();
             Select(list, Rows(list).FindIndex(r => r["物料编码"].ToString() == "ME01"));
 
-            Dialogs refused = new Dialogs().On<Form_material_edit>(f => { Edit(f, 2, ""); f.Button2_Func(); f.Close(); });
+            Dialogs refused = new Dialogs().On<Form_material_edit>(f => { Edit(f, 1, ""); f.Button2_Func(); f.Close(); });
             using (refused)
                 list.Button1_Func();
             Assert.Contains(refused.Seen, s => s.Contains(LangString.Get(LANG_ID.FORM_POPUP_MATERIALNAME_NONE)));

@@ -438,7 +438,7 @@ namespace WELTADOR.Gui
         {
             this.UpdateEditData();
 
-            if (this.EditData[2].edit == "")
+            if (this.EditData[1].edit == "" && InitGlobalVars.InitCommonVars.g_HideWeight != "2" && InitGlobalVars.InitCommonVars.g_HideWeight != "4")
             {
                 Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALNAME_NONE);
                 return;
