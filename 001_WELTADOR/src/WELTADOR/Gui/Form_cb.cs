@@ -73,6 +73,7 @@ namespace WELTADOR.Gui
                     {
                         if (item["c301_var_ip"].ToString() != InitGlobalVars.InitCommonVars.g_CurrentIP)
                            cb_reason.Items.Add(item["c301_var_terminal"].ToString() == null ? "" : item["c301_var_terminal"].ToString());
+                        else InitGlobalVars.InitCommonVars.g_DevieId = item["c301_var_terminal"].ToString();
                     }
                 }
 
