@@ -389,7 +389,6 @@ namespace WELTADOR.Gui
                 testOn = true;
             }
             BuildRows();
-            Owner = owner;
             if (owner != null)
                 Location = new System.Drawing.Point(Math.Max(0, owner.Right - Width - 10), owner.Top + 80);
             Show();
