@@ -168,6 +168,19 @@ namespace WELTADOR.Tests
             }
         }
 
+        [Fact]
+        public void Cancel_on_the_reprint_question_reprints_the_last_label()
+        {
+            var last = new MaterialInventory { Material_Serial = "LL" + DateTime.Now.Ticks, Material_Code = "M003", Net_Weight = "25", Box_Weight = "25", Expire = "2026-06-30" };
+            using (var store = new Store(STORE_MODE.IN_BILL))
+            {
+                store.Ui(() => { typeof(Form_store).GetField("LastMaterialInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(store.Form, last); return 0; });
+                store.Key(Keys.F14);                                                // 补打
+                store.Key(Keys.F2, store.Dialog<Form_popup>());                     // 确定根据袋号补打标签,取消补打上一张 -> 取消
+                Stubs.WaitForLine(Path.Combine(Stubs.DataDirectory, "prints.jsonl"), last.Material_Serial);
+            }
+        }
+
         static void ChooseIssueBill(Store store)
         {
             store.Key(Keys.F4);

@@ -10,7 +10,7 @@ namespace WELTADOR.Gui
     public enum POPUP_BUTTONS { OK, OKCancel, NO }
 
     /// <summary>
-    /// 提示框：ShowDialog等待确认(确认=Yes，取消=Cancel，是/否=Yes/No)，Show显示不等待的提示(ShowClose关闭)。
+    /// 提示框：ShowDialog等待确认(确认=Yes，取消=No，是/否=Yes/No)，Show显示不等待的提示(ShowClose关闭)。
     /// Enter=第一个按钮，F1-F3=按钮顺序，Esc=取消。
     /// </summary>
     public class Form_popup : GuiBaseForm
@@ -26,8 +26,8 @@ namespace WELTADOR.Gui
 
         public Form_popup(string caption, POPUP_BUTTONS buttons)
             : this(caption, null,
-                   buttons == POPUP_BUTTONS.NO ? null : LangString.Get(LANG_ID.FORM_POPUP_BUTTON1_TEXT), null,
-                   buttons == POPUP_BUTTONS.OKCancel ? LangString.Get(LANG_ID.FORM_POPUP_BUTTON2_TEXT) : null)
+                   buttons == POPUP_BUTTONS.NO ? null : LangString.Get(LANG_ID.FORM_POPUP_BUTTON1_TEXT),
+                   buttons == POPUP_BUTTONS.OKCancel ? LangString.Get(LANG_ID.FORM_POPUP_BUTTON2_TEXT) : null, null)
         {
         }
 
@@ -90,8 +90,8 @@ namespace WELTADOR.Gui
         public static DialogResult ShowDialog(string caption, POPUP_BUTTONS buttons, string tip = null)
         {
             using (Form_popup form = new Form_popup(caption, tip,
-                LangString.Get(LANG_ID.FORM_POPUP_BUTTON1_TEXT), null,
-                buttons == POPUP_BUTTONS.OKCancel ? LangString.Get(LANG_ID.FORM_POPUP_BUTTON2_TEXT) : null))
+                LangString.Get(LANG_ID.FORM_POPUP_BUTTON1_TEXT),
+                buttons == POPUP_BUTTONS.OKCancel ? LangString.Get(LANG_ID.FORM_POPUP_BUTTON2_TEXT) : null, null))
             {
                 ShowClose();
                 return form.ShowDialog();
