@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using DataAccess;
 using InitGlobalVars;
+using Newtonsoft.Json.Linq;
 using WELTADOR.Gui;
 using Xunit;
 
@@ -229,6 +230,27 @@ namespace WELTADOR.Tests
             Assert.Equal(20.0, double.Parse(material_info.Get("ME01").Box_Weight));
             Assert.Equal("编辑后", Rows(list).First(r => r["物料编码"].ToString() == "ME01")["物料名称"].ToString());
             material_info.Clear("ME01");
+        }
+
+        [Fact]
+        public void A_label_reprinted_from_the_stock_records_carries_the_record_s_values()
+        {
+            string serial = "RP" + DateTime.Now.Ticks;
+            material_inventory.Insert(new MaterialInventory { Material_Serial = serial, Weight_Serial = serial, Material_Code = "M003", Net_Weight = "25", Box_Weight = "25",
+                Expire = "2026-06-30", Produce_Time = "2025-03-01", Weight_Time = "2025-03-03 08:00:00", Terminal_IP = "127.0.0.1", C_User = "李娜", Remark = "CG20250303-01-1",
+                IO_Flag = "0", var_bill = "CG20250303-01", date_bill = "2025-03-03 08:00:00" });
+            PrintProcess.Init();                                                            // as the login leaves it
+            Form_material_inventory list = new Form_material_inventory(0);
+            Select(list, Rows(list).FindIndex(r => r[2].ToString() == serial));
+            using (new Dialogs().On<Form_popup>(f => f.DialogResult = DialogResult.No))    // 补打: 单条
+                list.Button3_Func();
+
+            JObject label = JObject.Parse((string)Stubs.WaitForLine(Path.Combine(Stubs.DataDirectory, "prints.jsonl"), serial)["data"]);
+            Assert.Equal("CG20250303-01-1", (string)label["Remark"]);
+            Assert.Equal("127.0.0.1", (string)label["Terminal_IP"]);
+            Assert.Equal("李娜", (string)label["C_User"]);
+            Assert.Equal("", (string)label["BInfo5"]);
+            material_inventory.Clear(serial);
         }
 
         [Fact]

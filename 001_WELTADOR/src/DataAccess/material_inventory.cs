@@ -1013,6 +1013,14 @@ namespace DataAccess
 
                         info.info[i] = Table.Rows[row][i].ToString();
                     }
+                    info.Terminal_IP = Table.Rows[row][17].ToString();
+                    info.Terminal_Name = Table.Rows[row][18].ToString();
+                    info.C_User = Table.Rows[row][21].ToString();
+                    info.Remark = Table.Rows[row][23].ToString();
+                    info.Tag_Flag = Table.Rows[row][25].ToString();
+                    info.Upload = Table.Rows[row][26].ToString();
+                    info.IO_Flag = Table.Rows[row][27].ToString();
+                    info.BInfo1 = info.BInfo2 = info.BInfo3 = info.BInfo4 = info.BInfo5 = "";
                     info.id_supp = Table.Rows[row][13].ToString();
                     info.var_supp = Table.Rows[row][14].ToString();
                     info.Supplier_Code = Table.Rows[row][15].ToString();
