@@ -389,6 +389,7 @@ namespace WELTADOR.Gui
                 testOn = true;
             }
             BuildRows();
+            Enabled = false; Enabled = true;    // 不随打开它的界面关闭：之后的模态界面打开时禁用了它，重新启用
             if (owner != null)
                 Location = new System.Drawing.Point(Math.Max(0, owner.Right - Width - 10), owner.Top + 80);
             Show();
