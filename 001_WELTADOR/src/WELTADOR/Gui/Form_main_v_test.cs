@@ -1230,7 +1230,7 @@ namespace WELTADOR.Gui
             InitCommonVars.g_cur_process_list = mix_process.GetProcessByTask(InitCommonVars.g_cur_MixTask.w01_id_task, InitCommonVars.g_cur_MixTask.w01_var_batch, InitCommonVars.g_cur_MixTask.w01_var_task);
 
             string formname = MFSConfig.Get("FormMix");
-            if (string.IsNullOrEmpty(formname)) formname = typeof(Form_check).FullName;
+            if (string.IsNullOrEmpty(formname)) formname = typeof(Form_mix).FullName;
             Form_tmp = (Form)Assembly.GetExecutingAssembly().CreateInstance(formname);
 
             DialogResult result = Form_tmp.ShowDialog();
