@@ -542,11 +542,11 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// 任务单表头，Mix_Batch 为下一个待投料批次（-1 为已下载或投料完成）
+        /// 任务单表头，Mix_Batch 为下一个待投料(0)/转料(1)批次（-1 为已下载或投料完成）
         /// </summary>
-        public static TaskHead GetHead(string task_id, string group)
+        public static TaskHead GetHead(string task_id, string group, int type)
         {
-            List<TaskHead> list = GetHead("", task_id, group);
+            List<TaskHead> list = GetHead(type.ToString(), task_id, group);
             if (list != null && list.Count > 0)
                 return list[0];
             if (list != null)

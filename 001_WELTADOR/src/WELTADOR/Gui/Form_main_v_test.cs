@@ -1312,7 +1312,7 @@ namespace WELTADOR.Gui
             DataAccess.weight_info_m.Complete();
             Form_popup.ShowClose();
 
-            TaskHead taskhead = task_info.GetHead(in_str, group_str);
+            TaskHead taskhead = task_info.GetHead(in_str, group_str, 1);
 
             if (taskhead == null)
             {
@@ -1442,7 +1442,7 @@ namespace WELTADOR.Gui
             if (!string.IsNullOrEmpty(InitCommonVars.g_BarcodeSplit) && !(in_str.IndexOf(InitCommonVars.g_BarcodeSplit) < 0))
                 in_str = InitCommonVars.GetMaterialSerialFromBarcode(in_str);
 
-            TaskHead taskhead = task_info.GetHead(in_str, group_str);
+            TaskHead taskhead = task_info.GetHead(in_str, group_str, 0);
 
             if (taskhead == null)
             {
@@ -1453,6 +1453,7 @@ namespace WELTADOR.Gui
                 Form_popup.Show("该任务已下载或投料完成", 1);
                 return false;
             }
+            InitCommonVars.g_CurrentTaskHead = taskhead;
 
             string work_id = taskhead.Task_Id;
             string qry = taskhead.Mix_Batch;
