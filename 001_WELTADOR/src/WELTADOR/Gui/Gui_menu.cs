@@ -216,7 +216,10 @@ namespace WELTADOR.Gui
                 else if (str == "物料信息")
                     form = new Form_material_info();
                 else if (str == "半成品信息")
+                {
+                    Form_task_temp.task_bill = InitGlobalVars.InitCommonVars.g_TaskId;
                     form = new Form_processmaterial_info();
+                }
                 else if (str == "供应商信息")
                     form = new Form_supplier_info();
                 else if (str == "容器信息")
