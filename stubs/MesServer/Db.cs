@@ -28,7 +28,8 @@ sealed class P : Dictionary<string, string>
 ///        plain the last match if any, '!' prefix drops rows without a match, '*' prefix one row per match.
 /// Fields "name" or "name=expr"; expr is a column, ext_col__fk (col of the row that fk points to in col's table),
 ///        sel_col (the display name of a supplier/warehouse code), 'text', unit:col (g -> 0, else 1),
-///        bool:col (Y/1/true -> true, else false) or inv:col (in -> 0, else 1). Empty Fields: the rows as they are.
+///        bool:col (Y/1/true -> true, else false), inv:col (in -> 0, else 1)
+///        or num:col (the column, 0 when empty). Empty Fields: the rows as they are.
 /// Set    "col='text'" or "col=@param". Empty: the message when nothing is found (then an empty answer is a failure).
 /// Elem   the row element of a legacy XML answer.
 /// </summary>
@@ -87,6 +88,7 @@ sealed class Db
                 "unit" => x == "g" ? "0" : "1",
                 "bool" => x is "Y" or "y" or "1" or "true" or "True" ? "true" : "false",
                 "inv" => x == "in" ? "0" : "1",
+                "num" => x == "" ? "0" : x,
                 _ => throw new ArgumentException("unknown field function: " + expr),
             });
         }

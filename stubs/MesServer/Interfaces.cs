@@ -195,7 +195,7 @@ static class Interfaces
                 + "material_name=pr011_var_item,position_name=pr011_id_item,material_weight=pr021_dec_w,material_error_pos=pr021_dec_max_w,"
                 + "material_error_neg=pr021_dec_min_w,box_weight=c102_dec_pack_w,weigh_mode=pr021_flag_scale,unit=unit:pr021_id_unit_w,used_scale=pr021_var_scale,"
                 + "material_phase=pr021_var_phase,product_qry=pr023_int_no,product_batch=pr023_var_batch,MTFTaskBomEid=pr011_id,mix_order=pr011_int_step,"
-                + "mix_interval=pr012_var_dura,interval_order=pr012_int_line,mixpos_code=s201_var_value,mixpos_name=s201_var_name,mix_instru=pr012_var_title,"
+                + "mix_interval=num:pr012_var_dura,interval_order=pr012_int_line,mixpos_code=s201_var_value,mixpos_name=s201_var_name,mix_instru=pr012_var_title,"
                 + "ControlValue1=pr012_var_speed,ControlValue2=pr012_var_temp,ControlValue3=pr012_var_dura,ControlValue4=pr012_var_PH,"
                 + "ControlValue5=pr012_var_conductivity,ControlValue6=pr012_var_custom,MC_Code=pr023_id_can,MC_Name=s201_var_name,MixPause=pr012_flag_can",
             Empty: "任务单或批次不存在"),
