@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -136,6 +137,95 @@ namespace WELTADOR.Tests
             finally
             {
                 check.Close();
+            }
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        static void Key(Form form, Keys key)
+        {
+            typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) });
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Mix mode (选择), 下载 and the batch picked, 开始: MixStart opens Form_mix on batch 20250302A of HL20250302-01, whose bags
+        /// the terminal holds from F13; a bag fed there is weighed full and emptied and its check record reaches the server.
+        /// </summary>
+        [Fact]
+        public void Mix_mode_start_feeds_the_picked_batch_and_uploads_its_check_records()
+        {
+            const string Bill = "HL20250302-01";
+            main = new Form_main_v_test();
+            main.Show();
+            System.Windows.Forms.Timer drive = new System.Windows.Forms.Timer { Interval = 300 };
+            drive.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    if (f is Form_mix_task_select)
+                    {
+                        DataTable rows = ((Form_view)f).ViewDataTable;
+                        typeof(Form_view).GetMethod("SelectRow", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(f, new object[] { rows.Rows.IndexOf(rows.Select("[任务单据号] = '" + Bill + "'")[0]) });
+                        ((Form_mix_task_select)f).Button3_Func();
+                    }
+                    else if (f is Form_mix)
+                    {
+                        drive.Stop();
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            TextBox box = (TextBox)typeof(Form_mix_process).GetField("TextBox1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                            foreach (double kg in new[] { 20.52, 0.5 })
+                            {
+                                Scale(0);
+                                box.Text = "W20250302001";
+                                box.Focus();
+                                Key(f, Keys.Return);
+                                Scale(kg);
+                                Key(f, Keys.F9);
+                            }
+                            Key(f, Keys.F1);
+                        }));
+                    }
+            };
+            try
+            {
+                Assert.True((bool)Call(main, "MixTaskSelectByName", Bill, ""));
+                Key(main, Keys.F2);
+                drive.Start();
+                Key(main, Keys.F9);
+                Key(main, Keys.F4);
+                Assert.Contains(popups, p => p.Contains("当前物料称量完毕"));
+                Assert.Contains(database.Query("id_qry=mix_weight_qry&var_task=" + Bill + "&product_qry=0"),
+                    w => w["w01_var_serial"].ToString() == "W20250302001" && w["w01_status"].ToString() == "1");
+            }
+            finally
+            {
+                drive.Stop();
+                weight_info_m.Cancel(Bill, "0");
+            }
+        }
+
+        /// <summary>A transfer terminal takes batch 20250301C of SC20250301-02, fed but not yet transferred.</summary>
+        [Fact]
+        public void A_turn_terminal_takes_a_fed_batch_to_transfer()
+        {
+            const string Turn = "SC20250301-02";
+            InitCommonVars.g_MfsType = MFS.TURN;
+            main = new Form_main_v_test();
+            try
+            {
+                Assert.True((bool)Call(main, "TurnTaskSelectByName", Turn, ""));
+                Assert.Equal(Turn + "@1", ((ComboBox)typeof(Form_main_v_test).GetField("ComboBox1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main)).Text);
+            }
+            finally
+            {
+                weight_info_m.Cancel(Turn, "0");
+                ProcessInfo p = process_info.Get(Turn, "0");
+                if (p != null) process_info.Clear(p.process_id);
             }
         }
     }
