@@ -1230,7 +1230,7 @@ namespace WELTADOR.Gui
             InitCommonVars.g_cur_process_list = mix_process.GetProcessByTask(InitCommonVars.g_cur_MixTask.w01_id_task, InitCommonVars.g_cur_MixTask.w01_var_batch, InitCommonVars.g_cur_MixTask.w01_var_task);
 
             string formname = MFSConfig.Get("FormMix");
-            if (string.IsNullOrEmpty(formname)) formname = typeof(Form_check).FullName;
+            if (string.IsNullOrEmpty(formname)) formname = typeof(Form_mix).FullName;
             Form_tmp = (Form)Assembly.GetExecutingAssembly().CreateInstance(formname);
 
             DialogResult result = Form_tmp.ShowDialog();
@@ -1312,7 +1312,7 @@ namespace WELTADOR.Gui
             DataAccess.weight_info_m.Complete();
             Form_popup.ShowClose();
 
-            TaskHead taskhead = task_info.GetHead(in_str, group_str);
+            TaskHead taskhead = task_info.GetHead(in_str, group_str, 1);
 
             if (taskhead == null)
             {
@@ -1442,7 +1442,7 @@ namespace WELTADOR.Gui
             if (!string.IsNullOrEmpty(InitCommonVars.g_BarcodeSplit) && !(in_str.IndexOf(InitCommonVars.g_BarcodeSplit) < 0))
                 in_str = InitCommonVars.GetMaterialSerialFromBarcode(in_str);
 
-            TaskHead taskhead = task_info.GetHead(in_str, group_str);
+            TaskHead taskhead = task_info.GetHead(in_str, group_str, 0);
 
             if (taskhead == null)
             {
@@ -1453,6 +1453,7 @@ namespace WELTADOR.Gui
                 Form_popup.Show("该任务已下载或投料完成", 1);
                 return false;
             }
+            InitCommonVars.g_CurrentTaskHead = taskhead;
 
             string work_id = taskhead.Task_Id;
             string qry = taskhead.Mix_Batch;
