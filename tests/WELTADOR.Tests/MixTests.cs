@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -137,6 +138,30 @@ namespace WELTADOR.Tests
             {
                 check.Close();
             }
+        }
+
+        [Fact]
+        public void A_check_record_reprinted_from_its_list_carries_its_material_and_weight()
+        {
+            InitCommonVars.MfsDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MFS") + "/";   // the shipped templates
+            PrintProcess.LoadPrintFile();
+            InitCommonVars.g_MfsType = MFS.TURN;        // the turnover terminal reprints the task's batch card
+            CheckInfo ci = new CheckInfo();
+            for (int i = 1; i < ci.info.Length; i++)
+                ci.info[i] = "0";
+            ci.task_id = Task;
+            ci.material_code = "M001";
+            ci.material_batch = Guid.NewGuid().ToString("N");
+            ci.material_weight = "10.02";
+            ci.unit = "1";              // kg
+            ci.used_scale = "1";
+            ci.check_time = InitCommonVars.GetCurrentTime();
+            Assert.True(check_info.Insert(ci));
+
+            new Form_check_info().Button3_Func();
+            string label = Stubs.WaitForLine(Path.Combine(Stubs.DataDirectory, "prints.jsonl"), ci.material_batch)["data"].ToString();
+            Assert.Contains("M001", label);
+            Assert.Contains("10.02 kg", label);
         }
     }
 }
