@@ -178,6 +178,23 @@ namespace WELTADOR.Tests
         // ---- master data and records -------------------------------------------------------------------------------
 
         [Fact]
+        public void Down_on_the_main_screen_soft_keys_shows_their_second_row_whose_summary_key_opens_the_records_menu()
+        {
+            InitCommonVars.g_MfsType = MFS.FORMULA;
+            using (Form_main_v_test main = new Form_main_v_test())
+            {
+                SoftKeyControl keys = Field<SoftKeyControl>(main, "softKeyControl1");   // focused once a task is chosen
+                MethodInfo keyUp = typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic);
+                keyUp.Invoke(keys, new object[] { new KeyEventArgs(Keys.Down) });
+                Assert.Equal(1, keys.CurrentMenuList);
+                var opened = new List<Form>();
+                using (new Dialogs().On<Form_total>(f => { opened.Add(f); f.Close(); }))
+                    keyUp.Invoke(keys, new object[] { new KeyEventArgs(Keys.F9) });   // 汇总, the ninth key of row 2
+                Assert.IsType<Form_total>(Assert.Single(opened));
+            }
+        }
+
+        [Fact]
         public void Every_F21_list_opens_with_its_rows()
         {
             InitGlobalVars.InitCommonVars.g_MfsType = InitGlobalVars.MFS.FORMULA;

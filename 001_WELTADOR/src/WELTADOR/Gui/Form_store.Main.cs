@@ -130,7 +130,7 @@ namespace WELTADOR.Gui
             FormBorderStyle = FormBorderStyle.None;
             StartPosition = FormStartPosition.Manual;
             Location = new Point(0, 256);
-            KeyPreview = true;
+            foreach (Control c in Controls) if (c != softKeyControl1) c.KeyUp += Form_store_KeyUp;   // 各输入框把按键交给窗体(Mono下窗体预览按键时,组合框的一次按键到窗体两次)
             Name = "Form_store";
             Text = "Form_store";
             KeyUp += Form_store_KeyUp;

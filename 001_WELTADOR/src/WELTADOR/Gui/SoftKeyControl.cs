@@ -34,6 +34,7 @@ namespace WELTADOR.Gui
         {
             BackColor = IndustrialColor.Background.Secondary;
             Resize += (sender, e) => ShowSoftKeys();
+            KeyUp += (sender, e) => { if (KeyHandler != null && !ParentForm.KeyPreview) KeyHandler(this, e); };   // 有焦点时按键交给窗体(预览按键的窗体已自己收到)
         }
 
         public void SetFormSoftKeys(List<string> images, KeyEventHandler handler)
