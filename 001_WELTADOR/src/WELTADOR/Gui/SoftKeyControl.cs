@@ -37,6 +37,11 @@ namespace WELTADOR.Gui
             KeyUp += (sender, e) => { if (KeyHandler != null && !ParentForm.KeyPreview) KeyHandler(this, e); };   // 有焦点时按键交给窗体(预览按键的窗体已自己收到)
         }
 
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Up || keyData == Keys.Down || base.IsInputKey(keyData);     // 上下键切换软键行,不把焦点移到别的控件
+        }
+
         public void SetFormSoftKeys(List<string> images, KeyEventHandler handler)
         {
             SoftKeys = images ?? new List<string>();
