@@ -34,6 +34,12 @@ namespace WELTADOR.Gui
         {
             BackColor = IndustrialColor.Background.Secondary;
             Resize += (sender, e) => ShowSoftKeys();
+            KeyUp += (sender, e) => { if (KeyHandler != null && !ParentForm.KeyPreview) KeyHandler(this, e); };   // 有焦点时按键交给窗体(预览按键的窗体已自己收到)
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Up || keyData == Keys.Down || base.IsInputKey(keyData);     // 上下键切换软键行,不把焦点移到别的控件
         }
 
         public void SetFormSoftKeys(List<string> images, KeyEventHandler handler)
