@@ -274,7 +274,7 @@ static class Interfaces
                 + "Material_Name=ext_c102_var_item__i111_id_item,Position_Name=i111_id_item,BTag_Weight=i111_dec_p_w,BTare_Weight=i111_dec_p_t,"
                 + "In_Weight=i111_dec_all_w,BagType=ext_c102_id_pack__i111_id_item,MUnit=unit:i111_id_unit,BagQty=i111_dec_qty,MakeDate=i111_date_prod,"
                 + "Expire=i111_date_valid,ValidDays=i111_int_days,SamplingRate=ext_c102_int_check_rate__i111_id_item,BInfo1=i111_var_batch_prod,"
-                + "BInfo5=InStockType,InStockType,Rec_Qty=i111_dec_deal,Rec_Weight=i111_dec_deal_w"),
+                + "BInfo5=flag_type,InStockType,Rec_Qty=i111_dec_deal,Rec_Weight=i111_dec_deal_w"),
         ["GetMTWMaterial_Inventory_Out_BLL"] = new("i121", Where: "MIOBillNo?=i121_bill_no,i12_flag_comp!=Y", Join: "!i12:i12_bill_no=i121_bill_no",
             Fields: "Eid=i121_id,MIOBillNo=i121_bill_no,TrxDate=i12_date_create,Warehouse_Code=i12_id_wh,Warehouse_Name=sel_i12_id_wh,"
                 + "Material_Code=i121_id_item,Material_Name=ext_c102_var_item__i121_id_item,Position_Name=i121_id_item,Out_Weight=i121_dec_all_w,"
