@@ -92,7 +92,7 @@ namespace WELTADOR.Tests
         [Fact]
         public void A_locked_user_cannot_unlock_the_locked_terminal()
         {
-            user_info.Download("");   // 陈静 / 444444 is locked
+            // 陈静 / 444444, downloaded by the constructor, is locked
             Form_select select = new Form_select("user");
             Field<TextBox>(select, "textUser").Text = "陈静";
             Field<TextBox>(select, "textPassword").Text = "444444";
