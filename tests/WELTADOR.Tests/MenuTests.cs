@@ -220,6 +220,19 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
+        public void A_message_closed_while_a_modal_screen_is_open_over_it_is_gone()
+        {
+            Form_popup.Show("下载任务单...");
+            using (GuiBaseForm screen = new GuiBaseForm())     // the screen's modal loop disables the message
+            {
+                screen.Shown += (s, e) => { Form_popup.ShowClose(); screen.Close(); };
+                screen.ShowDialog();
+            }
+            Application.DoEvents();
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is Form_popup);
+        }
+
+        [Fact]
         public void Every_F21_list_opens_with_its_rows()
         {
             InitGlobalVars.InitCommonVars.g_MfsType = InitGlobalVars.MFS.FORMULA;

@@ -141,14 +141,47 @@ namespace WELTADOR.Tests
             }
         }
 
+        /// <summary>信息 and 称量 are on the second row of the check's soft keys, whose Up/Down show the process: Right on the bar shows that row and F1 is 信息.</summary>
+        [Fact]
+        public void The_second_soft_key_row_of_the_feeding_check_is_reached_from_the_bar()
+        {
+            Form_check check = StartFeeding();
+            SoftKeyControl bar = (SoftKeyControl)typeof(Form_check).GetField("softKeyControl1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(check);
+            List<Form> opened = new List<Form>();
+            System.Windows.Forms.Timer close = new System.Windows.Forms.Timer { Interval = 100 };
+            close.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && (f is Form_mix_progress || f is Form_info)).ToList())
+                {
+                    opened.Add(f);
+                    f.Close();
+                }
+            };
+            close.Start();
+            try
+            {
+                Key(bar, Keys.Right);
+                Assert.Equal(1, bar.CurrentMenuList);
+                Key(bar, Keys.F1);
+                Assert.IsType<Form_mix_progress>(Assert.Single(opened));
+                Key(bar, Keys.Down);
+                Assert.IsType<Form_info>(opened.Last());
+            }
+            finally
+            {
+                close.Stop();
+                check.Close();
+            }
+        }
+
         static object Call(object o, string name, params object[] args)
         {
             return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         }
 
-        static void Key(Form form, Keys key)
+        static void Key(Control control, Keys key)
         {
-            typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) });
+            typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new KeyEventArgs(key) });
             Application.DoEvents();
         }
 

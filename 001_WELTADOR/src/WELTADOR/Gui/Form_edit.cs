@@ -49,7 +49,6 @@ namespace WELTADOR.Gui
             Controls.Add(labelTip);
             Controls.Add(softKeyControl1);
             KeyUp += Form_edit_KeyUp;
-            Form_popup.RestoreFocusOnClose(this);
         }
 
         protected override void OnLoad(EventArgs e)

@@ -42,7 +42,6 @@ namespace WELTADOR.Gui
             Controls.Add(labelInfo);
             Controls.Add(softKeyControl1);
             KeyUp += Form_func_KeyUp;
-            Form_popup.RestoreFocusOnClose(this);
         }
 
         protected override void OnLoad(EventArgs e)

@@ -53,7 +53,6 @@ namespace WELTADOR.Gui
             ActiveControl = textInput;
             textInput.SelectAll();
             KeyUp += Form_input_KeyUp;
-            Form_popup.RestoreFocusOnClose(this);
         }
 
         private void InputOK()

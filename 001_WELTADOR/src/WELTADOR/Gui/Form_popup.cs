@@ -67,7 +67,6 @@ namespace WELTADOR.Gui
             for (int i = 0; i < panelButtons.Controls.Count; i++)
                 panelButtons.Controls[i].SetBounds((ClientSize.Width - panelButtons.Controls.Count * 200 + 20) / 2 + i * 200, 10, 180, 56);
             KeyUp += Form_popup_KeyUp;
-            RestoreFocusOnClose(this);
         }
 
         private void Form_popup_KeyUp(object sender, KeyEventArgs e)
@@ -135,7 +134,8 @@ namespace WELTADOR.Gui
         }
 
         /// <summary>
-        /// 窗体关闭后把键盘焦点还给打开它的窗体(Mono下没有窗口管理器时焦点不会自动恢复)
+        /// 窗体关闭后把键盘焦点还给打开它的窗体(Mono下没有窗口管理器时焦点不会自动恢复)，
+        /// 即它下面的模态窗体(不是不等待的提示或模拟称窗口)
         /// </summary>
         internal static void RestoreFocusOnClose(Form form)
         {
@@ -143,10 +143,10 @@ namespace WELTADOR.Gui
             form.Load += (sender, e) =>
             {
                 foreach (Form open in Application.OpenForms)
-                    if (open != form && open != MessageForm && open.Visible)
+                    if (open != form && open.Modal && open.Visible)
                         previous = open;
             };
-            form.FormClosed += (sender, e) =>
+            EventHandler restore = (sender, e) =>
             {
                 if (previous == null || !previous.IsHandleCreated)
                     return;
@@ -160,6 +160,8 @@ namespace WELTADOR.Gui
                     (control ?? previous).Focus();
                 }));
             };
+            form.FormClosed += (sender, e) => restore(sender, e);
+            form.Disposed += restore;      // ShowClose关闭的提示
         }
 
         /// <summary>
@@ -171,7 +173,7 @@ namespace WELTADOR.Gui
                 return;
             if (seconds > 0)
                 Thread.Sleep((int)(seconds * 1000));
-            MessageForm.Close();
+            MessageForm.Dispose();     // Mono下另一个模态窗体活动时或提示被禁用时不执行Close
             MessageForm = null;
         }
     }

@@ -33,7 +33,6 @@ namespace WELTADOR.Gui
                     }
             picture.Click += (sender, e) => Close();
             Controls.Add(picture);
-            Form_popup.RestoreFocusOnClose(this);
             KeyUp += (sender, e) =>
             {
                 if (e.KeyCode == Keys.Escape || e.KeyCode == Keys.Enter || (e.KeyCode == Keys.F1 && !e.Control))

@@ -88,7 +88,6 @@ namespace WELTADOR.Gui
             panel.Controls.AddRange(new Control[] { labelTitle, buttonOK, buttonCancel });
             Controls.Add(panel);
             KeyUp += Form_select_KeyUp;
-            Form_popup.RestoreFocusOnClose(this);
             return panel;
         }
 

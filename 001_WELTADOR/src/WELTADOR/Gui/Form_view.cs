@@ -63,7 +63,6 @@ namespace WELTADOR.Gui
             Controls.Add(dataGrid1);
             Controls.Add(softKeyControl1);
             KeyUp += Form_view_KeyUp;
-            Form_popup.RestoreFocusOnClose(this);
         }
 
         protected void AppFormSetSoftKeys(params string[] names)

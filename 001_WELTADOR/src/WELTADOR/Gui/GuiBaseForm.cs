@@ -54,6 +54,7 @@ namespace WELTADOR.Gui
             SystemEvents.SessionEnding += new SessionEndingEventHandler(SystemEvents_SessionEnding);
             Load += GuiBaseForm_Load;
             KeyUp += GuiBaseForm_KeyUp;
+            Form_popup.RestoreFocusOnClose(this);
         }
 
         private void GuiBaseForm_Load(object sender, EventArgs e)

@@ -10,6 +10,7 @@ namespace WELTADOR.Gui
     /// 软键栏：一行触摸键，点击第i个键时按对应的F键调用窗体的按键函数。
     /// 超过10个键时每行9个(F1-F9)，CurrentMenuList选择显示的行(第2行由窗体把F1-F9加12)。
     /// 键名为InitCommonVars.ImageDirectory下的图片文件名，没有图片时显示键名。
+    /// 软键栏有焦点时左右键切换行(上下键由窗体使用)，F键同点击显示的对应键。
     /// </summary>
     public class SoftKeyControl : UserControl
     {
@@ -34,12 +35,26 @@ namespace WELTADOR.Gui
         {
             BackColor = IndustrialColor.Background.Secondary;
             Resize += (sender, e) => ShowSoftKeys();
-            KeyUp += (sender, e) => { if (KeyHandler != null && !ParentForm.KeyPreview) KeyHandler(this, e); };   // 有焦点时按键交给窗体(预览按键的窗体已自己收到)
+            KeyUp += SoftKeyControl_KeyUp;
+        }
+
+        private void SoftKeyControl_KeyUp(object sender, KeyEventArgs e)
+        {
+            int rows = SoftKeys.Count <= 10 ? 1 : (SoftKeys.Count + 8) / 9;
+            int index = e.KeyCode - Keys.F1;
+            if ((e.KeyCode == Keys.Left || e.KeyCode == Keys.Right) && rows > 1)
+                CurrentMenuList = (Math.Min(_CurrentMenuList, rows - 1) + (e.KeyCode == Keys.Right ? 1 : rows - 1)) % rows;
+            else if (KeyHandler == null || ParentForm.KeyPreview)     // 预览按键的窗体已自己收到
+                return;
+            else if (index >= 0 && index < Controls.Count && SoftkeyMap != null && Controls[index].Tag != null && SoftkeyMap.ContainsKey((string)Controls[index].Tag))
+                KeyClick((string)Controls[index].Tag, e.KeyCode);
+            else
+                KeyHandler(this, e);       // 有焦点时按键交给窗体
         }
 
         protected override bool IsInputKey(Keys keyData)
         {
-            return keyData == Keys.Up || keyData == Keys.Down || base.IsInputKey(keyData);     // 上下键切换软键行,不把焦点移到别的控件
+            return keyData == Keys.Up || keyData == Keys.Down || keyData == Keys.Left || keyData == Keys.Right || base.IsInputKey(keyData);     // 方向键切换软键行,不把焦点移到别的控件
         }
 
         public void SetFormSoftKeys(List<string> images, KeyEventHandler handler)
@@ -80,6 +95,7 @@ namespace WELTADOR.Gui
                 {
                     Keys keyCode = Keys.F1 + i;
                     key.Click += (sender, e) => KeyClick(name, keyCode);
+                    key.Tag = name;
                 }
                 Controls.Add(key);
             }
