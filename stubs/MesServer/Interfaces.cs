@@ -136,7 +136,9 @@ static class Interfaces
             Empty: "批次不存在"),
         ["app_pr023_finish_ante"] = new("pr023", Where: "ids=pr023_var_task|pr023_id_main,batch=pr023_var_batch",
             Set: "pr023_flag_finish='Y',pr023_flag_state=@state,pr023_var_remark=@var_remark,pr023_id_finisher=@id_user", Empty: "批次不存在"),
-        ["mix_task_info_qry"] = new("pr023", Where: "pr023_flag_finish!=Y,canCode?=s201_var_value,canType?=s201_var_type",
+        // the batches to feed in mix mode: the feeding screen reads a bill number that starts with S as a supplement bill, so not those tasks
+        ["mix_task_info_qry"] = new(Rows: (db, _) => db.T("pr023").Where(b => !S(b["pr023_var_task"]).StartsWith("S")),
+            Where: "pr023_flag_finish!=Y,canCode?=s201_var_value,canType?=s201_var_type",
             Join: "!pr02:pr02_id=pr023_id_main;s201:s201_id=pr023_id_can;*pr011:pr011_id_main=pr023_id_main;"
                 + "pr021:pr021_id_main=pr023_id_main&pr021_id_item=pr011_id_item;"
                 + "w01:w01_id_pr011=pr011_id&w01_var_batch=pr023_var_batch&w01_flag_valid='正常'",

@@ -186,8 +186,9 @@ namespace WELTADOR.Tests
         }
 
         /// <summary>
-        /// Mix mode (选择), 下载 and the batch picked, 开始: MixStart opens Form_mix on batch 20250302A of HL20250302-01, whose bags
-        /// the terminal holds from F13; a bag fed there is weighed full and emptied and its check record reaches the server.
+        /// Mix mode (选择), 下载 and the batch picked, 开始, with no F13 before: MixStart opens Form_mix on batch 20250302A of HL20250302-01,
+        /// the only batch offered (the SC tasks read as supplement bills), with its bags; a bag fed there is weighed full and emptied and its
+        /// check record reaches the server.
         /// </summary>
         [Fact]
         public void Mix_mode_start_feeds_the_picked_batch_and_uploads_its_check_records()
@@ -202,6 +203,7 @@ namespace WELTADOR.Tests
                     if (f is Form_mix_task_select)
                     {
                         DataTable rows = ((Form_view)f).ViewDataTable;
+                        Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal(Bill, r["任务单据号"]));
                         typeof(Form_view).GetMethod("SelectRow", BindingFlags.NonPublic | BindingFlags.Instance)
                             .Invoke(f, new object[] { rows.Rows.IndexOf(rows.Select("[任务单据号] = '" + Bill + "'")[0]) });
                         ((Form_mix_task_select)f).Button3_Func();
@@ -227,7 +229,6 @@ namespace WELTADOR.Tests
             };
             try
             {
-                Assert.True((bool)Call(main, "MixTaskSelectByName", Bill, ""));
                 Key(main, Keys.F2);
                 drive.Start();
                 Key(main, Keys.F9);
@@ -243,20 +244,61 @@ namespace WELTADOR.Tests
             }
         }
 
-        /// <summary>A transfer terminal takes batch 20250301C of SC20250301-02, fed but not yet transferred.</summary>
+        /// <summary>
+        /// A transfer terminal, whose 开始 opens Form_check (FormMix), takes the fed batch 20250301C of SC20250301-02 with F13, picks it in mix mode
+        /// by a bag serial in the top box and checks its two bags from 开始: their check records are kept for 投料信息.
+        /// </summary>
         [Fact]
-        public void A_turn_terminal_takes_a_fed_batch_to_transfer()
+        public void A_turn_terminal_checks_a_taken_batch_from_start_and_keeps_its_check_records()
         {
             const string Turn = "SC20250301-02";
             InitCommonVars.g_MfsType = MFS.TURN;
+            FieldInfo config = typeof(MFSConfig).GetField("ConfigFile", BindingFlags.NonPublic | BindingFlags.Static);
+            object shipped = config.GetValue(null);
+            string cfg = Path.GetTempFileName();
+            File.WriteAllText(cfg, "FormMix=WELTADOR.Gui.Form_check\r\n");
+            config.SetValue(null, cfg);
             main = new Form_main_v_test();
+            main.Show();
+            System.Windows.Forms.Timer drive = new System.Windows.Forms.Timer { Interval = 300 };
+            bool started = false;
+            drive.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    if (f is Form_input)                                         // the tank the mixed material goes to
+                    {
+                        f.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<TextBox>().First().Text = "G02";
+                        Call(f, "InputOK");
+                    }
+                    else if (f is Form_check && !started)
+                    {
+                        started = true;
+                        f.BeginInvoke(new Action(() =>
+                        {
+                            foreach (string bag in new[] { "W20250301005", "W20250301006", "W20250301005", "W20250301006" })   // checked, then mixed
+                                Scan((Form_check)f, bag);
+                            if (!f.IsDisposed) f.Close();
+                        }));
+                    }
+            };
             try
             {
                 Assert.True((bool)Call(main, "TurnTaskSelectByName", Turn, ""));
-                Assert.Equal(Turn + "@1", ((ComboBox)typeof(Form_main_v_test).GetField("ComboBox1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main)).Text);
+                Call(main, "MixTaskSelect", Turn + "@1");
+                Key(main, Keys.F2);                                                 // mix mode
+                TextBox top = (TextBox)typeof(Form_main_v_test).GetField("TextBox3", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                top.Text = "W20250301005";
+                top.Focus();
+                Key(main, Keys.Return);
+                drive.Start();
+                Key(main, Keys.F4);                                                 // 开始
+                Assert.Equal(new[] { "M001", "M005" }, check_info.Load("task_id = '" + Turn + "'").Cast<CheckInfo>().Select(c => c.material_code).Distinct().OrderBy(c => c));
             }
             finally
             {
+                drive.Stop();
+                config.SetValue(null, shipped);
+                File.Delete(cfg);
                 weight_info_m.Cancel(Turn, "0");
                 ProcessInfo p = process_info.Get(Turn, "0");
                 if (p != null) process_info.Clear(p.process_id);

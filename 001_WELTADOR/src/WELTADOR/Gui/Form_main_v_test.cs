@@ -1258,6 +1258,7 @@ namespace WELTADOR.Gui
 
             work_id = in_str.Substring(0, in_str.LastIndexOf("@"));
             product_qry = (int.Parse(in_str.Substring(in_str.LastIndexOf("@") + 1)) - 1).ToString();
+            InitCommonVars.g_CurrentTaskHead = task_info.GetHead(work_id, "", 0);
 
             InitCommonVars.g_WeightCheckArray = weight_info_m.Load(work_id, product_qry);
             InitCommonVars.g_MixTaskInfoArray = task_info_m.Load(work_id, product_qry);
@@ -1892,6 +1893,7 @@ namespace WELTADOR.Gui
             this.ComboBox1.Size = new System.Drawing.Size(520, 28);
             this.ComboBox1.TabIndex = 14;
             this.ComboBox1.SelectedIndexChanged += new System.EventHandler(this.ComboBox_SelectedIndexChanged);
+            this.ComboBox1.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Form_main_KeyUp);
             // 
             // Label1
             // 

@@ -154,10 +154,8 @@ namespace WELTADOR.Gui
                 {
                     if (previous.IsDisposed)
                         return;
-                    Control control = previous.ActiveControl;
-                    while (control != null && !control.CanFocus)
-                        control = control.Parent;
-                    (control ?? previous).Focus();
+                    Control control = previous.ActiveControl;     // 它已隐藏时窗体自己收按键
+                    (control != null && control.CanFocus ? control : previous).Focus();
                 }));
             };
             form.FormClosed += (sender, e) => restore(sender, e);
