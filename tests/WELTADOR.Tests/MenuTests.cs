@@ -336,6 +336,22 @@ namespace WELTADOR.Tests
             Assert.Empty(database.Query("id_qry=weight_info_by_task_batch&var_task=" + task + "&var_batch=RB1"));
         }
 
+        [Fact]
+        public void A_printed_package_is_listed_in_the_package_records_and_uploaded()
+        {
+            PrintProcess.Init();
+            InitCommonVars.g_Select_User = "张伟";
+            using (new Dialogs())
+                new Form_package_print().Button2_Func();   // 打印
+            Form_package_info_new list = new Form_package_info_new();
+            DataRow row = Rows(list).First(r => r["产品代码"].ToString() == "P001" && r["上传"].ToString() == "N");
+            Assert.Equal("20250301A", row["产品批号"].ToString());
+            Assert.Equal("张伟", row["操作人员"].ToString());
+            using (new Dialogs())
+                list.Button4_Func();                       // 上传
+            Assert.Equal("Y", pr041s.get(row[0].ToString()).pr041_flag_upload);
+        }
+
         // ---- helpers -----------------------------------------------------------------------------------------------
 
         static List<DataRow> Rows(Form_view view) => view.ViewDataTable.Rows.Cast<DataRow>().ToList();

@@ -69,7 +69,7 @@ namespace DataAccess {
                 sqlCmd.Parameters.AddWithValue("@pr041_used_scacle", obj.pr041_used_scacle);
                 sqlCmd.Parameters.AddWithValue("@pr041_bill_no", obj.pr041_bill_no);
                 sqlCmd.Parameters.AddWithValue("@pr041_dec_stand", obj.pr041_dec_stand);
-                sqlCmd.Parameters.AddWithValue("@pr041_date_exp", obj.pr041_date_exp);
+                sqlCmd.Parameters.AddWithValue("@pr041_date_exp", obj.pr041_date_exp == DateTime.MinValue ? (object)DBNull.Value : obj.pr041_date_exp);   // 无有效期时为空
                 sqlCmd.ExecuteNonQuery();
 
                 return true;

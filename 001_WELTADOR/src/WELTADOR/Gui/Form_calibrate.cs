@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Windows.Forms;
 using InitGlobalVars;
 
 namespace WELTADOR.Gui
@@ -23,6 +25,12 @@ namespace WELTADOR.Gui
             EditData[2].edit_disable = true;
             FormInfo = "秤体检验";
             FormTip = "提示:秤台上放置砝码,稳定后保存";
+            // 模拟称(testScale为Y时)，同称量界面
+            Button bt_scale = new Button { Text = "模拟称", Font = fontRegular18, Location = new Point(860, 13), Size = new Size(150, 44), BackColor = Color.White,
+                Visible = System.Configuration.ConfigurationManager.AppSettings["testScale"] == "Y", TabStop = false };
+            bt_scale.Click += (s, e) => { Form_scale.formScale.showtest(false, this); Form_scale.formScale.showtest(true, this); };
+            Controls.Add(bt_scale);
+            bt_scale.BringToFront();
         }
 
         public override void Button2_Func()

@@ -59,6 +59,15 @@ namespace WELTADOR.Gui
             if (info.Upload == "0")
                 Form_popup.ShowDialog("包装记录上传失败:" + database.ErrorMessage, POPUP_BUTTONS.OK);
             pack_info.Insert(info);
+            // 包装记录记入prod041(未上传)，包装信息中列出、补打和上传
+            pr041s.save(new pr041
+            {
+                pr041_id = info.Container_Code, pr041_id_main = info.Eid, pr041_bill_no = info.Task_Name, pr041_id_item = info.Product_Code,
+                pr041_var_item = info.Product_Name, pr041_var_prod_batch = info.ProductNo, pr041_var_material_batch = info.BatchNo,
+                pr041_dec_net = weight_info_m.ChangeDataToD(info.W_Data), pr041_dec_tare = weight_info_m.ChangeDataToD(info.W_Tare),
+                pr041_var_unit = info.unit, pr041_used_scacle = info.used_scale, pr041_id_creater = info.W_User, pr041_date_create = DateTime.Parse(info.W_Date),
+                pr041_var_terminal_ip = InitCommonVars.g_CurrentIP, pr041_flag_upload = "N", pr041_flag_state = ""
+            });
             Form_popup.Show(LANG_ID.FORM_POPUP_PRINTLABEL_CAPTION);
             PrintProcess.ProcessPrintData(info, false);
             Form_popup.ShowClose();
