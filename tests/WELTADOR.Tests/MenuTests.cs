@@ -299,22 +299,22 @@ namespace WELTADOR.Tests
         [Fact]
         public void A_task_line_added_offline_shows_in_the_task_list_and_is_moved_to_another_terminal()
         {
-            task_info.Clear("SC20250301-02");
+            task_info.Clear("SC20250305-01");
             InitCommonVars.g_OnOffLine = "Offline";
             Form_task_info tasks = new Form_task_info();
-            using (new Dialogs().On<Form_taskinfo_add>(f => { Edit(f, 0, "SC20250301-02"); Edit(f, 3, "M001"); Edit(f, 4, "白砂糖"); Edit(f, 5, "8"); f.Button2_Func(); }))
+            using (new Dialogs().On<Form_taskinfo_add>(f => { Edit(f, 0, "SC20250305-01"); Edit(f, 3, "M001"); Edit(f, 4, "白砂糖"); Edit(f, 5, "8"); f.Button2_Func(); }))
                 tasks.Button3_Func();
             InitCommonVars.g_OnOffLine = "Online";
-            Assert.Contains(Rows(tasks), r => r["任务单号"].ToString() == "SC20250301-02" && r["物料编码"].ToString() == "M001");
+            Assert.Contains(Rows(tasks), r => r["任务单号"].ToString() == "SC20250305-01" && r["物料编码"].ToString() == "M001");
 
             Form_task_move move = new Form_task_move();
-            Select(move, Rows(move).FindIndex(r => r["任务单号"].ToString() == "SC20250301-02"));
+            Select(move, Rows(move).FindIndex(r => r["任务单号"].ToString() == "SC20250305-01"));
             Dialogs dialogs = new Dialogs().On<Form_cb>(f => { Field<ComboBox>(f, "cb_reason").Text = "2号配料秤"; Call(f, "Button1_Click", f, EventArgs.Empty); });
             using (dialogs)
                 move.Button2_Func();
             Assert.Contains(dialogs.Seen, s => s.Contains("任务单调动成功"));
-            Assert.DoesNotContain(Rows(move), r => r["任务单号"].ToString() == "SC20250301-02");
-            Assert.Empty(task_info.Load("SC20250301-02", 0));
+            Assert.DoesNotContain(Rows(move), r => r["任务单号"].ToString() == "SC20250305-01");
+            Assert.Empty(task_info.Load("SC20250305-01", 0));
         }
 
         [Fact]
