@@ -1258,7 +1258,8 @@ namespace WELTADOR.Gui
 
             work_id = in_str.Substring(0, in_str.LastIndexOf("@"));
             product_qry = (int.Parse(in_str.Substring(in_str.LastIndexOf("@") + 1)) - 1).ToString();
-            InitCommonVars.g_CurrentTaskHead = task_info.GetHead(work_id, "", 0);
+            if (InitCommonVars.g_CurrentTaskHead == null || InitCommonVars.g_CurrentTaskHead.Task_Id != work_id)   // 按任务单号选任务时已取
+                InitCommonVars.g_CurrentTaskHead = task_info.GetHead(work_id, "", 0);
 
             InitCommonVars.g_WeightCheckArray = weight_info_m.Load(work_id, product_qry);
             InitCommonVars.g_MixTaskInfoArray = task_info_m.Load(work_id, product_qry);
