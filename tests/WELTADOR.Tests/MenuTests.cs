@@ -233,6 +233,36 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
+        public void A_dialog_opened_after_a_message_closes_keeps_the_keys_from_the_screen_below()
+        {
+            bool screenTookKeys = true;
+            using (GuiBaseForm screen = new GuiBaseForm())
+            {
+                TextBox barcode = new TextBox();
+                screen.Controls.Add(barcode);
+                screen.Shown += (s, e) =>
+                {
+                    barcode.Focus();
+                    Form_popup.Show("正在打印...");     // as Form_weight saves its last material
+                    Form_popup.ShowClose();
+                    screen.DialogResult = DialogResult.No;     // the task is done: the screen closes after the dialog
+                    Timer answer = new Timer { Interval = 300 };
+                    answer.Tick += (t, a) =>
+                    {
+                        answer.Stop();
+                        screenTookKeys = barcode.Focused;
+                        Application.OpenForms.OfType<Form_popup>().Single(f => f.Modal).DialogResult = DialogResult.Yes;
+                    };
+                    answer.Start();
+                    Form_popup.ShowDialog("此任务配方已完成", POPUP_BUTTONS.OK);
+                    answer.Dispose();
+                };
+                screen.ShowDialog();
+            }
+            Assert.False(screenTookKeys);
+        }
+
+        [Fact]
         public void Every_F21_list_opens_with_its_rows()
         {
             InitGlobalVars.InitCommonVars.g_MfsType = InitGlobalVars.MFS.FORMULA;

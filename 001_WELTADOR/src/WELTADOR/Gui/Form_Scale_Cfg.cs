@@ -124,7 +124,7 @@ namespace WELTADOR.Gui
             {
                 case Keys.F1:
                     {
-                        this.Close();
+                        DialogResult = DialogResult.Cancel;     // Mono下另一个模态窗体活动时不执行Close
                         break;
                     }
                 case Keys.F2:

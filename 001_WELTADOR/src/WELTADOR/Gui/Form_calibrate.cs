@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using InitGlobalVars;
 
@@ -16,7 +15,7 @@ namespace WELTADOR.Gui
             AppFormSetSoftKeys("关闭.PNG", "选择.PNG", "保存.png", "", "");
             EditData = new edit_struct[3];
             EditData[0].label = "秤号";
-            EditData[0].edit = (GetActiveScaleNo() + 1).ToString();
+            EditData[0].edit = GetActiveScaleNo().ToString();
             EditData[0].edit_disable = true;
             EditData[1].label = "砝码重量(" + GetScaleDisplayUint() + ")";
             EditData[1].edit = "";
@@ -25,12 +24,7 @@ namespace WELTADOR.Gui
             EditData[2].edit_disable = true;
             FormInfo = "秤体检验";
             FormTip = "提示:秤台上放置砝码,稳定后保存";
-            // 模拟称(testScale为Y时)，同称量界面
-            Button bt_scale = new Button { Text = "模拟称", Font = fontRegular18, Location = new Point(860, 13), Size = new Size(150, 44), BackColor = Color.White,
-                Visible = System.Configuration.ConfigurationManager.AppSettings["testScale"] == "Y", TabStop = false };
-            bt_scale.Click += (s, e) => { Form_scale.formScale.showtest(false, this); Form_scale.formScale.showtest(true, this); };
-            Controls.Add(bt_scale);
-            bt_scale.BringToFront();
+            AddTestScaleKey();
         }
 
         public override void Button2_Func()
@@ -47,7 +41,7 @@ namespace WELTADOR.Gui
                 Form_popup.ShowDialog("秤台不稳定,请稍候", POPUP_BUTTONS.OK);
                 return;
             }
-            int scale = GetActiveScaleNo();
+            int scale = GetActiveScaleNo() - 1;     // 秤号从1起，检验单按下标
             string net = GetScaleDisplayNet();
             bool pass = Math.Abs(DataAccess.weight_info_m.ChangeDataToD(net) - std) <= std * error / 100;
             DataAccess.log_info.Insert(new DataAccess.LogInfo("秤体检验", string.Format("秤{0}砝码重量{1},实际重量{2},{3}", scale + 1, std, net, pass ? "合格" : "不合格"),

@@ -79,6 +79,18 @@ namespace WELTADOR.Gui
         }
 
         /// <summary>
+        /// 模拟称键(testScale为Y时)，同称量界面：打开模拟称窗口，其中输入的重量为秤的读数
+        /// </summary>
+        protected void AddTestScaleKey()
+        {
+            Button bt_scale = new Button { Text = "模拟称", Font = fontRegular18, Location = new Point(860, 13), Size = new Size(150, 44), BackColor = Color.White,
+                Visible = System.Configuration.ConfigurationManager.AppSettings["testScale"] == "Y", TabStop = false };
+            bt_scale.Click += (s, e) => { Form_scale.formScale.showtest(false, this); Form_scale.formScale.showtest(true, this); };
+            Controls.Add(bt_scale);
+            bt_scale.BringToFront();
+        }
+
+        /// <summary>
         /// 把输入框内容写回EditData[].edit
         /// </summary>
         protected void UpdateEditData()
@@ -110,7 +122,7 @@ namespace WELTADOR.Gui
             if (e.Control)
                 return;
             if (e.KeyCode == Keys.Escape || e.KeyCode == Keys.F1)
-                Close();
+                DialogResult = DialogResult.Cancel;     // Mono下另一个模态窗体活动时不执行Close
             else if (e.KeyCode == Keys.F2)
                 Button1_Func();
             else if (e.KeyCode == Keys.F3)

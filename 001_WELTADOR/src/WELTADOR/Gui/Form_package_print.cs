@@ -25,6 +25,7 @@ namespace WELTADOR.Gui
                 EditData[i].edit_disable = i < 3;
             }
             FormInfo = "包装标签打印";
+            AddTestScaleKey();
             FormTip = CurrentPackTask.Eid == null ? "提示:没有本终端的包装任务" : "提示:放上包装后按打印,称重记录上传服务器并打印标签";
         }
 
@@ -52,7 +53,7 @@ namespace WELTADOR.Gui
             info.W_Data = GetScaleDisplayNet();
             info.W_Tare = GetScaleDisplayTare();
             info.unit = GetScaleDisplayUint();
-            info.used_scale = (GetActiveScaleNo() + 1).ToString();
+            info.used_scale = GetActiveScaleNo().ToString();
             info.W_User = InitCommonVars.g_Select_User;
             info.W_Date = InitCommonVars.GetCurrentTime();
             info.Upload = pack_info.Upload(info) ? "1" : "0";

@@ -140,11 +140,13 @@ namespace WELTADOR.Gui
         internal static void RestoreFocusOnClose(Form form)
         {
             Form previous = null;
+            Control focused = null;
             form.Load += (sender, e) =>
             {
                 foreach (Form open in Application.OpenForms)
                     if (open != form && open.Modal && open.Visible)
                         previous = open;
+                focused = previous == null ? null : previous.ActiveControl;     // 还给打开前有焦点的控件
             };
             EventHandler restore = (sender, e) =>
             {
@@ -152,9 +154,13 @@ namespace WELTADOR.Gui
                     return;
                 previous.BeginInvoke(new MethodInvoker(() =>     // 模态循环结束后
                 {
-                    if (previous.IsDisposed)
+                    Form top = null;
+                    foreach (Form open in Application.OpenForms)
+                        if (open.Modal && open.Visible)
+                            top = open;
+                    if (previous.IsDisposed || top != previous)     // 之后打开的窗体收按键
                         return;
-                    Control control = previous.ActiveControl;     // 它已隐藏时窗体自己收按键
+                    Control control = focused != null && focused.CanFocus ? focused : previous.ActiveControl;     // 它已隐藏时窗体自己收按键
                     (control != null && control.CanFocus ? control : previous).Focus();
                 }));
             };
