@@ -139,13 +139,19 @@ namespace WELTADOR.Gui
         /// </summary>
         internal static void RestoreFocusOnClose(Form form)
         {
+            Func<Form, Form> topModal = except =>     // 最后打开的可见模态窗体
+            {
+                Form top = null;
+                foreach (Form open in Application.OpenForms)
+                    if (open != except && open.Modal && open.Visible)
+                        top = open;
+                return top;
+            };
             Form previous = null;
             Control focused = null;
             form.Load += (sender, e) =>
             {
-                foreach (Form open in Application.OpenForms)
-                    if (open != form && open.Modal && open.Visible)
-                        previous = open;
+                previous = topModal(form);
                 focused = previous == null ? null : previous.ActiveControl;     // 还给打开前有焦点的控件
             };
             EventHandler restore = (sender, e) =>
@@ -154,11 +160,7 @@ namespace WELTADOR.Gui
                     return;
                 previous.BeginInvoke(new MethodInvoker(() =>     // 模态循环结束后
                 {
-                    Form top = null;
-                    foreach (Form open in Application.OpenForms)
-                        if (open.Modal && open.Visible)
-                            top = open;
-                    if (previous.IsDisposed || top != previous)     // 之后打开的窗体收按键
+                    if (previous.IsDisposed || topModal(null) != previous)     // 之后打开的窗体收按键
                         return;
                     Control control = focused != null && focused.CanFocus ? focused : previous.ActiveControl;     // 它已隐藏时窗体自己收按键
                     (control != null && control.CanFocus ? control : previous).Focus();
