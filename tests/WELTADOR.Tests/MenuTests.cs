@@ -220,6 +220,39 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
+        public void A_screen_closed_after_a_task_is_chosen_in_the_combo_gives_the_keys_back_to_the_soft_keys()
+        {
+            InitCommonVars.g_MfsType = MFS.FORMULA;
+            Assert.True(task_info.Download(InitCommonVars.g_CurrentIP) > 0, database.ErrorMessage);
+            MethodInfo keyUp = typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic);
+            bool keysBack = false;
+            int row = -1;
+            using (Form_main_v_test main = new Form_main_v_test())
+            {
+                SoftKeyControl keys = Field<SoftKeyControl>(main, "softKeyControl1");
+                ComboBox combo = Field<ComboBox>(main, "ComboBox1");
+                main.Shown += (s, e) =>
+                {
+                    combo.Focus();
+                    combo.Text = (string)combo.Items[0];
+                    keyUp.Invoke(combo, new object[] { new KeyEventArgs(Keys.Enter) });     // the task is chosen: the soft keys take the keys
+                    keyUp.Invoke(keys, new object[] { new KeyEventArgs(Keys.Down) });
+                    using (new Dialogs().On<Form_total>(f => f.Close()))
+                        keyUp.Invoke(keys, new object[] { new KeyEventArgs(Keys.F9) });   // 汇总, authorised, then closed
+                    for (int i = 0; i < 20; i++, System.Threading.Thread.Sleep(10))
+                        Application.DoEvents();
+                    keysBack = keys.Focused;
+                    keyUp.Invoke(keysBack ? (Control)keys : combo, new object[] { new KeyEventArgs(Keys.Up) });
+                    row = keys.CurrentMenuList;
+                    main.Close();
+                };
+                main.ShowDialog();
+            }
+            Assert.True(keysBack);
+            Assert.Equal(0, row);
+        }
+
+        [Fact]
         public void A_message_closed_while_a_modal_screen_is_open_over_it_is_gone()
         {
             Form_popup.Show("下载任务单...");

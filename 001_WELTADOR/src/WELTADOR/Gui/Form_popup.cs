@@ -16,6 +16,7 @@ namespace WELTADOR.Gui
     public class Form_popup : GuiBaseForm
     {
         private static Form_popup MessageForm = null;
+        private static Control HandingBack = null;     // 刚关闭的窗体还没还回焦点的控件
         private Label labelCaption;
         private List<DialogResult> ButtonResults = new List<DialogResult>();
 
@@ -147,19 +148,33 @@ namespace WELTADOR.Gui
                         top = open;
                 return top;
             };
+            Func<Control, Control> hasFocus = null;     // 有键盘焦点的控件(Mono下Focus()软键栏不改变窗体的ActiveControl)
+            hasFocus = parent =>
+            {
+                foreach (Control control in parent.Controls)
+                {
+                    Control found = control.Focused ? control : hasFocus(control);
+                    if (found != null)
+                        return found;
+                }
+                return null;
+            };
             Form previous = null;
             Control focused = null;
             form.Load += (sender, e) =>
             {
                 previous = topModal(form);
-                focused = previous == null ? null : previous.ActiveControl;     // 还给打开前有焦点的控件
+                focused = previous == null ? null : hasFocus(previous) ??     // 还给打开前有焦点的控件
+                    (HandingBack != null && HandingBack.FindForm() == previous ? HandingBack : previous.ActiveControl);
             };
             EventHandler restore = (sender, e) =>
             {
                 if (previous == null || !previous.IsHandleCreated)
                     return;
+                HandingBack = focused;
                 previous.BeginInvoke(new MethodInvoker(() =>     // 模态循环结束后
                 {
+                    HandingBack = null;
                     if (previous.IsDisposed || topModal(null) != previous)     // 之后打开的窗体收按键
                         return;
                     Control control = focused != null && focused.CanFocus ? focused : previous.ActiveControl;     // 它已隐藏时窗体自己收按键

@@ -26,8 +26,10 @@ namespace WELTADOR.Gui
                 if (value != null && dataGrid1.TableStyles.Count == 1)
                     dataGrid1.TableStyles[0].MappingName = value.TableName;
                 dataGrid1.DataSource = null;    // 同一张表增删行后重新绑定,表格才更新行数
-                dataGrid1.DataSource = value;
+                dataGrid1.DataSource = value != null && value.Rows.Count == 0 ? value.Clone() : value;     // 空表给表格一个副本：Mono的DataGrid在绑定的空表加行时出错,之后不再移动行
                 dataGrid1.TabStop = value != null && value.Rows.Count > 0;     // Mono的DataGrid在空表获得焦点时出错
+                if (dataGrid1.TabStop && softKeyControl1.Focused)
+                    dataGrid1.Focus();      // 空表时焦点在软键栏，有了行由表格收按键
                 SelectRow(0);
             }
         }
@@ -60,6 +62,11 @@ namespace WELTADOR.Gui
                 MouseClick_Func(e.X, e.Y);
             };
             softKeyControl1 = new SoftKeyControl { Dock = DockStyle.Bottom, Height = 100 };
+            softKeyControl1.GotFocus += (sender, e) =>
+            {
+                if (dataGrid1.TabStop)
+                    dataGrid1.Focus();      // 弹出窗口把焦点还给软键栏时，表格有行由表格收按键
+            };
             Controls.Add(dataGrid1);
             Controls.Add(softKeyControl1);
             KeyUp += Form_view_KeyUp;
