@@ -71,7 +71,7 @@ namespace DataAccess
                     m.MInfo2 = item["pr021_id_unit_w"].ToString() == null ? "kg" : item["pr021_id_unit_w"].ToString();
 
 					num++;
-					Table.Rows.Add(new object[] { num, m.Material_Code, m.Material_Name, m.Position_Name, m.Box_Weight, m.Box_Tare, 0, m.ValidDays, m.SamplingRate, m.BagType, m.MInfo1, m.MInfo2, m.MInfo3, "", "", "" });
+					Table.Rows.Add(new object[] { num, m.Material_Code, m.Material_Name, m.Position_Name, m.Box_Weight, m.Box_Tare, m.WUnit, m.ValidDays, m.SamplingRate, m.BagType, m.MInfo1, m.MInfo2, m.MInfo3, "", "", "" });
                    
                 }
             }
@@ -168,7 +168,7 @@ namespace DataAccess
                     m.Material_Code = item["c102_id_item"] == null ? "" : item["c102_id_item"].ToString();
                     m.Material_Name = item["c102_var_item"] == null ? "" : item["c102_var_item"].ToString();
                     m.Position_Name = item["c102_id_item"] == null ? "" : item["c102_id_item"].ToString();
-                    m.ValidDays = item["c102_id_item"] == null ? "" : item["c102_id_item"].ToString();
+                    m.ValidDays = item["c102_int_expire"] == null ? "" : item["c102_int_expire"].ToString();
 
                     m.SamplingRate = item["c102_int_check_rate"] == null ? "" : item["c102_int_check_rate"].ToString();
                     m.BagType = item["c102_id_pack"] == null ? "" : item["c102_id_pack"].ToString();
@@ -419,7 +419,7 @@ namespace DataAccess
                     m.BagType = item["c102_id_pack"] == null ? "" : item["c102_id_pack"].ToString();
                     m.WUnit = item["c102_id_unit"] == null ? "kg" : item["c102_id_unit"].ToString();
                     m.MLevel = "0";
-                    m.ValidDays = item["c102_id_item"] == null ? "" : item["c102_id_item"].ToString();
+                    m.ValidDays = item["c102_int_expire"] == null ? "" : item["c102_int_expire"].ToString();
                     m.SamplingRate = item["c102_int_check_rate"] == null ? "" : item["c102_int_check_rate"].ToString();
                     m.MInfo1 = "";
                     m.MInfo2 = "";
@@ -451,6 +451,7 @@ namespace DataAccess
                 int num = (data_.data as Newtonsoft.Json.Linq.JArray).Count;
                 // 清空表格
                 SqlCommand myCommand = myConnection.CreateCommand();
+                myCommand.Transaction = myConnection.BeginTransaction();
                 myCommand.CommandText = "select * from material_info";
                 myCommand.ExecuteNonQuery();
                 myCommand.CommandText = "DELETE FROM material_info";
@@ -472,13 +473,14 @@ namespace DataAccess
                     myCommand.Parameters.AddWithValue("@Minfo3", item["c102_var_store"] == null ? "" : item["c102_var_store"].ToString());
                     myCommand.Parameters.AddWithValue("@Minfo4", "");
                     myCommand.Parameters.AddWithValue("@Minfo5", "");
-                    myCommand.Parameters.AddWithValue("@ValidDays", "0");
+                    myCommand.Parameters.AddWithValue("@ValidDays", item["c102_int_expire"] == null ? "0" : item["c102_int_expire"].ToString());
                     myCommand.Parameters.AddWithValue("@MLevel", item["c102_int_level"] == null ? "" : item["c102_int_level"].ToString());
                     myCommand.Parameters.AddWithValue("@SamplingRate", item["c102_int_check_rate"] == null ? "" : item["c102_int_check_rate"].ToString());
                     myCommand.Parameters.AddWithValue("@Bag_Type", item["c102_id_pack"] == null ? "" : item["c102_id_pack"].ToString());
                     myCommand.ExecuteNonQuery();
 
                 }
+                myCommand.Transaction.Commit();
                 return num;
             }
             catch (Exception ex) { Log.WriteLog("material_info.Download", ex.Message); }
