@@ -429,6 +429,10 @@ namespace DataAccess
         public static int updateSecondWeightAppend(MixProces mp, string int_line, decimal netweight, string unit)
         {
             SqlConnection connection = database.NewSqlConnection();
+            if(unit=="g")
+            {
+                netweight = netweight / 1000;
+            }
             decimal MaxNetWeight = 0;
             decimal.TryParse(mp.pr012_var_max_speed, out MaxNetWeight);
             decimal newweight = MaxNetWeight + netweight;
@@ -798,7 +802,7 @@ namespace DataAccess
                     }
                     high_val = Convert.ToDouble(ti.material_weight) - Convert.ToDouble(ti.material_error_neg);
                     if (ti.unit == "0")
-                        high_val *= 1000;
+                        high_val /= 1000;
                     if (high_val > weight_val)
                     {
                         return false;
@@ -915,7 +919,7 @@ namespace DataAccess
                 SqlConnection conn = database.NewSqlConnection();
                 try
                 {
-                    string arg = $"id_qry={"mix_task_info_qry_by_serial"}&serial={InitCommonVars.g_can_Type}&canCode={InitCommonVars.g_can_code}&serial={serial}";
+                    string arg = $"id_qry={"mix_task_info_qry_by_serial"}&canType={InitCommonVars.g_can_Type}&canCode={InitCommonVars.g_can_code}&serial={serial}";
                     string ret = HttpUtils.HttpPost("sys/queryInterface", arg);
                     RetResult reuslt = JsonConvert.DeserializeObject<RetResult>(ret);
                     if (reuslt.int_result != (int)ResultType.succeed)
