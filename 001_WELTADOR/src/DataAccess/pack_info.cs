@@ -405,6 +405,11 @@ namespace DataAccess
 
         public static bool Upload(PackInfo info)
         {
+            return Upload(info, true);
+        }
+
+        private static bool Upload(PackInfo info, bool retry)
+        {
             bool bRet = false;
             try
             {
@@ -452,8 +457,8 @@ namespace DataAccess
             catch (Exception ex)
             {
                 Log.WriteLog("pack_info.Upload", ex.Message);
-                if (ex.Message.IndexOf("超时") > 0)
-                    bRet = Upload(info);
+                if (retry && ex.Message.IndexOf("超时") >= 0)
+                    bRet = Upload(info, false);
             }
             return bRet;
         }
@@ -461,6 +466,11 @@ namespace DataAccess
       
 
         public static bool Upload(SinglePackInfo info)
+        {
+            return Upload(info, true);
+        }
+
+        private static bool Upload(SinglePackInfo info, bool retry)
         {
             bool bRet = false;
             try
@@ -501,8 +511,8 @@ namespace DataAccess
             catch (Exception ex)
             {
                 Log.WriteLog("pack_info.Upload", ex.Message);
-                if (ex.Message.IndexOf("超时") > 0)
-                    bRet = Upload(info);
+                if (retry && ex.Message.IndexOf("超时") > 0)
+                    bRet = Upload(info, false);
             }
             return bRet;
         }
@@ -512,8 +522,10 @@ namespace DataAccess
             ArrayList List = Load("upload = '0'");
             if (List.Count == 0)
                 return true;
+            Hashtable origCodes = new Hashtable();
             foreach (PackInfo Info in List)
             {
+                origCodes[Info] = Info.Container_Code;
                 if (Upload(Info))
                     Info.Upload = "1";
             }
@@ -528,7 +540,7 @@ namespace DataAccess
                     {
                         cmd_child.Parameters.Clear();
                         cmd_child.CommandText = "UPDATE pack_info SET Upload = '1' where Container_Code = @Container_Code ";
-                        cmd_child.Parameters.AddWithValue("@Container_Code", Info.Container_Code ?? "");
+                        cmd_child.Parameters.AddWithValue("@Container_Code", (string)origCodes[Info] ?? "");
                         cmd_child.ExecuteNonQuery();
                     }
                 }
