@@ -235,6 +235,7 @@ namespace DataAccess {
                     pe.pr041_var_unit = dr["pr041_var_unit"].ToString();
                     pe.pr041_used_scacle = dr["pr041_used_scacle"].ToString();
                     pe.pr041_dec_stand = weight_info_m.ChangeDataToD((dr["pr041_dec_stand"].ToString()));
+                    pe.pr041_date_exp = dr["pr041_date_exp"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(dr["pr041_date_exp"]);
                   
                     if (upload(pe))
                     {
