@@ -19,6 +19,7 @@ namespace DataAccess
         {
             int r = -1;
             SqlConnection mysqlcon = database.NewSqlConnection();
+            SqlTransaction tran = null;
             try
             {
                 mysqlcon.Open();
@@ -31,6 +32,8 @@ namespace DataAccess
                 }
                 r = (retResult.data as JArray).Count;
                 SqlCommand mycmd = mysqlcon.CreateCommand();
+                tran = mysqlcon.BeginTransaction();
+                mycmd.Transaction = tran;
                 mycmd.CommandText = "DELETE from prod04";
                 mycmd.ExecuteNonQuery();
                 int i = 0;
@@ -62,9 +65,12 @@ namespace DataAccess
 
                     mycmd.ExecuteNonQuery(); 
                 }
+                tran.Commit();
             }
             catch (Exception ex)
             {
+                r = -1;
+                if (tran != null && tran.Connection != null) tran.Rollback();
                 Log.WriteLog(@"prod04.Download", ex.Message);
             }
             finally
