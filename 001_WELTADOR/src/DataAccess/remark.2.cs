@@ -104,6 +104,7 @@ namespace DataAccess
             catch (Exception ex)
             {
                 Log.WriteLog("remark.Download", ex.Message);
+                return -1;
             }
             finally
             {
