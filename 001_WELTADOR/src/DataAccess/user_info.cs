@@ -204,6 +204,7 @@ namespace DataAccess
         {
             SqlConnection conn = database.NewSqlConnection();
             int num = 0;
+            SqlTransaction tran = null;
             try
             {
                 JArray rows = database.Query(string.Format("id_qry={0}&var_mac={1}&var_ip={2}", "user_qry", database.TerminalCode, LocalIP));
@@ -211,6 +212,8 @@ namespace DataAccess
                     return 0;
                 conn.Open();
                 SqlCommand cmd = conn.CreateCommand();
+                tran = conn.BeginTransaction();
+                cmd.Transaction = tran;
                 cmd.CommandText = "DELETE FROM user_info";
                 cmd.ExecuteNonQuery();
                 foreach (JToken item in rows)
@@ -221,10 +224,18 @@ namespace DataAccess
                         item["password"] == null ? "" : item["password"].ToString()))
                         num++;
                 }
+                tran.Commit();
+                tran = null;
             }
             catch (Exception e)
             {
                 Log.WriteLog("user_info.Download", e.Message);
+                if (tran != null)
+                {
+                    try { tran.Rollback(); }
+                    catch (Exception ex) { Log.WriteLog("user_info.Download", ex.Message); }
+                    num = 0;
+                }
             }
             finally
             {
