@@ -439,7 +439,7 @@ namespace DataAccess
                     #endregion
 
 
-                    string weight_serial = (winfo.material_serial);
+                    string weight_serial = (winfo.weight_serial);
                     cmd = conn.CreateCommand();
                     cmd.CommandText = "SELECT COUNT(*) FROM weight_info_m where Weight_Serial=@Weight_Serial";
                     cmd.Parameters.AddWithValue("@Weight_Serial", weight_serial);
@@ -1274,7 +1274,7 @@ namespace DataAccess
                     dr["Standar_Error_Pos"] = jt["w01_dec_max_w"] == null ? "" : jt["w01_dec_max_w"].ToString();
                     dr["Material_Phase"] = jt["w01_var_phase"] == null ? "" : jt["w01_var_phase"].ToString();
                     // 工艺属性
-                    dr["Material_Prop"] = jt["w01_id_prop"] == null ? "" : jt["w01_id_prop"].ToString();
+                    dr["Process_Prop"] = jt["w01_id_prop"] == null ? "" : jt["w01_id_prop"].ToString();
                     dr["MTFTaskMaterialEid"] = jt["w01_id_pr21"] == null ? "" : jt["w01_id_pr21"].ToString();
                     dr["process_id"] = jt["w01_id_process"] == null ? "" : jt["w01_id_process"].ToString();
                     dr["U_Material_Batch"] = jt["w01_var_item_batch"] == null ? "" : jt["w01_var_item_batch"].ToString();
