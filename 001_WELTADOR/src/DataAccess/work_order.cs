@@ -39,6 +39,8 @@ namespace DataAccess
     /// </summary>
     public class work_order
     {
+        [ThreadStatic]
+        private static bool completeRetrying;
         /// <summary>
         /// 物料称重信息上传接口
         /// </summary>
@@ -281,9 +283,17 @@ namespace DataAccess
             {
                 Log.WriteLog("work_order.Complete", muex.Message);
 
-                if (muex.Message.IndexOf("超时") > 0)
+                if (muex.Message.IndexOf("超时") > 0 && !completeRetrying)
                 {
-                    flag = Complete(Task_Name, Product_Batch, IO_Flag, BatchNo);
+                    completeRetrying = true;
+                    try
+                    {
+                        flag = Complete(Task_Name, Product_Batch, IO_Flag, BatchNo);
+                    }
+                    finally
+                    {
+                        completeRetrying = false;
+                    }
                 }
             }
             return flag;
