@@ -51,7 +51,7 @@ namespace InitGlobalVars
                         Type type = pi != null && pi.CanWrite ? pi.PropertyType : (fi != null ? fi.FieldType : null);
                         if (type == null)
                             continue;
-                        object v = type == typeof(string) ? value?.ToString() : (value == null ? null : Convert.ChangeType(value, type));
+                        object v = type == typeof(string) ? value?.ToString() : (value == null ? null : ConvertTo(value, type));
                         if (pi != null && pi.CanWrite)
                             pi.SetValue(t, v, null);
                         else
@@ -64,6 +64,14 @@ namespace InitGlobalVars
                 list.Add(t);
             }
             return list;
+        }
+
+        private static object ConvertTo(object value, Type type)
+        {
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target.IsEnum)
+                return value is string ? Enum.Parse(target, (string)value, true) : Enum.ToObject(target, Convert.ChangeType(value, Enum.GetUnderlyingType(target)));
+            return Convert.ChangeType(value, target);
         }
     }
 }
