@@ -696,6 +696,7 @@ namespace InitGlobalVars
             catch (Exception ex)
             {
                 WriteLog("StartUpgrade", ex.Message);
+                throw;
             }
         }
 

@@ -34,7 +34,15 @@ namespace WELTADOR.Gui
                     {                 
                         if (Gui.Form_popup.ShowDialog("下载升级文件成功,是否立即进行系统升级?", POPUP_BUTTONS.OKCancel) == DialogResult.Yes)
                         {
-                            InitGlobalVars.InitCommonVars.StartUpgrade(InitGlobalVars.InitCommonVars.MfsDirectory + "upgrade.zip", "");//IP不用
+                            try
+                            {
+                                InitGlobalVars.InitCommonVars.StartUpgrade(InitGlobalVars.InitCommonVars.MfsDirectory + "upgrade.zip", "");//IP不用
+                            }
+                            catch
+                            {
+                                Gui.Form_popup.ShowDialog("系统升级失败,请检查...", POPUP_BUTTONS.OK);
+                                return;
+                            }
                             Application.Exit(); 
                         }
                     }
