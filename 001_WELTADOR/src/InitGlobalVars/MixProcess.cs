@@ -285,14 +285,14 @@ namespace InitGlobalVars
         //获取订单完成量
         public int GetCheckedOrder()
         {
-            if (OrderEnable) return CurrentOrder.Finished;
+            if (OrderEnable && CurrentOrder != null) return CurrentOrder.Finished;
             else return 0;
         }
 
         //获取订单待投量
         public int GetUnchekedOrder()
         {
-            if (OrderEnable) return CurrentOrder.Total - CurrentOrder.Finished;
+            if (OrderEnable && CurrentOrder != null) return CurrentOrder.Total - CurrentOrder.Finished;
             else return 0;
         }
 
@@ -727,7 +727,7 @@ namespace InitGlobalVars
                     }
                 }
                 WeighQty = Convert.ToDouble(t.material_weight) - Convert.ToDouble(t.material_error_neg);
-                if (t.unit == "0") WeighQty = WeighQty * 1000;
+                if (t.unit == "0") TotalQty = TotalQty * 1000;
 
                 //说明结束
                 if ((((t.weigh_mode == 5.ToString() || t.weigh_mode == 6.ToString()) && TotalCnt > 0) ||
