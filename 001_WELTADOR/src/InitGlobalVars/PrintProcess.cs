@@ -92,14 +92,16 @@ namespace InitGlobalVars
 
                         if (g_PackDataArray.Count > 0)
                         {
-                            ProcessPrintData((PackInfo)g_PackDataArray[0], g_PrintReplaceFlag);
-                            g_PackDataArray.Remove((PackInfo)g_PackDataArray[0]);
+                            PackInfo pack = (PackInfo)g_PackDataArray[0];
+                            g_PackDataArray.RemoveAt(0);
+                            ProcessPrintData(pack, g_PrintReplaceFlag);
                             f_work = true;
                         }
                         if (g_BoxDataArray.Count > 0)
                         {
-                            ProcessPrintData((BoxInfo)g_BoxDataArray[0], g_PrintReplaceFlag);
-                            g_BoxDataArray.Remove((BoxInfo)g_BoxDataArray[0]);
+                            BoxInfo box = (BoxInfo)g_BoxDataArray[0];
+                            g_BoxDataArray.RemoveAt(0);
+                            ProcessPrintData(box, g_PrintReplaceFlag);
                             f_work = true;
                         }
 
@@ -109,9 +111,11 @@ namespace InitGlobalVars
                         GetStatus();
                     Thread.Sleep(400);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     Interlocked.Exchange(ref enter_timer_flag, 0);
+                    InitCommonVars.WriteLog("PrintProcess.PrintThread", ex.Message);
+                    Thread.Sleep(400);
                 }
             }
         }
@@ -283,19 +287,25 @@ namespace InitGlobalVars
         {
             while (Interlocked.Exchange(ref enter_timer_flag, 1) == 1)
                 Thread.Sleep(5);
-            List<WeightInfo> wss = new List<WeightInfo>();
-            foreach (object w in list)
+            try
             {
-                wss.Add((WeightInfo)w);
-            }
-            IxteTix.PrtModel model = new IxteTix.PrtModel();
-            model.data = Newtonsoft.Json.JsonConvert.SerializeObject(wss);
-            model.template = "weights";
-            model.pos = count == -1 ? list.Count - 1 : count;
-            model.replace = replace ? "Y" : "N";
+                List<WeightInfo> wss = new List<WeightInfo>();
+                foreach (object w in list)
+                {
+                    wss.Add((WeightInfo)w);
+                }
+                IxteTix.PrtModel model = new IxteTix.PrtModel();
+                model.data = Newtonsoft.Json.JsonConvert.SerializeObject(wss);
+                model.template = "weights";
+                model.pos = count == -1 ? list.Count - 1 : count;
+                model.replace = replace ? "Y" : "N";
 
-            WELTADOR.Gui.Form_scale.formScale.Doprint(Newtonsoft.Json.JsonConvert.SerializeObject(model));
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+                WELTADOR.Gui.Form_scale.formScale.Doprint(Newtonsoft.Json.JsonConvert.SerializeObject(model));
+            }
+            finally
+            {
+                Interlocked.Exchange(ref enter_timer_flag, 0);
+            }
         }
 
         /// <summary>
@@ -833,7 +843,7 @@ namespace InitGlobalVars
                                     }
                                 }
                                 if (!f_del)
-                                    tabledata.Add(w);
+                                    tabledata.Add(Newtonsoft.Json.JsonConvert.DeserializeObject<WeightInfo>(Newtonsoft.Json.JsonConvert.SerializeObject(w)));
                             }
                         }
                     }
@@ -979,7 +989,7 @@ namespace InitGlobalVars
                                     }
                                 }
                                 if (!f_del)
-                                    tabledata.Add(w);
+                                    tabledata.Add(Newtonsoft.Json.JsonConvert.DeserializeObject<WeightInfo>(Newtonsoft.Json.JsonConvert.SerializeObject(w)));
                             }
                         }
                     }
@@ -1357,7 +1367,7 @@ namespace InitGlobalVars
                     else if (str == "M_BACH")
                         str = "批次号:";
                     else if (str == "m_expr")
-                        str = DateTime.Parse(info.Expire).ToString("yyyy-MM-dd");
+                        str = DateTime.Parse(info.Expire.Length == 8 && info.Expire.IndexOf("-") < 0 ? info.Expire.Substring(0, 4) + "-" + info.Expire.Substring(4, 2) + "-" + info.Expire.Substring(6) : info.Expire).ToString("yyyy-MM-dd");
                     else if (str == "M_EXPR")
                         str = "有效期:";
                     else if (str == "e_days")
@@ -2090,7 +2100,7 @@ namespace InitGlobalVars
                     else if (str == "O_USER")
                         str = "检验员:";
                     else if (str == "c_user")
-                        str = WUser;
+                        str = CUser;
                     else if (str == "C_USER")
                         str = "复核员:";
                     else if (str == "p_date")
