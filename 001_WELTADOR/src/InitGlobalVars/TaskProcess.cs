@@ -204,13 +204,13 @@ namespace InitGlobalVars
 					bool is_candump	 = true;
 					if(InitCommonVars.g_PrintLabel == "4")
 					{
-						if(((TaskInfo)TaskInfoArray[col]).material_phase != "" && WeightInfoArray.Count > 0)
+						if(((TaskInfo)TaskInfoArray[col]).material_phase != "" && WeightInfoArray.Count > 0 && ((WeightInfo)WeightInfoArray[WeightInfoArray.Count - 1]).material_phase != "")
 						{
 							if(((WeightInfo)WeightInfoArray[WeightInfoArray.Count - 1]).material_phase.Substring(0,1) != ((TaskInfo)TaskInfoArray[col]).material_phase.Substring(0,1))
 							{
 								for(int i = 0; i < TaskInfoCount; i++)
 								{
-									if(PeiliaoInfoArray[raw,i] == 0 && ((WeightInfo)WeightInfoArray[WeightInfoArray.Count - 1]).material_phase.Substring(0,1) == ((TaskInfo)TaskInfoArray[i]).material_phase.Substring(0,1))
+									if(PeiliaoInfoArray[raw,i] == 0 && ((TaskInfo)TaskInfoArray[i]).material_phase != "" && ((WeightInfo)WeightInfoArray[WeightInfoArray.Count - 1]).material_phase.Substring(0,1) == ((TaskInfo)TaskInfoArray[i]).material_phase.Substring(0,1))
 										is_candump = false;
 								} 
 							}
@@ -395,6 +395,7 @@ namespace InitGlobalVars
 							}
 						}
 					}
+					tmp_col	= TaskInfoCount - 1;
 				}
 			}
 			return false;
@@ -627,10 +628,11 @@ namespace InitGlobalVars
 						int cnt = 0;
 						decimal bag_total = 0;
 						decimal weight_net = 0;
+						ArrayList weight_list = new ArrayList(WeightInfoArray);
 
-						for(int j = 0;j < WeightInfoArray.Count;j++)
+						for(int j = 0;j < weight_list.Count;j++)
 						{
-							WeightInfo weight_sub = (WeightInfo)WeightInfoArray[j];
+							WeightInfo weight_sub = (WeightInfo)weight_list[j];
 							if(weight_sub.MTFTaskMaterialEid == task_sub.MTFTaskMaterialEid && weight_sub.id_num == task_sub.id_num
 								&& weight_sub.product_qry == r.ToString())
 							{
@@ -639,7 +641,7 @@ namespace InitGlobalVars
 								else
 									weight_net+= (decimal)Convert.ToDouble(weight_sub.material_weight);
 								bag_total += (decimal)Convert.ToDouble(weight_sub.BagQty);
-								WeightInfoArray.Remove(weight_sub);
+								weight_list.Remove(weight_sub);
 								j--;
 								cnt++;
 							}
@@ -986,7 +988,7 @@ namespace InitGlobalVars
 					{
 						for(int k = 0; k < TaskInfoCount; k++)
 						{
-							if(((TaskInfo)TaskInfoArray[i]).peifang_code == tmp.peifang_code && PeiliaoInfoArray[j,k] == 0)
+							if(((TaskInfo)TaskInfoArray[k]).peifang_code == tmp.peifang_code && PeiliaoInfoArray[j,k] == 0)
 							{
 								peifang_code = tmp.peifang_code;
 								break;
