@@ -76,7 +76,7 @@ namespace WELTADOR.Api.infra
                                 InitGlobalVars.InitCommonVars.g_recordSaveDays = pkey;
                                 break;
 
-                            case "cfg.check.\u200CpercentageTolerance":
+                            case "cfg.check.percentageTolerance":
                                 InitGlobalVars.InitCommonVars.g_percentageTolerance = pkey;
                                 break;
 
