@@ -30,7 +30,7 @@ namespace WELTADOR.Api.stock
                     {
                         stockDO.reCheckDateTime = CommonUtils.timestamp2DateTimeString(stockDO.reCheckDate.Value);
                     }
-                    stockDO.validDateTime = CommonUtils.timestamp2DateTimeString(stockDO.validDate.Value);
+                    if (stockDO.validDate.HasValue) stockDO.validDateTime = CommonUtils.timestamp2DateTimeString(stockDO.validDate.Value);
                 }
             }
             catch (Exception ex)
