@@ -94,6 +94,7 @@ namespace WELTADOR.DataObject.weighRecord
         {
             get
             {
+                if (!decimalNum.HasValue) return actWeight.ToString();
                 return CommonUtils.PrintActualUnit(actWeight.ToString(), decimalNum.Value);
             }
         }
