@@ -172,6 +172,7 @@ namespace WELTADOR.Gui
                         {
                             if (Form_input.ShowDialog("请输入包数", true, POPUP_BUTTONS.NO) == DialogResult.Yes && Form_input.ReturnString != "")
                             {
+                                if (!InitCommonVars.IsNumber(Form_input.ReturnString)) { Form_popup.ShowDialog("输入包数无效", POPUP_BUTTONS.OK); break; }
                                 Int32 count = (Int32)float.Parse(Form_input.ReturnString);
                                 if (count == 0)
                                 {
@@ -206,7 +207,7 @@ namespace WELTADOR.Gui
                                     if (!InitCommonVars.IsNumber(wt) || (decimal)double.Parse(wt) <= 0)
                                     {
                                         Form_popup.ShowDialog("输入重量无效", POPUP_BUTTONS.OK);
-                                        break;
+                                        return;
                                     }
                                     sumWeight += (decimal)double.Parse(wt);
                                 }
