@@ -323,7 +323,7 @@ namespace WELTADOR.Gui
                         {
                             if (Form_input.ShowDialog("请输入单次标签数量:", true, POPUP_BUTTONS.NO) == DialogResult.Yes
                                 && InitCommonVars.IsNumber(Form_input.ReturnString))
-                                PrintProcess.SetPrintLabelCount(int.Parse(Form_input.ReturnString));
+                                PrintProcess.SetPrintLabelCount((int)float.Parse(Form_input.ReturnString));
                         }
                         else if (g_StoreMode == "入库")
                         {
@@ -508,9 +508,17 @@ namespace WELTADOR.Gui
                                 MaterialInfo.Tag_Flag = "1";
                                 if (g_StoreMode == "盘库")
                                 {
-                                    PrintStoreLabel_2(true);
-                                    ShowWarningLed(WARNLED.LED_BLUE);
-                                    ClearAllInput();
+                                    if (PrintStoreLabel_2(true))
+                                    {
+                                        ShowWarningLed(WARNLED.LED_BLUE);
+                                        ClearAllInput();
+                                    }
+                                    else
+                                    {
+                                        ShowWarningLed(WARNLED.LED_RED);
+                                        log_info.Insert(new LogInfo("仓库管理", string.Format("{0}打印标签失败,{1}", MaterialInfo.Material_Serial, error_tip),
+                                            InitCommonVars.g_Select_User, InitCommonVars.g_Select_Check_User), true, InitCommonVars.g_OnOffLine == "Online" && InitCommonVars.g_OnOffLineFlag);
+                                    }
                                 }
                             }
                         }
@@ -601,8 +609,8 @@ namespace WELTADOR.Gui
                                 if ((ScaleCount == 0 || (SelectMaterialInBill != null && Convert.ToDouble(SelectMaterialInBill.SamplingRate) == 0))
                                     && InitCommonVars.IsNumber(MaterialInfo.Box_Tare) && InitCommonVars.IsNumber(MaterialInfo.Box_Weight))
                                 {
-                                    MaterialInfo.Tare_Weight = ((DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Box_Tare)) * Convert.ToInt32(MaterialInfo.Qty)).ToString();
-                                    MaterialInfo.Net_Weight = ((DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Box_Weight)) * Convert.ToInt32(MaterialInfo.Qty)).ToString();
+                                    MaterialInfo.Tare_Weight = ((DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Box_Tare)) * DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Qty)).ToString();
+                                    MaterialInfo.Net_Weight = ((DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Box_Weight)) * DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Qty)).ToString();
                                     MaterialInfo.Gross_Weight = (DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Tare_Weight) + DataAccess.weight_info_m.ChangeDataToD(MaterialInfo.Net_Weight)).ToString();
                                     MaterialInfo.Tag_Flag = "1";
                                 }
