@@ -386,10 +386,13 @@ namespace WELTADOR.Gui
                                     CheckControlValue(InitGlobalVars.InitCommonVars.g_MixControl5, this.g_MixProcess.CurrentOrder.MixInfo.ControlValue5) &&
                                     CheckControlValue(InitGlobalVars.InitCommonVars.g_MixControl6, this.g_MixProcess.CurrentOrder.MixInfo.ControlValue6))
                                 {
-                                    this.SaveControlInfo();
-                                    this.g_MixProcess.SetChecked();
-                                    if (!this.CheckMixFinished())
-                                        ShowCurrentProcess();
+                                    if (this.SaveControlInfo())
+                                    {
+                                        this.g_MixProcess.SetChecked();
+                                        if (!this.CheckMixFinished())
+                                            ShowCurrentProcess();
+                                    }
+                                    else this.Label8.BackColor = Color.Transparent;     //上传失败,下次计时重试
                                 }
                                 else { 
                                     ShowCurrentProcess();
@@ -413,10 +416,12 @@ namespace WELTADOR.Gui
                                 CheckControlValue(InitGlobalVars.InitCommonVars.g_MixControl5, this.g_MixProcess.CurrentOrder.MixInfo.ControlValue5) &&
                                 CheckControlValue(InitGlobalVars.InitCommonVars.g_MixControl6, this.g_MixProcess.CurrentOrder.MixInfo.ControlValue6))
                             {
-                                this.SaveControlInfo();
-                                this.g_MixProcess.SetChecked();
-                                if (!this.CheckMixFinished())
-                                    ShowCurrentProcess();
+                                if (this.SaveControlInfo())
+                                {
+                                    this.g_MixProcess.SetChecked();
+                                    if (!this.CheckMixFinished())
+                                        ShowCurrentProcess();
+                                }
                             }
                         }
                         bool re_show_flag = false;
@@ -750,6 +755,7 @@ namespace WELTADOR.Gui
                                 this.Form_tmp = new Form_select();
                                 if (this.Form_tmp.ShowDialog() == DialogResult.Yes)
                                 {
+                                    if (g_MixProcess.CurrentOrder != null)
                                     foreach(String serial in g_MixProcess.CurrentOrder.Serials)
                                     {
                                         if (InitGlobalVars.SignerConfig.Get("MixMatchSkip") == "1")
@@ -799,9 +805,9 @@ namespace WELTADOR.Gui
                             this.g_MixProcess.CurrentOrder.MixInfo.material_code == "" &&
                             this.g_MixProcess.CurrentOrder.MixInfo.MixPause == "1")
                         {
-                            if (Form_popup.ShowDialog("是否确认该工艺节点完成?", POPUP_BUTTONS.OKCancel) == System.Windows.Forms.DialogResult.Yes)
+                            if (Form_popup.ShowDialog("是否确认该工艺节点完成?", POPUP_BUTTONS.OKCancel) == System.Windows.Forms.DialogResult.Yes &&
+                                this.SaveControlInfo())
                             {
-                                this.SaveControlInfo();
                                 this.g_MixProcess.SetChecked();
                                 if (!this.CheckMixFinished())
                                     ShowCurrentProcess();
@@ -1687,7 +1693,8 @@ namespace WELTADOR.Gui
                                     TargetTare = double.Parse(tmp.material_tare) / 1000.0;
                                 else if (tmp.unit == "1" && TargetTare > double.Parse(tmp.material_tare))
                                     TargetTare = double.Parse(tmp.material_tare);
-                                TargetNetWeight += double.Parse(tmp.material_weight);
+                                if (tmp.unit == "0") TargetNetWeight += double.Parse(tmp.material_weight) / 1000.0;
+                                else TargetNetWeight += double.Parse(tmp.material_weight);
                             }
                         }
                     }
@@ -1697,14 +1704,16 @@ namespace WELTADOR.Gui
                         {
                             if (tmp.unit == "0") TargetTare += double.Parse(tmp.material_tare) / 1000.0;
                             else TargetTare += double.Parse(tmp.material_tare);
-                            TargetNetWeight += double.Parse(tmp.material_weight);
+                            if (tmp.unit == "0") TargetNetWeight += double.Parse(tmp.material_weight) / 1000.0;
+                            else TargetNetWeight += double.Parse(tmp.material_weight);
                         }
                     }
                     else
                     {
                         if (this.g_MixProcess.CurrentWeightInfo.unit == "0") TargetTare = double.Parse(this.g_MixProcess.CurrentWeightInfo.material_tare) / 1000.0;
                         else TargetTare = double.Parse(this.g_MixProcess.CurrentWeightInfo.material_tare);
-                        TargetNetWeight = double.Parse(this.g_MixProcess.CurrentWeightInfo.material_weight);
+                        if (this.g_MixProcess.CurrentWeightInfo.unit == "0") TargetNetWeight = double.Parse(this.g_MixProcess.CurrentWeightInfo.material_weight) / 1000.0;
+                        else TargetNetWeight = double.Parse(this.g_MixProcess.CurrentWeightInfo.material_weight);
                     }
                     if (InitGlobalVars.InitCommonVars.g_MixWeightMatch == "3")         //修改重量值
                     {
@@ -1750,8 +1759,8 @@ namespace WELTADOR.Gui
                         Form_popup.Show(InitGlobalVars.LANG_ID.FORM_POPUP_MIXWEIGHT_SUCCESS, 0.5);
                         if (!this.g_MixProcess.BatchEnable && !this.g_MixProcess.ContainerEnable)
                         {
-                            MixNetWeight = (TargetNetWeight + TargetTare - TargetNet).ToString();
-                            MixTareWeight = TargetNet.ToString();
+                            MixNetWeight = ((TargetNetWeight + TargetTare - TargetNet) * (this.g_MixProcess.CurrentWeightInfo.unit == "0" ? 1000.0 : 1.0)).ToString();
+                            MixTareWeight = (TargetNet * (this.g_MixProcess.CurrentWeightInfo.unit == "0" ? 1000.0 : 1.0)).ToString();
                         }
                     }
                 }
@@ -2400,6 +2409,7 @@ namespace WELTADOR.Gui
             {
                 if (!check_info.UploadControl(ci) && !check_info.UploadControl(ci))
                 {
+                    g_MixProcess.CheckInfoArray.Remove(ci);
                     if (database.ErrorMessage != "")
                         Form_popup.Show(InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_UPLOADDATA_FAIL) + ":" + database.ErrorMessage, 1.0);
                     else Form_popup.Show(InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_UPLOADDATA_FAIL), 1.0);
