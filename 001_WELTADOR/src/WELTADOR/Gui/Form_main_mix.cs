@@ -290,13 +290,8 @@ namespace WELTADOR.Gui
 		}
 		private void MixStart(string bill_no,string batch)
 		{
-			System.Windows.Forms.DialogResult dr = System.Windows.Forms.DialogResult.Yes;
-
-			if (InitGlobalVars.InitCommonVars.MFS_TEST == 0 && InitGlobalVars.InitCommonVars.g_OperatorLimit == "0")
-			{
-				Form_tmp = new Form_mix_process(bill_no,batch);
-				dr = Form_tmp.ShowDialog();
-			}
+			Form_tmp = new Form_mix_process(bill_no,batch);
+			Form_tmp.ShowDialog();
 		}
 
 		//Method For select Task
