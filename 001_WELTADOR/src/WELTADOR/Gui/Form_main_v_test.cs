@@ -300,8 +300,14 @@ namespace WELTADOR.Gui
                         {
                             if (InitCommonVars.g_InputBatch != "0")
                             {
-                                InitCommonVars.g_TaskTotalBatch = int.Parse(TextBox1.Text);
-                                InitCommonVars.g_TaskSetRate = float.Parse(TextBox2.Text);
+                                int batch; float rate;
+                                if (!int.TryParse(TextBox1.Text, out batch) || !float.TryParse(TextBox2.Text, out rate))
+                                {
+                                    Form_popup.ShowDialog(LANG_ID.FORM_POPUP_INPUTNUMBER_CAPTION, POPUP_BUTTONS.OK, null);
+                                    break;
+                                }
+                                InitCommonVars.g_TaskTotalBatch = batch;
+                                InitCommonVars.g_TaskSetRate = rate;
                                 InitCommonVars.g_ProductBatch = TextBox7.Text;
                                 foreach (TaskInfo taskinfo in InitCommonVars.g_TaskInfoArray)
                                 {
@@ -518,7 +524,7 @@ namespace WELTADOR.Gui
                     if (ComboBox1.Items.Count > 1)
                     {
                         int select_index = ComboBox1.SelectedIndex;
-                        for (int i = select_index; i < ComboBox1.Items.Count; i++)
+                        for (int i = Math.Max(select_index, 0); i < ComboBox1.Items.Count; i++)
                         {
                             if (GetMixTaskName(ComboBox1.Items[i].ToString()) != GetMixTaskName(ComboBox1.Text))
                             {
@@ -1041,8 +1047,8 @@ namespace WELTADOR.Gui
                         return false;
                     }
                 }
-                InitCommonVars.g_TaskSetRate = float.Parse(in_str);
             }
+            InitCommonVars.g_TaskSetRate = float.Parse(in_str);
             return true;
         }
 
