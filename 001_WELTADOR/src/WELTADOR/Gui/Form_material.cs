@@ -322,7 +322,7 @@ namespace WELTADOR.Gui
                     {
                         if (DataAccess.material_info.Download() >= 0)
                         {
-                            DataAccess.material_info.Load(ref this.myDataTable);
+                            DataAccess.material_info.Load_pro_material(ref this.myDataTable, Form_task_temp.task_bill);
                             this.UpdateView(this.myDataTable);
 
                             if (InitGlobalVars.InitCommonVars.g_MfsType == InitGlobalVars.MFS.STORE)
@@ -459,7 +459,7 @@ namespace WELTADOR.Gui
             if (DataAccess.material_info.Update(tInfo))
             {
                 this.EditRow[1] = this.EditData[0].edit;
-                this.EditRow[2] = this.EditData[1].edit;
+                this.EditRow[2] = tInfo.Material_Name;
                 this.EditRow[3] = this.EditData[2].edit;
 
                 this.EditRow[4] = this.EditData[3].edit;
