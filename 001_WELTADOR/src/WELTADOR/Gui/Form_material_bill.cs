@@ -12,6 +12,7 @@ namespace WELTADOR.Gui
         public bool IsBack;
         private DataTable myDataTable = null;
         public DataAccess.MaterialBill SelectMaterialBill = null;
+        private List<DataAccess.MaterialBill> myBillList = new List<DataAccess.MaterialBill>();
 
         public Form_material_bill(bool isBack)
         {
@@ -76,7 +77,7 @@ namespace WELTADOR.Gui
             {
                 if (GetCurrentRow() >= 0)
                 {
-                    SelectMaterialBill = InitGlobalVars.InitCommonVars.g_MaterialBillList[GetCurrentRow()];
+                    SelectMaterialBill = myBillList[GetCurrentRow()];
                     if (SelectMaterialBill.MLevel == "3" || SelectMaterialBill.MLevel == "6")
                     {
                         if (Form_popup.ShowDialog("该物料无需领料,是否确认",POPUP_BUTTONS.OKCancel) != DialogResult.Yes)
@@ -175,7 +176,7 @@ namespace WELTADOR.Gui
             {
                 if (GetCurrentRow() >= 0)
                 {
-                    SelectMaterialBill = InitGlobalVars.InitCommonVars.g_MaterialBillList[GetCurrentRow()];
+                    SelectMaterialBill = myBillList[GetCurrentRow()];
 
                     List<string> serialList = DataAccess.material_inventory.GetMaterialSerial(SelectMaterialBill.Material_Code);
                     if (serialList == null || serialList.Count == 0)
@@ -253,6 +254,7 @@ namespace WELTADOR.Gui
 
         private DataTable GetMaterialBillTable(string filter, bool isBack)
         {
+            myBillList = new List<DataAccess.MaterialBill>();
             if (!isBack)
             {
                 myDataTable = new DataTable();
@@ -298,6 +300,7 @@ namespace WELTADOR.Gui
                     myDataRow[13] = materialBill.Suppliers;
                     myDataRow[14] = materialBill.cata;
                     myDataTable.Rows.Add(myDataRow);
+                    myBillList.Add(materialBill);
                 }
             }
             else
@@ -345,6 +348,7 @@ namespace WELTADOR.Gui
                     else
                         myDataRow[10] = 0;
                     myDataTable.Rows.Add(myDataRow);
+                    myBillList.Add(materialBill);
                 }
             }
 
