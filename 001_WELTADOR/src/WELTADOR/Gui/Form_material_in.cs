@@ -50,6 +50,7 @@ namespace WELTADOR.Gui
 
         public override void Button1_Func()
         {
+            check_flag = false;
 
             UpdateView(GetMaterialBillTable(""));
         }
@@ -74,14 +75,24 @@ namespace WELTADOR.Gui
             }
             return 0;
         }
+        private int GetListIndex(int viewRow)
+        {
+            if (!check_flag) return viewRow;
+            int n = -1;
+            for (int i = 0; i < InitGlobalVars.InitCommonVars.g_MaterialInBillList.Count; i++)
+            {
+                if (InitGlobalVars.InitCommonVars.g_MaterialInBillList[i].Material_Code.IndexOf(cur_item_code) >= 0 && ++n == viewRow) return i;
+            }
+            return -1;
+        }
         public override void Button3_Func()
         {
             if (InitGlobalVars.InitCommonVars.g_MaterialInBillList != null && InitGlobalVars.InitCommonVars.g_MaterialInBillList.Count > 0) {
                 if (GetCurrentRow() < 0) return;
 
-                if (check_flag && GetCurrentRow_item() >= 0)
+                if (check_flag && GetListIndex(GetCurrentRow()) >= 0)
                 {
-                    SelectMaterialInBill = InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow_item()];
+                    SelectMaterialInBill = InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetListIndex(GetCurrentRow())];
                 }
                 if(!check_flag) {
                     SelectMaterialInBill = InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()];
@@ -183,6 +194,7 @@ namespace WELTADOR.Gui
             InitGlobalVars.InitCommonVars.g_MaterialInBillList = materials;
 
 
+            check_flag = false;
             UpdateView(GetMaterialBillTable(""));
         }
         public override void Button6_Func()
@@ -208,17 +220,19 @@ namespace WELTADOR.Gui
                         return;
                     }
 
-                    if (!InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].ValidDays)) 
+                    int idx = GetListIndex(GetCurrentRow());
+                    if (!InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].ValidDays)) 
                     {
                         Form_input.ReturnString = "200";
                         if (Form_input.ShowDialog("输入有效天数", false, POPUP_BUTTONS.NO) == DialogResult.Yes
-                            && InitGlobalVars.InitCommonVars.IsNumber(Form_input.ReturnString)) InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].ValidDays = Form_input.ReturnString;
+                            && InitGlobalVars.InitCommonVars.IsNumber(Form_input.ReturnString)) InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].ValidDays = Form_input.ReturnString;
                     }
+                    if (!InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].ValidDays)) return;
 
-                    InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].MakeDate = res.ToString();
-                    InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].Expire = res.AddDays(int.Parse(InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].ValidDays)).ToString();
-                    myDataTable.Rows[GetCurrentRow()]["生产时间"] = InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].MakeDate;
-                    myDataTable.Rows[GetCurrentRow()]["有效期"] = InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetCurrentRow()].Expire;
+                    InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].MakeDate = res.ToString();
+                    InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].Expire = res.AddDays(int.Parse(InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].ValidDays)).ToString();
+                    myDataTable.Rows[GetCurrentRow()]["生产时间"] = InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].MakeDate;
+                    myDataTable.Rows[GetCurrentRow()]["有效期"] = InitGlobalVars.InitCommonVars.g_MaterialInBillList[idx].Expire;
                     UpdateView();
                 }
             }
@@ -243,6 +257,7 @@ namespace WELTADOR.Gui
                 {
 
                     InitGlobalVars.InitCommonVars.g_MaterialInBillList = materials;
+                    check_flag = false;
                     UpdateView(GetMaterialBillTable(""));
                 }
             }
@@ -262,7 +277,7 @@ namespace WELTADOR.Gui
                 do
                 {
                     DataRow row = this.ViewDataTable.Rows[cur];
-                    SelectMaterialInBill = InitGlobalVars.InitCommonVars.g_MaterialInBillList[cur];
+                    SelectMaterialInBill = InitGlobalVars.InitCommonVars.g_MaterialInBillList[GetListIndex(cur)];
                     if (SelectMaterialInBill.Status == "1")
                     {
                         continue;
@@ -295,7 +310,8 @@ namespace WELTADOR.Gui
                     mi.MUnit = SelectMaterialInBill.MUnit;
                     mi.BagType = SelectMaterialInBill.BagType;
                     mi.Remark = SelectMaterialInBill.BillDetailEid;
-                    mi.Produce_Time = DateTime.Parse(SelectMaterialInBill.MakeDate).ToString("yyyy-MM-dd");
+                    if (!string.IsNullOrEmpty(SelectMaterialInBill.MakeDate))
+                        mi.Produce_Time = DateTime.Parse(SelectMaterialInBill.MakeDate).ToString("yyyy-MM-dd");
                     mi.Weight_Time = DateTime.Now.ToString();
 
                     mi.IO_Flag = "0";
@@ -311,7 +327,7 @@ namespace WELTADOR.Gui
                     //has not in weight
                     if (double.Parse(SelectMaterialInBill.In_Weight) == 0 && double.Parse(SelectMaterialInBill.BagQty) > 0)
                     {
-                        mi.Qty = SelectMaterialInBill.BagQty;
+                        mi.Qty = (weight_info_m.ChangeDataToD(SelectMaterialInBill.BagQty) - weight_info_m.ChangeDataToD(SelectMaterialInBill.Rec_Qty)).ToString();
                         mi.Material_Serial = mi.Weight_Serial = InitGlobalVars.InitCommonVars.GetCurrentSerialNum();
                         if (DataAccess.material_inventory.Upload(mi) > 0)
                         {
@@ -365,7 +381,7 @@ namespace WELTADOR.Gui
                         if (upload_failed) break;
                     }
                     Form_popup.ShowClose();
-                } while (dr == DialogResult.Yes && (++cur) < InitGlobalVars.InitCommonVars.g_MaterialInBillList.Count);
+                } while (dr == DialogResult.Yes && (++cur) < this.ViewDataTable.Rows.Count);
             }
         }
 
