@@ -9,6 +9,8 @@ namespace WELTADOR.Gui {
         //[Out] 出库单数据
         public DataAccess.MaterialOutBill SelectMaterialOutBill = null;
         private DataTable myDataTable = null;
+        //当前视图中各行对应的出库单数据
+        private List<DataAccess.MaterialOutBill> myViewBills = new List<DataAccess.MaterialOutBill>();
         public Form_material_out() {
             AppFormSetSoftKeys(new string[] {
                 "关闭.png",
@@ -62,7 +64,7 @@ namespace WELTADOR.Gui {
                     return;
 
                 if ((Form_popup.ShowDialog("是否确认执行出库操作?", POPUP_BUTTONS.OKCancel) == DialogResult.Yes)) {
-                    SelectMaterialOutBill = InitGlobalVars.InitCommonVars.g_MaterialOutBillList[GetCurrentRow()];
+                    SelectMaterialOutBill = myViewBills[GetCurrentRow()];
                     if (SelectMaterialOutBill.MustFEFO == "0") {
                         DialogResult = DialogResult.Yes;
                         Close();
@@ -165,6 +167,7 @@ namespace WELTADOR.Gui {
         //[In] 物料条码过滤
         private DataTable GetMaterialBillTable(String filter) {
             myDataTable = new DataTable();
+            myViewBills.Clear();
             myDataTable.Columns.Add("编号");
             myDataTable.Columns.Add("完成状态");
             myDataTable.Columns.Add("物料编码");
@@ -198,6 +201,7 @@ namespace WELTADOR.Gui {
                 myDataRow[7] = Double.Parse(stuMio.BagQty);
                 myDataRow[8] = Double.Parse(stuMio.Rec_Qty);
                 myDataTable.Rows.Add(myDataRow);
+                myViewBills.Add(stuMio);
             }
             return myDataTable;
         }
