@@ -584,6 +584,10 @@ namespace WELTADOR.Gui
                     {
                         weigh_weight = "0";
                     }
+                    else if (weightinfo.unit == "0")
+                    {
+                        weigh_weight = (decimal.Parse(weigh_weight) / 1000).ToString();
+                    }
                     TextBox1.Text = "";
                     Label4.Text = "正在称量物料:" + cur_item;
                     String label = findFirstweight();
