@@ -118,8 +118,9 @@ namespace WELTADOR.Gui
                 {
                     UpdateView(myDataTable, 0); // 跳转至底层桶       
                     Form_popup.Show(InitGlobalVars.LANG_ID.FORM_POPUP_POSITIONSTUDY_CAPTION, 1);
-                    for (int i = 0; i < int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total); i++)
+                    for (int i = 0; i < int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total) && i < myDataTable.Rows.Count; i++)
                     {
+                        UpdateView(myDataTable, i);
                         string tw_position = myDataTable.Rows[GetCurrentRow()][1].ToString();   // 获取桶位编号
                         if (InitGlobalVars.InitCommonVars.IsNumber(tw_position) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
                             tw_position = ((int.Parse(tw_position) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
@@ -173,9 +174,13 @@ namespace WELTADOR.Gui
                 {
                     UpdateView(myDataTable, 0); // 跳转至底层桶
                     Form_popup.Show(InitGlobalVars.LANG_ID.FORM_POPUP_POSITIONCHECK_CAPTION, 1);
-                    for (int i = 0; i < int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total); i++)
+                    for (int i = 0; i < int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total) && i < myDataTable.Rows.Count; i++)
                     {
-                        InitGlobalVars.PlcProcess.LineSendCmd(myDataTable.Rows[GetCurrentRow()][1].ToString(), "001"); // PLC提示灯
+                        UpdateView(myDataTable, i);
+                        string tw_position = myDataTable.Rows[GetCurrentRow()][1].ToString();   // 获取桶位编号
+                        if (InitGlobalVars.InitCommonVars.IsNumber(tw_position) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
+                            tw_position = ((int.Parse(tw_position) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
+                        InitGlobalVars.PlcProcess.LineSendCmd(tw_position, "001"); // PLC提示灯
                         DialogResult result = Form_input.ShowDialog(InitGlobalVars.LANG_ID.FORM_INPUT_MATERIALSERIAL_CAPTION, true);
                         if (result == DialogResult.Yes && Form_input.ReturnString != "")
                         {
