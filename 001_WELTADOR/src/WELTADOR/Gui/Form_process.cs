@@ -59,6 +59,10 @@ namespace WELTADOR.Gui
                 case Keys.F3:
                     if (Form_popup.ShowDialog("是否结束当前任务单批次的自定义工艺", POPUP_BUTTONS.OKCancel)== DialogResult.Yes)
                     {
+                        for (int i = 0; i < cus_process.Count; i++)
+                        {
+                            cus_process[i].actualValue = this.panel1.Controls["tb" + i].Text;
+                        }
                         string _connection = JsonConvert.SerializeObject(cus_process);
                         finishProcessInfo(_connection);
                     }
