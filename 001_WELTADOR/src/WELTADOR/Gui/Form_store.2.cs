@@ -157,15 +157,15 @@ namespace WELTADOR.Gui
                         MaterialInfo.Box_Tare = bar.Box_Tare;
                         MaterialInfo.BagType = bar.BagType;
 
-                        if (!InitCommonVars.IsNumber(bar.Box_Weight) || !InitCommonVars.IsNumber(bar.Box_Tare))
+                        if (!InitCommonVars.IsNumber(MaterialInfo.Box_Weight) || !InitCommonVars.IsNumber(MaterialInfo.Box_Tare))
                         {
-                            bar.Box_Tare = bar.Box_Weight = "0";
+                            MaterialInfo.Box_Tare = MaterialInfo.Box_Weight = "0";
                         }
                                                 
                         if (ScaleCount==0 || (InitCommonVars.IsNumber(bar.SamplingRate) && Double.Parse(bar.SamplingRate) == 0))
                         {
-                            MaterialInfo.Net_Weight = InitCommonVars.ConvertWeight(bar.Box_Weight, "kg", ScaleUnit).ToString();
-                            MaterialInfo.Tare_Weight = InitCommonVars.ConvertWeight(bar.Box_Tare, "kg", ScaleUnit).ToString();
+                            MaterialInfo.Net_Weight = InitCommonVars.ConvertWeight(MaterialInfo.Box_Weight, "kg", ScaleUnit).ToString();
+                            MaterialInfo.Tare_Weight = InitCommonVars.ConvertWeight(MaterialInfo.Box_Tare, "kg", ScaleUnit).ToString();
                             MaterialInfo.Gross_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Net_Weight) + weight_info_m.ChangeDataToD(MaterialInfo.Tare_Weight)).ToString();
                             MaterialInfo.MUnit = InitCommonVars.ConvertUnit(ScaleUnit);
 
@@ -382,8 +382,8 @@ namespace WELTADOR.Gui
                 {
                     Form_popup.Show("无法执行该操作:" + database.ErrorMessage, 3);
                 }
-
-                material_in.Upload = "1";
+                else
+                    material_in.Upload = "1";
                 if (!material_inventory.Insert(material_in))
                 {
                     if (!material_inventory.Insert(material_in))
