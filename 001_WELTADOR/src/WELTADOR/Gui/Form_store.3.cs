@@ -247,7 +247,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK);
                     return false;
                 }
-                else if (string.IsNullOrEmpty(mis.Position_Name) && string.Compare(mis.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                else if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && string.Compare(mis.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
@@ -520,7 +520,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK);
                     return false;
                 }
-                else if (string.IsNullOrEmpty(mis.Position_Name) && string.Compare(mis.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                else if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && string.Compare(mis.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
