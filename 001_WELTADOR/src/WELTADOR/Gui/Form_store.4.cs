@@ -38,7 +38,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                else if (String.IsNullOrEmpty(temp_state.Position_Name) && String.Compare(temp_state.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
+                else if (!String.IsNullOrEmpty(this.MaterialInfo.Position_Name) && String.Compare(temp_state.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
