@@ -72,7 +72,7 @@ namespace WELTADOR.Gui
                         return false;
                     }
                     //出库的物料的货位需要与到达的货位一致,否则报错.
-                    if (String.IsNullOrEmpty(ms.Position_Name) && String.Compare(ms.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
+                    if (!String.IsNullOrEmpty(this.MaterialInfo.Position_Name) && String.Compare(ms.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
                     {
                         Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                         return false;
@@ -401,7 +401,7 @@ namespace WELTADOR.Gui
                     return false;
                 }
                 //出库的物料的货位需要与到达的货位一致,否则报错.
-                if (String.IsNullOrEmpty(ms.Position_Name) && String.Compare(ms.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
+                if (!String.IsNullOrEmpty(this.MaterialInfo.Position_Name) && String.Compare(ms.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
@@ -572,7 +572,7 @@ namespace WELTADOR.Gui
                     return false;
                 }
                 //出库的物料的货位需要与到达的货位一致,否则报错.
-                if (String.IsNullOrEmpty(ms.Position_Name) && String.Compare(ms.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
+                if (!String.IsNullOrEmpty(this.MaterialInfo.Position_Name) && String.Compare(ms.Position_Name, this.MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
