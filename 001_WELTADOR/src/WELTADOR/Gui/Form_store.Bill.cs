@@ -252,7 +252,7 @@ namespace WELTADOR.Gui
                         if (SelectMaterialInBill.InStockType == "4")
                         {
                             TextBox2.Text = SelectMaterialInBill.Material_Name;
-                            return;
+                            continue;
                         }
 
                         //物料基本信息
