@@ -41,7 +41,7 @@ namespace WELTADOR.Gui
                     return false;
                 }
 
-                if (string.IsNullOrEmpty(TmpMaterialInfo_state.Position_Name) && string.Compare(TmpMaterialInfo_state.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && string.Compare(TmpMaterialInfo_state.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
@@ -100,7 +100,7 @@ namespace WELTADOR.Gui
                     return false;
                 }
 
-                if (string.IsNullOrEmpty(TmpMaterialInfo_state.Position_Name) && string.Compare(TmpMaterialInfo_state.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && string.Compare(TmpMaterialInfo_state.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
@@ -110,7 +110,9 @@ namespace WELTADOR.Gui
                 UpdateCurrentMaterialInfo(TmpMaterialInfo_state);
                 UpdateAllInput();
 
-                if (InitGlobalVars.InitCommonVars.g_OffPackageType != "0" && ScaleCount != 0)
+                if (InitGlobalVars.InitCommonVars.g_OffPackageType != "0" && ScaleCount != 0
+                    && InitGlobalVars.InitCommonVars.IsNumber(MaterialInfo.Box_Weight) && (double.Parse(MaterialInfo.Box_Weight) > 0)
+                    && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_PackageError))
                 {
                     if (InitGlobalVars.InitCommonVars.IsNumber(MaterialInfo.Box_Weight) && (double.Parse(MaterialInfo.Box_Weight) > 0)
                         && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_PackageError))
@@ -273,7 +275,7 @@ namespace WELTADOR.Gui
                     #endregion
                 }
 
-                if ((CheckWeight <= 0) || (CheckWeight == 0 && FirstStoreIn))
+                if ((CheckWeight < 0) || (CheckWeight == 0 && FirstStoreIn))
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_NETWEIGHT_NEG) + InitGlobalVars.LangString.Get(InitGlobalVars.LANG_ID.FORM_POPUP_PRINTUNABLE_CAPTION), POPUP_BUTTONS.OK);
                     error_tip = "净重为负值";
@@ -292,6 +294,7 @@ namespace WELTADOR.Gui
 
                         if (Form_tmp.ShowDialog() == DialogResult.Yes)
                         {
+                            Form_select ReasonForm = (Form_select)Form_tmp;
                             if (InitGlobalVars.SignerConfig.Get("InventoryCheck") == "1")
                             {
                                 Form_tmp = new Form_select();
@@ -303,7 +306,7 @@ namespace WELTADOR.Gui
                                             InitGlobalVars.InitCommonVars.g_Select_User, InitGlobalVars.InitCommonVars.g_Select_Check_User),
                                             true, (InitGlobalVars.InitCommonVars.g_OnOffLine == "Online") && InitGlobalVars.InitCommonVars.g_OnOffLineFlag);
                             }
-                            MaterialInfo.Remark = ((Form_select)Form_tmp).SelectString1;
+                            MaterialInfo.Remark = ReasonForm.SelectString1;
                         }
                     }
                     #endregion
