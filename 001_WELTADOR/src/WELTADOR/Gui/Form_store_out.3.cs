@@ -98,11 +98,11 @@ namespace WELTADOR.Gui
 						MaterialInfo.Box_Tare = material.Box_Tare;
 						MaterialInfo.BagType = material.BagType;
                         if (!InitGlobalVars.InitCommonVars.IsNumber(material.Box_Weight) || !InitGlobalVars.InitCommonVars.IsNumber(material.Box_Tare)) 
-                            material.Box_Tare = material.Box_Weight = "0";
+                            MaterialInfo.Box_Tare = MaterialInfo.Box_Weight = "0";
                         if (ScaleCount == 0 || (InitGlobalVars.InitCommonVars.IsNumber(material.SamplingRate) && Double.Parse(material.SamplingRate) == 0))
                         {
-                            MaterialInfo.Net_Weight = InitGlobalVars.InitCommonVars.ConvertWeight(material.Box_Weight, "kg", ScaleUnit).ToString();
-                            MaterialInfo.Tare_Weight = InitGlobalVars.InitCommonVars.ConvertWeight(material.Box_Tare, "kg", ScaleUnit).ToString();
+                            MaterialInfo.Net_Weight = InitGlobalVars.InitCommonVars.ConvertWeight(MaterialInfo.Box_Weight, "kg", ScaleUnit).ToString();
+                            MaterialInfo.Tare_Weight = InitGlobalVars.InitCommonVars.ConvertWeight(MaterialInfo.Box_Tare, "kg", ScaleUnit).ToString();
                             MaterialInfo.Gross_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Net_Weight) + weight_info_m.ChangeDataToD(MaterialInfo.Tare_Weight)).ToString();
                             MaterialInfo.MUnit = InitGlobalVars.InitCommonVars.ConvertUnit(ScaleUnit);
                         }
@@ -260,7 +260,7 @@ namespace WELTADOR.Gui
                     Form_popup.Show("无法执行该操作:" + database.ErrorMessage, 3);
                 }
 
-                material_in.Upload = "1";
+                if (result == AccessResult.SUCCESS) material_in.Upload = "1";
                 if (!material_inventory.Insert(material_in))
                     if (!material_inventory.Insert(material_in))
                     {
