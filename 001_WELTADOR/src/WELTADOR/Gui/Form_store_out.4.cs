@@ -63,7 +63,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                if (string.IsNullOrEmpty(l_MaterialPositonInfo.Position_Name) && string.Compare(l_MaterialPositonInfo.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && string.Compare(l_MaterialPositonInfo.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK, null);
                     return false;
@@ -305,7 +305,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                else if (string.IsNullOrEmpty(l_MaterialPositonInfo.Position_Name) && string.Compare(l_MaterialPositonInfo.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                else if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && string.Compare(l_MaterialPositonInfo.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK, null);
                     return false;
