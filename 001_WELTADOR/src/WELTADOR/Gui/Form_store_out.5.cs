@@ -42,7 +42,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK);
                     return false;
                 }
-                if (string.IsNullOrEmpty(tmp_MaterialArchives.Position_Name) && String.Compare(tmp_MaterialArchives.Position_Name, MaterialInfo.Position_Name, true) != 0)
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && String.Compare(tmp_MaterialArchives.Position_Name, MaterialInfo.Position_Name, true) != 0)
                 {
                     Form_popup.ShowDialog(LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
