@@ -40,7 +40,7 @@ namespace WELTADOR.Gui
             if (nCheckBarcodeRet == 2)
             {
                 DataAccess.MaterialInventoryState material_store_1 = DataAccess.material_inventory.GetState(MaterialInfo.Material_Serial);
-                if (InitGlobalVars.InitCommonVars.g_MaterialBillList != null && InitGlobalVars.InitCommonVars.g_MaterialBillList.Count > 0 && InitGlobalVars.InitCommonVars.g_MaterialBillList.Where(f => f.Material_Code == material_store_1.Material_Code).Count() == 1)
+                if (material_store_1 != null && InitGlobalVars.InitCommonVars.g_MaterialBillList != null && InitGlobalVars.InitCommonVars.g_MaterialBillList.Count > 0 && InitGlobalVars.InitCommonVars.g_MaterialBillList.Where(f => f.Material_Code == material_store_1.Material_Code).Count() == 1)
                 {
                    
                     foreach (DataAccess.MaterialBill MaterialBill in InitGlobalVars.InitCommonVars.g_MaterialBillList)
@@ -58,7 +58,7 @@ namespace WELTADOR.Gui
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                if (string.IsNullOrEmpty(material_store_1.Position_Name) && (String.Compare(material_store_1.Position_Name,MaterialInfo.Position_Name,true) != 0))
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && (String.Compare(material_store_1.Position_Name,MaterialInfo.Position_Name,true) != 0))
                 {
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
@@ -332,7 +332,7 @@ namespace WELTADOR.Gui
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                if (string.IsNullOrEmpty(material_store_1.Position_Name) && (String.Compare(material_store_1.Position_Name,MaterialInfo.Position_Name,true) != 0))
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && (String.Compare(material_store_1.Position_Name,MaterialInfo.Position_Name,true) != 0))
                 {
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
@@ -447,7 +447,7 @@ namespace WELTADOR.Gui
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                if (string.IsNullOrEmpty(material_store_1.Position_Name) && (String.Compare(material_store_1.Position_Name, MaterialInfo.Position_Name, true) != 0))
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && (String.Compare(material_store_1.Position_Name, MaterialInfo.Position_Name, true) != 0))
                 {
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
@@ -519,7 +519,7 @@ namespace WELTADOR.Gui
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
                 }
-                if (string.IsNullOrEmpty(material_store_1.Position_Name) && (String.Compare(material_store_1.Position_Name, MaterialInfo.Position_Name, true) != 0))
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && (String.Compare(material_store_1.Position_Name, MaterialInfo.Position_Name, true) != 0))
                 {
                     Gui.Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, Gui.POPUP_BUTTONS.OK, null);
                     return false;
