@@ -27,7 +27,7 @@ namespace WELTADOR.Gui
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_NOMATERIAL_CAPTION, POPUP_BUTTONS.OK);
                     return false;
                 }
-                if (string.IsNullOrEmpty(tmp_info.Position_Name) && (String.Compare(tmp_info.Position_Name, MaterialInfo.Position_Name, true) != 0))
+                if (!string.IsNullOrEmpty(MaterialInfo.Position_Name) && (String.Compare(tmp_info.Position_Name, MaterialInfo.Position_Name, true) != 0))
                 {
                     Form_popup.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_MATERIALMISMATCH_CAPTION, POPUP_BUTTONS.OK);
                     return false;
@@ -129,6 +129,7 @@ namespace WELTADOR.Gui
                         Form_tmp = new Form_select(tmp_array, "盘盈盘亏理由");
                         if (Form_tmp.ShowDialog() == DialogResult.Yes)
                         {
+                            var tmp_reason_form = (Form_select)Form_tmp;
                             if (InitGlobalVars.SignerConfig.Get("InventoryCheck") == "1")
                             {
                                 Form_tmp = new Form_select();
@@ -138,7 +139,7 @@ namespace WELTADOR.Gui
                                     InitGlobalVars.InitCommonVars.g_Select_User, InitGlobalVars.InitCommonVars.g_Select_Check_User)
                                     , true, InitGlobalVars.InitCommonVars.g_OnOffLine == "Online" && InitGlobalVars.InitCommonVars.g_OnOffLineFlag);
                             }
-                            MaterialInfo.Remark = ((Form_select)Form_tmp).SelectString1;
+                            MaterialInfo.Remark = tmp_reason_form.SelectString1;
                         }
                     }
                 }
