@@ -229,8 +229,9 @@ namespace WELTADOR.Gui
                 case Keys.F11:
                     if (e.Control)//控制批量打印标签数量
                     {
-                        if (Form_input.ShowDialog("请输入单次标签数量:", true, POPUP_BUTTONS.NO) == DialogResult.Yes && InitCommonVars.IsNumber(Form_input.ReturnString))
-                            PrintProcess.SetPrintLabelCount(int.Parse(Form_input.ReturnString));
+                        int labelCount;
+                        if (Form_input.ShowDialog("请输入单次标签数量:", true, POPUP_BUTTONS.NO) == DialogResult.Yes && InitCommonVars.IsNumber(Form_input.ReturnString) && int.TryParse(Form_input.ReturnString, out labelCount))
+                            PrintProcess.SetPrintLabelCount(labelCount);
                     }
                     else if (g_StoreMode == "入库")
                     {
@@ -465,8 +466,8 @@ namespace WELTADOR.Gui
                             if ((ScaleCount == 0 || (SelectMaterialInBill != null && double.Parse(SelectMaterialInBill.SamplingRate) == 0)) &&
                                 InitCommonVars.IsNumber(MaterialInfo.Box_Tare) && InitCommonVars.IsNumber(MaterialInfo.Box_Weight))
                             {
-                                MaterialInfo.Tare_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Box_Tare) * int.Parse(MaterialInfo.Qty)).ToString();
-                                MaterialInfo.Net_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Box_Weight) * int.Parse(MaterialInfo.Qty)).ToString();
+                                MaterialInfo.Tare_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Box_Tare) * weight_info_m.ChangeDataToD(MaterialInfo.Qty)).ToString();
+                                MaterialInfo.Net_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Box_Weight) * weight_info_m.ChangeDataToD(MaterialInfo.Qty)).ToString();
                                 MaterialInfo.Gross_Weight = (weight_info_m.ChangeDataToD(MaterialInfo.Tare_Weight) + weight_info_m.ChangeDataToD(MaterialInfo.Net_Weight)).ToString();
                                 MaterialInfo.Tag_Flag = "1";
                             }
