@@ -44,7 +44,8 @@ namespace WELTADOR.Gui
                     Label21.Width = progress_width;
                 }
 
-                if (InitGlobalVars.InitCommonVars.g_HideWeight == "3" || InitGlobalVars.InitCommonVars.g_HideWeight == "4")
+                if ((InitGlobalVars.InitCommonVars.g_HideWeight == "3" || InitGlobalVars.InitCommonVars.g_HideWeight == "4") &&
+                    InitGlobalVars.InitCommonVars.IsNumber(weight))
                 {
                     k = (int)(100.0f * Double.Parse(weight) / Double.Parse(InitGlobalVars.InitCommonVars.g_MaterialWeight));
                     InitGlobalVars.InitCommonVars.g_HideWeightValue = k.ToString() + "%";
