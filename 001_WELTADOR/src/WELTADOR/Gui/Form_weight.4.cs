@@ -93,7 +93,7 @@ namespace WELTADOR.Gui
                 }
                 if (InitCommonVars.g_offset == "1" || InitCommonVars.g_offset == "3")   //取配方偏差正负控制
                 {
-                    if (g_TaskProcess.CurrentTaskData.material_error_pos != null && float.Parse(g_TaskProcess.CurrentTaskData.material_error_pos) == 0)    //偏差为0,"例,配方偏差为0时,使用按每秤最小单位值"
+                    if (g_TaskProcess.CurrentTaskData.material_error_pos == null || float.Parse(g_TaskProcess.CurrentTaskData.material_error_pos) == 0)    //偏差为0,"例,配方偏差为0时,使用按每秤最小单位值"
                     {
                         InitCommonVars.g_MaterialErrorPos = GetScaleIncrement(GetActiveScaleNo()).ToString();
                     }   //原语句注释:根据每秤精度显示3/5/10
@@ -119,7 +119,7 @@ namespace WELTADOR.Gui
                 }
                 if (InitCommonVars.g_offset == "2" || InitCommonVars.g_offset == "3")
                 {
-                    if (g_TaskProcess.CurrentTaskData.material_error_neg != null && float.Parse(g_TaskProcess.CurrentTaskData.material_error_neg) == 0)
+                    if (g_TaskProcess.CurrentTaskData.material_error_neg == null || float.Parse(g_TaskProcess.CurrentTaskData.material_error_neg) == 0)
                     {
                         InitCommonVars.g_MaterialErrorNeg = GetScaleIncrement(GetActiveScaleNo()).ToString();
                     }   //原语句注释:根据每秤精度显示3/5/10
