@@ -309,7 +309,7 @@ namespace WELTADOR.Gui
                                 Form_popup.Show("剩余库存已小于称量重量,请注意", 1);
                             }
 
-                            MaterialStateList.Add(msInfo);
+                            if (!change_package_flag) MaterialStateList.Add(msInfo);
                         }
                         else
                         {
