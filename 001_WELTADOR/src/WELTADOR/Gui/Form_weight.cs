@@ -228,7 +228,7 @@ namespace WELTADOR.Gui
                         DataAccess.process_info.Clear(g_ProcessId);
                         this.DialogResult = DialogResult.No;
                         Close();
-                        break;
+                        return;
                     }
                 }
             }
