@@ -101,7 +101,7 @@ namespace WELTADOR.Gui
                 return;
             if (x < 50 || x > 100)
                 return;
-            if (y < 32 || y > tasks.Count * 32)
+            if (y < 32 || y > (tasks.Count + 1) * 32)
                 return;
             myDataTable.Rows[select_row][1] = myDataTable.Rows[select_row][1].ToString() == "√" ? "" : "√";
             tasks[select_row].material_batch = tasks[select_row].material_batch == "1" ? "" : "1";
