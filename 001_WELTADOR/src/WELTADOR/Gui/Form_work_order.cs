@@ -10,6 +10,7 @@ namespace WELTADOR.Gui
     {
         private DataTable myDataTable=null;
         private List<DataAccess.WorkOrder> myWorkOrder=null;
+        private List<DataAccess.WorkOrder> myShownOrders = new List<DataAccess.WorkOrder>();
         public DataAccess.WorkOrder SelectWorkOrder = null;
 
         public Form_work_order(List<DataAccess.WorkOrder> orders)
@@ -53,7 +54,7 @@ namespace WELTADOR.Gui
             {
                 if (GetCurrentRow() >= 0)
                 {
-                    SelectWorkOrder = myWorkOrder[GetCurrentRow()];
+                    SelectWorkOrder = myShownOrders[GetCurrentRow()];
                     DialogResult = DialogResult.Yes;
                     this.Close();
                 }
@@ -63,6 +64,7 @@ namespace WELTADOR.Gui
         private DataTable GetWorkOrderTable(string filter)
         {
             myDataTable = new DataTable();
+            myShownOrders = new List<DataAccess.WorkOrder>();
             myDataTable.Columns.Add("编号");
             myDataTable.Columns.Add("物料编码");
             myDataTable.Columns.Add("物料名称");
@@ -83,6 +85,7 @@ namespace WELTADOR.Gui
                 myDataRow[3] = workorder.Product_Batch;
                 myDataRow[4] = workorder.WorkStatus;
                 myDataTable.Rows.Add(myDataRow);
+                myShownOrders.Add(workorder);
                 index++;
             }
 
