@@ -52,6 +52,8 @@ namespace WELTADOR.Gui
         public GuiBaseForm()
         {
             SystemEvents.SessionEnding += new SessionEndingEventHandler(SystemEvents_SessionEnding);
+            FormClosed += (s, e) => SystemEvents.SessionEnding -= SystemEvents_SessionEnding;
+            VisibleChanged += (s, e) => { if (Visible) { SystemEvents.SessionEnding -= SystemEvents_SessionEnding; SystemEvents.SessionEnding += SystemEvents_SessionEnding; } };
             Load += GuiBaseForm_Load;
             KeyUp += GuiBaseForm_KeyUp;
             Form_popup.RestoreFocusOnClose(this);
@@ -495,7 +497,7 @@ namespace WELTADOR.Gui
         {
             int val = 0;
             double de = GetScaleIncrement(GetActiveScaleNo());
-            if (de < 0)
+            if (de > 0 && de < 1)
                 val = de.ToString().Length - 2;
             return Math.Round(weight, val);
         }
