@@ -369,15 +369,16 @@ namespace WELTADOR.Gui
                 return;
             SetRemoteOutput(outputByte, true);
             Form_popup.Show("输出IO已输出,等待输入信号...");
-            while (true)
+            int cnt = 100;
+            while (cnt-- > 0)
             {
                 if (GetRemoteInput(inputByte))
                 {
-                    SetRemoteOutput(outputByte, false);
                     break;
                 }
                 Thread.Sleep(100);
             }
+            SetRemoteOutput(outputByte, false);
             Form_popup.Show("输入信号,关闭输出IO", 0.1);
         }
     }
