@@ -12,6 +12,7 @@ namespace WELTADOR.Gui
 
         private System.Data.DataTable myDataTable = null;
         private List<DataAccess.TaskInfo> TaskDetailList = null;
+        private List<DataAccess.TaskInfo> TaskDetailRows = new List<DataAccess.TaskInfo>();
         private List<DataAccess.TaskHead> TaskHeadList = null;
 
         public Form_task_download(List<DataAccess.TaskInfo> details)
@@ -96,7 +97,7 @@ namespace WELTADOR.Gui
             {
                 if (Form_popup.ShowDialog("是否确认下载该物料配料信息?", POPUP_BUTTONS.OKCancel) == DialogResult.Yes)
                 {
-                    DataAccess.TaskInfo task = TaskDetailList[GetCurrentRow()];
+                    DataAccess.TaskInfo task = TaskDetailRows[GetCurrentRow()];
                     ArrayList a = DataAccess.task_info.Load(task.task_id, 0);
                     if(a != null && a.Count > 0)
                     {
@@ -131,6 +132,7 @@ namespace WELTADOR.Gui
         private DataTable GetTaskDetailTable(string filter)
         {
             myDataTable = new DataTable();
+            TaskDetailRows = new List<DataAccess.TaskInfo>();
             myDataTable.Columns.Add("编号");
             myDataTable.Columns.Add("物料编码");
             myDataTable.Columns.Add("物料名称");
@@ -151,6 +153,7 @@ namespace WELTADOR.Gui
                 temp[4] = task.material_error_pos;
                 temp[5] = task.material_error_neg;
                 myDataTable.Rows.Add(temp);
+                TaskDetailRows.Add(task);
             }
             return myDataTable;
         }
