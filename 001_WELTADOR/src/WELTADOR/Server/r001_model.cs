@@ -58,6 +58,7 @@ namespace WELTADOR.Server
             catch (Exception ex)
             {
                 DataAccess.Log.WriteLog("remark.Download", ex.Message);
+                return -1;
 
 
             }
