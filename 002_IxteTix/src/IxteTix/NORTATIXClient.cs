@@ -13,6 +13,7 @@ namespace IxteTix
     {
         private int enter_timer_flag_io = 0;
         private int enter_timer_flag_prt = 0;
+        private int _connecting = 0;
         private Socket _newclient;
 
         private Socket _newclient_prt;
@@ -35,10 +36,6 @@ namespace IxteTix
         {
             try
             {
-            }
-            catch (Exception ex)
-            {
-            }
             bool blockingState = _newclient.Blocking;
             
             bool part1 = _newclient.Poll(1000, SelectMode.SelectRead);
@@ -46,22 +43,45 @@ namespace IxteTix
             bool part3 = (_newclient.Connected);
             if ((part1 && part2) || !part3)
             {
-                if (!_newclient.Connected)
+                if (!_newclient.Connected && Interlocked.Exchange(ref _connecting, 1) == 0)
                 {
 
                     Console.WriteLine("Socket reconnect.....");
-                    _newclient.BeginConnect(IPAddress.Parse(_ip), _port, new AsyncCallback(reconnect), null);
+                    _newclient.Close();
+                    _newclient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                    _newclient.ReceiveTimeout = 3000;
+                    _newclient.SendTimeout = 3000;
+                    try
+                    {
+                        _newclient.BeginConnect(ie, new AsyncCallback(reconnect), null);
+                    }
+                    catch (Exception ex)
+                    {
+                        Interlocked.Exchange(ref _connecting, 0);
+                    }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
             }
         }
 
         private void reconnect(IAsyncResult ar)
         {
-            if (_newclient.Connected == false)
+            try
+            {
+                _newclient.EndConnect(ar);
+            }
+            catch (Exception ex)
+            {
+                Logs.WriteLog("reconnent error:" + ex.Message);
+            }
+            Interlocked.Exchange(ref _connecting, 0);
+            if (_newclient.Connected)
             {
                 try
                 {
-                    _newclient.BeginConnect(IPAddress.Parse(_ip), _port, new AsyncCallback(reconnect), null);
                     getScaleCount();
                 }
 		        catch (SocketException ex)  
@@ -217,7 +237,7 @@ namespace IxteTix
         {
             if (scaleno == -1)
             {
-                scaleno = _currentscale;
+                scaleno = _currentscale - 1;
             }
             return sendRequest("SCALE;" + (scaleno+1).ToString()+ ";setweistd;" + weight.ToString());
         }
@@ -231,7 +251,7 @@ namespace IxteTix
         {
             if (scaleno == -1)
             {
-                scaleno = _currentscale > scaleNames.Count() ? 1 : _currentscale;
+                scaleno = (_currentscale > scaleNames.Count() ? 1 : _currentscale) - 1;
             }
             return sendRequest("SCALE;" + (scaleno+1).ToString()+";setstd;" + std);
         }
@@ -311,7 +331,7 @@ namespace IxteTix
         {
             if ((scaleno == null) || (scaleno == -1))
             {
-                scaleno = _currentscale > scaleNames.Count() ? 1 : _currentscale;
+                scaleno = scaleNames != null && _currentscale > scaleNames.Count() ? 1 : _currentscale;
             }
             string err = "";
             reconnects();
@@ -512,6 +532,16 @@ namespace IxteTix
         {
             string err = "0";
             string tmpdata = "";
+            int timeout = 0;
+            while (Interlocked.Exchange(ref enter_timer_flag_io, 1) != 0)
+            {
+                Thread.Sleep(50);
+                timeout++;
+                if (timeout > 40)
+                {
+                    return err;
+                }
+            }
 
             try
             {
@@ -536,7 +566,7 @@ namespace IxteTix
         {
             if ((scaleno == null) || (scaleno == -1))
             {
-                scaleno = _currentscale > scaleNames.Count() ? 1 : _currentscale;
+                scaleno = scaleNames != null && _currentscale > scaleNames.Count() ? 1 : _currentscale;
             }
             string err = "";
             reconnects();
@@ -547,7 +577,6 @@ namespace IxteTix
                 timeout++;
                 if (timeout > 40)
                 {
-                    Interlocked.Exchange(ref enter_timer_flag_io, 0);
                     return -1;
                 }
             }
@@ -679,7 +708,7 @@ namespace IxteTix
         private bool sendRequest(string req)
         {
             int timeout = 0;
-            while (Interlocked.Exchange(ref enter_timer_flag_io, 1) != 0 && !req.Contains("tare") )
+            while (Interlocked.Exchange(ref enter_timer_flag_io, 1) != 0)
             {
                 Thread.Sleep(50);
                 timeout++;
@@ -819,9 +848,9 @@ namespace IxteTix
             {
                 Thread.Sleep(50);
                 timeout++;
-                if (timeout > 20)
+                if (timeout > 140)
                 {
-                    break;
+                    return;
                 }
             }
             issuccess = sendPrint("Print;" + tmpstr);
