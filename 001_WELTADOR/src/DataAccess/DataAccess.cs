@@ -64,10 +64,10 @@ namespace DataAccess
     /// </summary>
     public enum AccessResult
     {
-        SUCCESS = 0,
-        FAIL,
-        TIMEOUT,
-        LOCK
+        SUCCESS = 1,
+        FAIL = 0,
+        TIMEOUT = -1,
+        LOCK = -2
     }
 
     /// <summary>
