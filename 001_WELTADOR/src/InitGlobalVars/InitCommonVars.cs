@@ -321,7 +321,7 @@ namespace InitGlobalVars
         public static ArrayList g_WeightCheckArray = new ArrayList();
         public static ArrayList g_CheckInfoArray = new ArrayList();
         public static ArrayList g_MixTaskInfoArray = new ArrayList();
-        public static string[] g_MixControlValue = new string[6];
+        public static string[] g_MixControlValue = new string[10];
         public static MixTask g_cur_MixTask = null;
         public static List<MixTask> g_MixTaskHeadList = new List<MixTask>();
         public static List<MixProces> g_cur_process_list = new List<MixProces>();
