@@ -241,6 +241,7 @@ namespace DataAccess
                 }
                 myConnection.Open();
                 SqlCommand myCommand = myConnection.CreateCommand();
+                myCommand.Transaction = myConnection.BeginTransaction();
                 myCommand.CommandText = "select * from supplier_info";
                 myCommand.ExecuteNonQuery();
                 myCommand.CommandText = @"DELETE FROM supplier_info";
@@ -259,6 +260,7 @@ namespace DataAccess
                     myCommand.Parameters.AddWithValue("@supplier_name", jt["c202_var_supp"].ToString());
                     myCommand.ExecuteNonQuery();
                 }
+                myCommand.Transaction.Commit();
                 return 1;              
             }
             catch (Exception ex)
