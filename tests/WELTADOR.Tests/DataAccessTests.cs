@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DataAccess;
 using Xunit;
 
@@ -26,5 +27,18 @@ namespace WELTADOR.Tests
             Assert.Null(material_info.Get("M100"));
         }
 
+        /// <summary>Two weighings kept unsent: the next upload sends the one of M001; the server refuses the one of the locked batch 20241201 of M003, which stays unsent.</summary>
+        [Fact]
+        public void The_upload_of_unsent_weighings_flags_the_sent_one_and_keeps_the_refused_one_unsent()
+        {
+            weight_info.Create();
+            string sent = "WU" + DateTime.Now.Ticks, refused = "WL" + DateTime.Now.Ticks;
+            foreach (var (serial, code, batch) in new[] { (sent, "M001", "20250105"), (refused, "M003", "20241201") })
+                Assert.True(weight_info.Insert(new WeightInfo() { id_num = "1", task_id = "SC20250305-01", material_code = code, u_material_batch = batch, material_weight = "12.5",
+                    material_error = "0", unit = "1", weight_serial = serial, weight_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), status = "0", upload = "0" }));
+
+            weight_info.Upload();
+            Assert.Equal(new[] { refused }, weight_info.Load("upload = '0'").Cast<WeightInfo>().Select(w => w.weight_serial));
+        }
     }
 }

@@ -122,6 +122,17 @@ namespace WELTADOR.Tests
             }
         }
 
+        /// <summary>M004 of the batch (350 g, minus 2 g) weighed at 350.6 g: the batch's weighing is over.</summary>
+        [Fact]
+        public void A_batch_whose_gram_material_is_weighed_to_its_target_has_its_weighing_over()
+        {
+            TaskInfo task = new TaskInfo() { id_num = "3", material_code = "M004", MTFTaskMaterialEid = "4", material_weight = "350", material_error_neg = "2", unit = "0", weigh_mode = "0", BagQty = "1" };
+            WeightInfo weight = new WeightInfo() { id_num = "3", material_code = "M004", MTFTaskMaterialEid = "4", material_weight = "350.6", unit = "0", BagQty = "1" };
+            MixProcess mix = new MixProcess(new System.Collections.ArrayList(), new System.Collections.ArrayList());
+
+            Assert.True(mix.CheckWeighEnd(new System.Collections.ArrayList { task }, new System.Collections.ArrayList { weight }));
+        }
+
         [Fact]
         public void A_bag_of_a_later_step_fed_first_is_refused_and_not_recorded()
         {

@@ -223,5 +223,21 @@ namespace WELTADOR.Tests
                 Assert.Equal("0", material_inventory.GetState("M001-20250105-002").MState);
             }
         }
+
+        [Fact]
+        public void A_label_of_another_material_on_a_stock_serial_is_refused_and_the_serial_stays_in_stock()
+        {
+            using (var store = new Store(STORE_MODE.OUT_BILL))
+            {
+                // the texts of the screen's language file, which the program finds beside it
+                typeof(LangString).GetField("g_LangFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LANG", "MFS2052.lang"));
+                ChooseIssueBill(store);
+                store.Scan("M002,20250110,M001-20250105-002");                     // an M002 label on a serial of M001
+                Assert.Equal("码盘和扫描物料不相符！", store.Answer(DialogResult.Yes));
+                store.Idle();
+
+                Assert.Equal("0", material_inventory.GetState("M001-20250105-002").MState);
+            }
+        }
     }
 }
