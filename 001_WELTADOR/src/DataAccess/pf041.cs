@@ -130,10 +130,10 @@ namespace DataAccess {
                 
 
 
-                List<pr041_model> teachers = new List<pr041_model>();                 
-                teachers.Add(te);
+                List<pr041_model> models = new List<pr041_model>();                 
+                models.Add(te);
 
-                string Result = JsonConvert.SerializeObject(teachers);
+                string Result = JsonConvert.SerializeObject(models);
 
                 string param = string.Format("datas={0}", Result);
                 string ret = HttpUtils.HttpPost("Base/updateFromTerminal", param);
