@@ -290,7 +290,7 @@ namespace WELTADOR.Gui
                             if (InitCommonVars.g_ChangeBatch == "1" && InitCommonVars.g_ChangeBatchFlag)
                                 scTotal -= double.Parse(InitCommonVars.g_WeighMode == 100.ToString() ? total_count.ToString() : GetScaleDisplayNet());
 
-                            double toTTTT = InitCommonVars.g_WeighMode == 100.ToString() ?
+                            double stockLeft = InitCommonVars.g_WeighMode == 100.ToString() ?
                                 (g_TaskProcess.CurrentTaskData.unit == "0" ? slTotal * 1000 : slTotal) : slTotal;
 
                             if (slTotal <= 0 && FormulaType != FORMULA.MIX)
@@ -304,7 +304,7 @@ namespace WELTADOR.Gui
                                     log_info.Insert(new LogInfo("库存不足报警", string.Format("物料{0}剩余已小于0,{1}确认", InitCommonVars.g_MaterialSerial, InitCommonVars.g_Select_Grade_User), InitCommonVars.g_Select_User, InitCommonVars.g_Select_Check_User), true, InitCommonVars.g_OnOffLine == "Online" && InitCommonVars.g_OnOffLineFlag);
                                 }
                             }
-                            else if (toTTTT < scTotal)
+                            else if (stockLeft < scTotal)
                             {
                                 Form_popup.Show("剩余库存已小于称量重量,请注意", 1);
                             }
@@ -343,7 +343,7 @@ namespace WELTADOR.Gui
 
                             scTotal2 -= double.Parse(InitCommonVars.g_WeighMode == 100.ToString() ? total_count.ToString() : GetScaleDisplayNet());
 
-                            double toTTTT2 = InitCommonVars.g_WeighMode == 100.ToString() ?
+                            double stockLeft2 = InitCommonVars.g_WeighMode == 100.ToString() ?
                                 (g_TaskProcess.CurrentTaskData.unit == "0" ? slTotal2 * 1000 : slTotal2) : slTotal2;
                             //剩下的库存重量核对
                             if (slTotal2 <= 0)
@@ -356,7 +356,7 @@ namespace WELTADOR.Gui
                                     log_info.Insert(new LogInfo("库存不足报警", string.Format("物料{0}剩余已小于0,{1}确认", InitCommonVars.g_MaterialSerial, InitCommonVars.g_Select_Grade_User), InitCommonVars.g_Select_User, InitCommonVars.g_Select_Check_User), true, InitCommonVars.g_OnOffLine == "Online" && InitCommonVars.g_OnOffLineFlag);
                                 }
                             }
-                            else if (toTTTT2 < scTotal2)
+                            else if (stockLeft2 < scTotal2)
                             {
                                 Form_popup.Show("剩余库存已小于称量重量,请注意", 1);
                             }
