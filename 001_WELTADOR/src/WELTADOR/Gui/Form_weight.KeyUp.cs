@@ -709,8 +709,8 @@ namespace WELTADOR.Gui
                     else if (InitCommonVars.g_WeighMode == "5")
                     {
                         Label5.Text = "该物料不定量,按F4输入称量重量";
-                        InitCommonVars.SendVirtualKey_Down(115);
-                        InitCommonVars.SendVirtualKey_Up(115);
+                        InitCommonVars.SendVirtualKey_Down(Constants.VK_F4);
+                        InitCommonVars.SendVirtualKey_Up(Constants.VK_F4);
                     }
                     else if (InitCommonVars.g_WeighMode == "6")
                         Label5.Text = "该物料复核物料后,直接称重";
@@ -1013,8 +1013,8 @@ namespace WELTADOR.Gui
                                     else
                                     {
                                         ChangeContainerFlag = true;
-                                        InitCommonVars.SendVirtualKey_Down(120);
-                                        InitCommonVars.SendVirtualKey_Up(120);
+                                        InitCommonVars.SendVirtualKey_Down(Constants.VK_F9);
+                                        InitCommonVars.SendVirtualKey_Up(Constants.VK_F9);
                                     }
                                 }
                             }
@@ -1904,8 +1904,8 @@ namespace WELTADOR.Gui
                             }
                             else if (e.KeyCode == Keys.T)	// 皮重复核
                             {
-                                InitCommonVars.SendVirtualKey_Down(115);
-                                InitCommonVars.SendVirtualKey_Up(115);
+                                InitCommonVars.SendVirtualKey_Down(Constants.VK_F4);
+                                InitCommonVars.SendVirtualKey_Up(Constants.VK_F4);
                             }
                         }
                     }
