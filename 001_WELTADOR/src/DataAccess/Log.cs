@@ -17,7 +17,7 @@ namespace DataAccess
             {
                 lock (locker)
                 {
-                    string file = InitGlobalVars.InitCommonVars.LogFilePatch;
+                    string file = InitGlobalVars.InitCommonVars.LogFilePath;
                     Directory.CreateDirectory(Path.GetDirectoryName(file));
                     File.AppendAllText(file, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\t" + source + ":" + message + "\r\n", Encoding.GetEncoding("gb2312"));
                 }

@@ -23,7 +23,7 @@ namespace InitGlobalVars
         public static string MfsDirectory = Application.StartupPath + "/MFS/";
         public static string MixDirectory = Application.StartupPath + "/Mix/";
         public static string ImageDirectory = Application.StartupPath + "/Images";
-        public static string LogFilePatch = Application.StartupPath + "/Log/WELTADOR.log";
+        public static string LogFilePath = Application.StartupPath + "/Log/WELTADOR.log";
 
         public static MFS g_MfsType = (MFS)Enum.Parse(typeof(MFS), ConfigurationManager.AppSettings["MfsType"] ?? "FORMULA", true);
         public static int MFS_TEST = 0;
@@ -396,8 +396,8 @@ namespace InitGlobalVars
         /// </summary>
         public static void CreateLogFile()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(LogFilePatch));
-            File.WriteAllText(LogFilePatch, "");
+            Directory.CreateDirectory(Path.GetDirectoryName(LogFilePath));
+            File.WriteAllText(LogFilePath, "");
         }
 
         public static Bitmap LoadBitmap(string name)

@@ -19,9 +19,9 @@ namespace WELTADOR.Gui
             myDataTable.Columns.Add("日期");
             myDataTable.Columns.Add("错误信息");
            
-            if (File.Exists(InitGlobalVars.InitCommonVars.LogFilePatch))
+            if (File.Exists(InitGlobalVars.InitCommonVars.LogFilePath))
             {
-                using (StreamReader reader = new StreamReader(InitGlobalVars.InitCommonVars.LogFilePatch, Encoding.GetEncoding("gb2312")))
+                using (StreamReader reader = new StreamReader(InitGlobalVars.InitCommonVars.LogFilePath, Encoding.GetEncoding("gb2312")))
                 {
                     string line = "";
                     while ((line = reader.ReadLine()) != null)
