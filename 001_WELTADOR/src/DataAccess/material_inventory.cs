@@ -1033,7 +1033,7 @@ namespace DataAccess
                     info.var_bill = Table.Rows[row][31].ToString() == null ? "" : Table.Rows[row][31].ToString(); 
                     info.date_bill = Table.Rows[row][32].ToString() == null ? "" :  DateTime.Parse(Table.Rows[row][32].ToString()).ToString("yyyy-MM-dd HH:mm:ss");
                     info.Store_Area = Table.Rows[row][24].ToString();
-                    info.Weight_Time = Table.Rows[row][22].ToString().ToString();
+                    info.Weight_Time = Table.Rows[row][22].ToString();
                     info.Scale_Code = Table.Rows[row][19].ToString();
                 }
             }

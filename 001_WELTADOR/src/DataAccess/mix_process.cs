@@ -987,7 +987,7 @@ namespace DataAccess
                 cmd.ExecuteNonQuery();
                 foreach (MixTaskDetail list in InitCommonVars.g_cur_mixtaskdetail)
                 {
-                    if ((list as MixTaskDetail).w01_id_pr011 == id_pr011)
+                    if (list.w01_id_pr011 == id_pr011)
                     {
                         list.w01_var_serial = var_serial;
                     }

@@ -59,7 +59,7 @@ namespace InitGlobalVars
         {
             this.WeightInfoArray = weight;
             this.CheckInfoArray = check;
-            CurrentWeightInfo = new WeightInfo() as DataAccess.WeightInfo;
+            CurrentWeightInfo = new WeightInfo();
 
             foreach (DataAccess.WeightInfo w in WeightInfoArray)
             {
@@ -638,7 +638,7 @@ namespace InitGlobalVars
                 {
                     MixSeconds = 0;
                     if (String.IsNullOrEmpty(CurrentOrder.MixInfo.material_code) && CurrentOrder.MixInfo.MixPause == "1")
-                        return String.Format("投料倒计时:可以投料;执行计时:{0}秒", (int)((TimeSpan)DateTime.Now.Subtract(MixStartTime)).TotalSeconds);
+                        return String.Format("投料倒计时:可以投料;执行计时:{0}秒", (int)DateTime.Now.Subtract(MixStartTime).TotalSeconds);
                     else return "投料倒计时:可以投料";
                 }
                 else
@@ -658,7 +658,7 @@ namespace InitGlobalVars
                         }
 
                         if (String.IsNullOrEmpty(CurrentOrder.MixInfo.material_code) && CurrentOrder.MixInfo.MixPause == "1")
-                            return String.Format("投料倒计时:可以投料;执行计时:{0}秒", (int)((TimeSpan)DateTime.Now.Subtract(MixStartTime)).TotalSeconds);
+                            return String.Format("投料倒计时:可以投料;执行计时:{0}秒", (int)DateTime.Now.Subtract(MixStartTime).TotalSeconds);
                         else return "投料倒计时:可以投料";
                     }
                 }
@@ -827,7 +827,7 @@ namespace InitGlobalVars
         //还原混料任务信息
         private void RestoreMixInfo()
         {
-            this.CurrentWeightInfo = new DataAccess.WeightInfo() as DataAccess.WeightInfo;
+            this.CurrentWeightInfo = new DataAccess.WeightInfo();
             this.OrderListArray = new ArrayList();
 
             //================================
@@ -902,7 +902,7 @@ namespace InitGlobalVars
                     order.Finished = 0;
                     order.Time = new DateTime(2000, 1, 1);
                     order.MixInfo = task;
-                    OrderListArray.Add(order as MixOrder);
+                    OrderListArray.Add(order);
                     lastInterval = float.Parse(task.mix_interval);
                     foreach (DataAccess.WeightInfo w in WeightInfoArray)
                     {
@@ -963,7 +963,7 @@ namespace InitGlobalVars
                         {
                             order.Time = new DateTime(2000, 1, 1);
                         }
-                        order.MixInfo = new DataAccess.MixTaskInfo() as DataAccess.MixTaskInfo;
+                        order.MixInfo = new DataAccess.MixTaskInfo();
                         order.MixInfo.material_code = w.material_code;
                         order.MixInfo.material_name = w.material_name;
                         order.MixInfo.mix_instru = "";
@@ -1019,7 +1019,7 @@ namespace InitGlobalVars
                     {
                         order.Time = new DateTime(2000, 1, 1);
                     }
-                    order.MixInfo = new DataAccess.MixTaskInfo() as DataAccess.MixTaskInfo;
+                    order.MixInfo = new DataAccess.MixTaskInfo();
                     order.MixInfo.material_code = w.material_code;
                     order.MixInfo.material_name = w.material_name;
                     order.MixInfo.mix_instru = "";

@@ -545,12 +545,12 @@ namespace WELTADOR.Gui
 
                 if (InitCommonVars.g_FeedMaterial.Count > 0)
                 {
-                    if (((MaterialInventoryState)InitCommonVars.g_FeedMaterial[0]).Material_Code != mis.Material_Code)
+                    if (InitCommonVars.g_FeedMaterial[0].Material_Code != mis.Material_Code)
                     {
                         Form_popup.ShowDialog("上料物料型号不一致", POPUP_BUTTONS.OK);
                         return false;
                     }
-                    if (((MaterialInventoryState)InitCommonVars.g_FeedMaterial[0]).Material_Batch != mis.Material_Batch)
+                    if (InitCommonVars.g_FeedMaterial[0].Material_Batch != mis.Material_Batch)
                     {
                         Form_popup.ShowDialog("上料物料批号不一致", POPUP_BUTTONS.OK);
                         return false;

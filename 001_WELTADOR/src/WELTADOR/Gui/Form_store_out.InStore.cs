@@ -332,14 +332,14 @@ namespace WELTADOR.Gui
                     {
                         if (InitGlobalVars.InitCommonVars.g_FeedMaterial.Count > 0)
                         {
-                            if (((MaterialInventoryState)InitGlobalVars.InitCommonVars.g_FeedMaterial[0]).Material_Code != l_MaterialPositonInfo.Material_Code)
+                            if (InitGlobalVars.InitCommonVars.g_FeedMaterial[0].Material_Code != l_MaterialPositonInfo.Material_Code)
                             {
 
                                 Form_popup.ShowDialog("上料物料型号不一致", POPUP_BUTTONS.OK);
                                 return false;
 
                             }
-                            if (((MaterialInventoryState)InitGlobalVars.InitCommonVars.g_FeedMaterial[0]).Material_Batch != l_MaterialPositonInfo.Material_Batch)
+                            if (InitGlobalVars.InitCommonVars.g_FeedMaterial[0].Material_Batch != l_MaterialPositonInfo.Material_Batch)
                             {
 
                                 Form_popup.ShowDialog("上料物料批号不一致", POPUP_BUTTONS.OK);

@@ -70,7 +70,7 @@ namespace WELTADOR.Gui
                         break;
                     case FORMULA_WARNING.SCALE_TARE_FAIL:
                         if (!IsScaleNetMode() &&
-                            g_TaskProcess.CurrentTaskData.weigh_mode != ((int)WEIGH_MODE.MAKEUP_WEIGH).ToString())
+                            g_TaskProcess.CurrentTaskData.weigh_mode != WEIGH_MODE.MAKEUP_WEIGH.ToString())
                             message = LangString.Get(LANG_ID.FORM_POPUP_NOTARE_CAPTION) + tip;
                         break;
                     case FORMULA_WARNING.SCALE_TARE_OK:
@@ -94,9 +94,9 @@ namespace WELTADOR.Gui
                             message = LangString.Get(LANG_ID.FORM_POPUP_SCALEINVALID_CAPTION) + tip;
                         break;
                     case FORMULA_WARNING.IS_PACKAGE_WEIGH:
-                        if (InitCommonVars.g_WeighMode == ((int)WEIGH_MODE.PACKAGE_WEIGH).ToString())
+                        if (InitCommonVars.g_WeighMode == WEIGH_MODE.PACKAGE_WEIGH.ToString())
                             message = LangString.Get(LANG_ID.FORM_POPUP_INPACKAGEWEIGH_CAPTION) + tip;
-                        else if (InitCommonVars.g_WeighMode == ((int)WEIGH_MODE.XUPACKAGEWEIGH).ToString())
+                        else if (InitCommonVars.g_WeighMode == WEIGH_MODE.XUPACKAGEWEIGH.ToString())
                             message = "整包去重中," + tip;
                         break;
                 }
