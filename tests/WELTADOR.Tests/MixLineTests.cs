@@ -13,7 +13,7 @@ using Xunit;
 namespace WELTADOR.Tests
 {
     /// <summary>
-    /// Mixing process line (issue 12) on the line's terminal T004 with the stand-in's task HL20250302-01, batch 20250302A:
+    /// Mixing process line on the line's terminal T004 with the stand-in's task HL20250302-01, batch 20250302A:
     /// step 1 feeds W20250302001 (白砂糖 20.02 kg) and W20250302002 (食用盐 4.01 kg), step 2 W20250302003 (柠檬酸 0.6 kg) at
     /// 12-18 min, 55-65 ℃, 80-100 rpm, step 3 cools it (15-30 min, 25-35 ℃, pH 3.5-4.2, conductivity 1200-1800).
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace WELTADOR.Tests
 {
     /// <summary>
-    /// Feeding check (issue 11) on a feeding terminal (T002) of the stand-in's task SC20250301-01, batch 20250301A:
+    /// Feeding check on a feeding terminal (T002) of the stand-in's task SC20250301-01, batch 20250301A:
     /// bags W20250301001 (M001, 10.02 kg + 0.5 kg tare) and W20250301002 (M002) in container TB0001 are fed in step 1,
     /// W20250301004 (M004, 350.6 g) in step 2.
     /// </summary>
