@@ -302,9 +302,9 @@ namespace IxteTix
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
                 Interlocked.Exchange(ref enter_timer_flag_io, 0);
-                string err = "";
-                err = System.Text.Encoding.UTF8.GetString(data, 0, i);
-                string[] tmp = err.Split('|');
+                string reply = "";
+                reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
                 if (tmp1[1] == "ok")
                 {
@@ -333,7 +333,7 @@ namespace IxteTix
             {
                 scaleno = scaleNames != null && _currentscale > scaleNames.Count() ? 1 : _currentscale;
             }
-            string err = "";
+            string reply = "";
             reconnects();
             int timeout = 0;
             while (Interlocked.Exchange(ref enter_timer_flag_io, 1) == 1)
@@ -348,9 +348,9 @@ namespace IxteTix
                 byte[] send_buffer = System.Text.Encoding.ASCII.GetBytes("SCALE;" + scaleno.ToString() + ";all;");
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
-                err = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
 
-                string[] tmp = err.Split('|');
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
                 if (tmp1.Length < 9)
                 {
@@ -407,7 +407,7 @@ namespace IxteTix
         public AvsScaleData getAvsDatas()
         {
             AvsScaleData asd = new AvsScaleData();
-            string err = "";
+            string reply = "";
             string infrared = "";
             if (Interlocked.Exchange(ref enter_timer_flag_io, 1) == 0)
             {
@@ -416,8 +416,8 @@ namespace IxteTix
                     byte[] send_buffer = System.Text.Encoding.ASCII.GetBytes("SCALE;1;avs;");
                     _newclient.Send(send_buffer);
                     int i = _newclient.Receive(data);
-                    err = System.Text.Encoding.UTF8.GetString(data, 0, i);
-                    string[] tmp = err.Split(new char[] { '!' });
+                    reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                    string[] tmp = reply.Split(new char[] { '!' });
                     string[] tmp1 = tmp[0].Split(new char[] { '|' });
                     string[] scalet11 = tmp1[0].Split(';');
                     string[] tmp2 = tmp[1].Split(new char[] { '|' });
@@ -504,7 +504,7 @@ namespace IxteTix
         /// <returns></returns>
         public string GetInfrared()
         {
-            string err = "";
+            string reply = "";
             string infrared = "";
             if (Interlocked.Exchange(ref enter_timer_flag_io, 1) == 0)
             {
@@ -513,8 +513,8 @@ namespace IxteTix
                     byte[] send_buffer = System.Text.Encoding.ASCII.GetBytes("Infrared;all;");
                     _newclient.Send(send_buffer);
                     int i = _newclient.Receive(data);
-                    err = System.Text.Encoding.UTF8.GetString(data, 0, i);
-                    string[] tmp = err.Split(new char[] { '#' });
+                    reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                    string[] tmp = reply.Split(new char[] { '#' });
                     string[] tmp1 = tmp[1].Split(new char[] { ';' });
                     infrared = tmp1[0];
                 }
@@ -530,7 +530,7 @@ namespace IxteTix
 
         public string getBattery()
         {
-            string err = "0";
+            string battery = "0";
             string tmpdata = "";
             int timeout = 0;
             while (Interlocked.Exchange(ref enter_timer_flag_io, 1) != 0)
@@ -539,7 +539,7 @@ namespace IxteTix
                 timeout++;
                 if (timeout > 40)
                 {
-                    return err;
+                    return battery;
                 }
             }
 
@@ -551,16 +551,16 @@ namespace IxteTix
                 tmpdata = System.Text.Encoding.UTF8.GetString(data, 0, i);
                 string[] tmp = tmpdata.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
-                err  = tmp1[2];
+                battery  = tmp1[2];
 
             }
             catch (Exception ex)
             {
                 Interlocked.Exchange(ref enter_timer_flag_io, 0);
-                return err;
+                return battery;
             }
 	    Interlocked.Exchange(ref enter_timer_flag_io, 0);
-            return err;
+            return battery;
         }
         public int getCounts(int? scaleno)
         {
@@ -568,7 +568,7 @@ namespace IxteTix
             {
                 scaleno = scaleNames != null && _currentscale > scaleNames.Count() ? 1 : _currentscale;
             }
-            string err = "";
+            string reply = "";
             reconnects();
             int timeout = 0;
             while (Interlocked.Exchange(ref enter_timer_flag_io, 1) != 0)
@@ -585,9 +585,9 @@ namespace IxteTix
                 byte[] send_buffer = System.Text.Encoding.ASCII.GetBytes("SCALE;" + scaleno.ToString() + ";all;");
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
-                err = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
 
-                string[] tmp = err.Split('|');
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
 
                 Interlocked.Exchange(ref enter_timer_flag_io, 0);
@@ -681,13 +681,13 @@ namespace IxteTix
             }
             try
             {
-                string err = "";
+                string reply = "";
                 byte[] send_buffer = System.Text.Encoding.UTF8.GetBytes(req);
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
                 Interlocked.Exchange(ref enter_timer_flag_io, 0);
-                err = System.Text.Encoding.UTF8.GetString(data, 0, i);
-                string[] tmp = err.Split('|');
+                reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
                 if (tmp1[1] == "ok")
                 {
@@ -719,16 +719,16 @@ namespace IxteTix
             }
             try
             {
-                string err = "";
+                string reply = "";
                 byte[] send_buffer = System.Text.Encoding.UTF8.GetBytes(req);
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
                 Interlocked.Exchange(ref enter_timer_flag_io, 0);
-                err = System.Text.Encoding.UTF8.GetString(data, 0, i);
-                string[] tmp = err.Split('|');
-		        Logs.WriteLog("dataRec", err);
+                reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                string[] tmp = reply.Split('|');
+		        Logs.WriteLog("dataRec", reply);
                 string[] tmp1 = tmp[0].Split(';');
-                if (err.Contains("ok"))
+                if (reply.Contains("ok"))
                 {
                     return true;
                 }
@@ -767,9 +767,9 @@ namespace IxteTix
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
                 Interlocked.Exchange(ref enter_timer_flag_io, 0);
-                string err = "";
-                err =System.Text.Encoding.UTF8.GetString(data, 0, i);
-                string[] tmp = err.Split('|');
+                string reply = "";
+                reply =System.Text.Encoding.UTF8.GetString(data, 0, i);
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
                 if (tmp1[1] == "ok")
                 {
@@ -808,9 +808,9 @@ namespace IxteTix
                 byte[] send_buffer = System.Text.Encoding.ASCII.GetBytes("SCALE;" + "1" + ";counts;");
                 _newclient.Send(send_buffer);
                 int i = _newclient.Receive(data);
-                string  err  = Encoding.UTF8.GetString(data, 0, i);
+                string  reply  = Encoding.UTF8.GetString(data, 0, i);
 
-                string[] tmp = err.Split('|');
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
                 if (tmp1[1] == "ok")
                 {
@@ -862,12 +862,12 @@ namespace IxteTix
             int timeout = 0;
             try
             {
-	        string err = "";
+	        string reply = "";
                 byte[] send_buffer = System.Text.Encoding.UTF8.GetBytes(req);
 		        _newclient.Send(send_buffer);
 		        int i = _newclient.Receive(data);
-		        err = System.Text.Encoding.UTF8.GetString(data, 0, i);
-                string[] tmp = err.Split('|');
+		        reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                string[] tmp = reply.Split('|');
                 string[] tmp1 = tmp[0].Split(';');
 		        if (tmp1[1].TrimStart().TrimEnd()== "ok")
                 {
@@ -889,14 +889,14 @@ namespace IxteTix
 
             	try
             	{
-                	string err = "";
+                	string reply = "";
 
                 	byte[] send_buffer = System.Text.Encoding.UTF8.GetBytes(req);
                 	_newclient_prt.Send(send_buffer);
                 	int i = _newclient_prt.Receive(data);
-                	err = System.Text.Encoding.UTF8.GetString(data, 0, i);
+                	reply = System.Text.Encoding.UTF8.GetString(data, 0, i);
 
-                	string[] tmp = err.Split('|');
+                	string[] tmp = reply.Split('|');
                 	string[] tmp1 = tmp[0].Split(';');
                 	if (tmp1[1].TrimStart().TrimEnd()== "ok")
                 	{
