@@ -22,6 +22,15 @@ namespace InitGlobalVars
             return WELTADOR.Gui.Form_scale.formScale.SendPlcData(data);
         }
         /// <summary>
+        /// 桶位编号经一号线偏移（Line1Offset，按 Line1Total 取模）后的线体位置（三位）；不是数字时原样返回
+        /// </summary>
+        public static string Line1Position(string position)
+        {
+            if (InitCommonVars.IsNumber(position) && InitCommonVars.IsNumber(InitCommonVars.g_Line1Offset) && InitCommonVars.IsNumber(InitCommonVars.g_Line1Total))
+                return ((int.Parse(position) + int.Parse(InitCommonVars.g_Line1Offset)) % int.Parse(InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
+            return position;
+        }
+        /// <summary>
         /// 投料节点命令（PLC2：不带指令单）
         /// </summary>
         /// <param name="mix">投料工序节点</param>

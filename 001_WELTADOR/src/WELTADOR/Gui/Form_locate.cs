@@ -22,12 +22,7 @@ namespace WELTADOR.Gui
                 }
             }
             if (CurrentTask.position != null)
-            {
-                string pos = CurrentTask.position.position_id;
-                if (InitGlobalVars.InitCommonVars.IsNumber(pos) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
-                    pos = ((int.Parse(pos) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
-                InitGlobalVars.PlcProcess.LineSendCmd(pos,"001");
-            }
+                InitGlobalVars.PlcProcess.LineSendCmd(InitGlobalVars.PlcProcess.Line1Position(CurrentTask.position.position_id),"001");
         }
         
         /// <summary>

@@ -73,9 +73,7 @@ namespace WELTADOR.Gui
                 if (curr_row >= 0)
                 {
                     string tw_position = myDataTable.Rows[curr_row][1].ToString();   // 获取桶位编号
-                    if (InitGlobalVars.InitCommonVars.IsNumber(tw_position) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
-                        tw_position = ((int.Parse(tw_position) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
-                    InitGlobalVars.PlcProcess.LineSendCmd(tw_position, "001");  // 通过PLC函数控制指示灯
+                    InitGlobalVars.PlcProcess.LineSendCmd(InitGlobalVars.PlcProcess.Line1Position(tw_position), "001");  // 通过PLC函数控制指示灯
                     if (Form_input.ShowDialog(InitGlobalVars.LANG_ID.FORM_INPUT_MATERIALSERIAL_CAPTION, true) == DialogResult.Yes && Form_input.ReturnString != "")
                     {
                         string serial_text = Form_input.ReturnString;    
@@ -122,9 +120,7 @@ namespace WELTADOR.Gui
                     {
                         UpdateView(myDataTable, i);
                         string tw_position = myDataTable.Rows[GetCurrentRow()][1].ToString();   // 获取桶位编号
-                        if (InitGlobalVars.InitCommonVars.IsNumber(tw_position) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
-                            tw_position = ((int.Parse(tw_position) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
-                        InitGlobalVars.PlcProcess.LineSendCmd(tw_position, "001");  // 通过PLC函数控制指示灯
+                        InitGlobalVars.PlcProcess.LineSendCmd(InitGlobalVars.PlcProcess.Line1Position(tw_position), "001");  // 通过PLC函数控制指示灯
                         DialogResult result = Form_input.ShowDialog(InitGlobalVars.LANG_ID.FORM_INPUT_MATERIALSERIAL_CAPTION, true);
                         if (result == DialogResult.Yes && Form_input.ReturnString != "")
                         {
@@ -178,9 +174,7 @@ namespace WELTADOR.Gui
                     {
                         UpdateView(myDataTable, i);
                         string tw_position = myDataTable.Rows[GetCurrentRow()][1].ToString();   // 获取桶位编号
-                        if (InitGlobalVars.InitCommonVars.IsNumber(tw_position) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
-                            tw_position = ((int.Parse(tw_position) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
-                        InitGlobalVars.PlcProcess.LineSendCmd(tw_position, "001"); // PLC提示灯
+                        InitGlobalVars.PlcProcess.LineSendCmd(InitGlobalVars.PlcProcess.Line1Position(tw_position), "001"); // PLC提示灯
                         DialogResult result = Form_input.ShowDialog(InitGlobalVars.LANG_ID.FORM_INPUT_MATERIALSERIAL_CAPTION, true);
                         if (result == DialogResult.Yes && Form_input.ReturnString != "")
                         {
@@ -222,9 +216,7 @@ namespace WELTADOR.Gui
                 if (curr_row >= 0)
                 {
                     string tw_position = myDataTable.Rows[curr_row][1].ToString();   // 获取桶位编号
-                    if (InitGlobalVars.InitCommonVars.IsNumber(tw_position) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Offset) && InitGlobalVars.InitCommonVars.IsNumber(InitGlobalVars.InitCommonVars.g_Line1Total))
-                        tw_position = ((int.Parse(tw_position) + int.Parse(InitGlobalVars.InitCommonVars.g_Line1Offset)) % int.Parse(InitGlobalVars.InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
-                    InitGlobalVars.PlcProcess.LineSendCmd(tw_position, "001"); // PLC提示灯
+                    InitGlobalVars.PlcProcess.LineSendCmd(InitGlobalVars.PlcProcess.Line1Position(tw_position), "001"); // PLC提示灯
                     if (Form_input.ShowDialog(InitGlobalVars.LANG_ID.FORM_POPUP_POSITIONCURRBUCKECT_CAPTION, true) == DialogResult.Yes && Form_input.ReturnString != "")
                     {
                         string serial_text = Form_input.ReturnString;

@@ -296,9 +296,7 @@ namespace WELTADOR.Gui
             {
                 if (InitCommonVars.g_Line1Setup == "1" && g_TaskProcess.CurrentTaskData.position != null)
                 {
-                    String pos = g_TaskProcess.CurrentTaskData.position.position_id;
-                    if (InitCommonVars.IsNumber(pos) && InitCommonVars.IsNumber(InitCommonVars.g_Line1Offset) && InitCommonVars.IsNumber(InitCommonVars.g_Line1Total))
-                        pos = ((int.Parse(pos) + int.Parse(InitCommonVars.g_Line1Offset)) % int.Parse(InitCommonVars.g_Line1Total)).ToString().PadLeft(3, '0');
+                    String pos = PlcProcess.Line1Position(g_TaskProcess.CurrentTaskData.position.position_id);
                     PlcProcess.LineSendCmd(pos, "001");//线体1切换阀门
                     if (InitCommonVars.g_line_bucket == "1")
                     {
