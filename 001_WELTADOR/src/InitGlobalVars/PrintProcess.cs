@@ -843,7 +843,7 @@ namespace InitGlobalVars
                                     }
                                 }
                                 if (!f_del)
-                                    tabledata.Add(Newtonsoft.Json.JsonConvert.DeserializeObject<WeightInfo>(Newtonsoft.Json.JsonConvert.SerializeObject(w)));
+                                    tabledata.Add(w.Clone());
                             }
                         }
                     }
@@ -989,7 +989,7 @@ namespace InitGlobalVars
                                     }
                                 }
                                 if (!f_del)
-                                    tabledata.Add(Newtonsoft.Json.JsonConvert.DeserializeObject<WeightInfo>(Newtonsoft.Json.JsonConvert.SerializeObject(w)));
+                                    tabledata.Add(w.Clone());
                             }
                         }
                     }
