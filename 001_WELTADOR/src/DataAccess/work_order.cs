@@ -39,8 +39,6 @@ namespace DataAccess
     /// </summary>
     public class work_order
     {
-        [ThreadStatic]
-        private static bool completeRetrying;
         /// <summary>
         /// 物料称重信息上传接口
         /// </summary>
@@ -262,6 +260,11 @@ namespace DataAccess
 
         public static bool Complete(string Task_Name, string Product_Batch, string IO_Flag, string BatchNo)
         {
+            return Complete(Task_Name, Product_Batch, IO_Flag, BatchNo, true);
+        }
+
+        private static bool Complete(string Task_Name, string Product_Batch, string IO_Flag, string BatchNo, bool retry)
+        {
             bool flag = false;
             try
             {
@@ -283,17 +286,9 @@ namespace DataAccess
             {
                 Log.WriteLog("work_order.Complete", muex.Message);
 
-                if (muex.Message.IndexOf("超时") > 0 && !completeRetrying)
+                if (retry && muex.Message.IndexOf("超时") > 0)
                 {
-                    completeRetrying = true;
-                    try
-                    {
-                        flag = Complete(Task_Name, Product_Batch, IO_Flag, BatchNo);
-                    }
-                    finally
-                    {
-                        completeRetrying = false;
-                    }
+                    flag = Complete(Task_Name, Product_Batch, IO_Flag, BatchNo, false);
                 }
             }
             return flag;
