@@ -64,17 +64,6 @@ namespace WELTADOR.Gui
             }
         }
 
-        int GetCurrentRow_item()
-        {
-            for (int i = 0; i < InitGlobalVars.InitCommonVars.g_MaterialInBillList.Count; i++)
-            {
-                if (InitGlobalVars.InitCommonVars.g_MaterialInBillList[i].Material_Code == cur_item_code)
-                {
-                    return i;
-                }
-            }
-            return 0;
-        }
         private int GetListIndex(int viewRow)
         {
             if (!check_flag) return viewRow;
