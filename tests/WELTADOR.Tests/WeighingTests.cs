@@ -80,6 +80,37 @@ namespace WELTADOR.Tests
             }));
         }
 
+        [Fact]
+        public void The_terminal_scale_is_read_again_after_its_client_drops_and_reads_nothing_once_disconnected()
+        {
+            ScaleProcess scale = new ScaleProcess();
+            scale.m_Client.Terminal.CurrentScale.SimulatedLoad = 2.5;
+            Thread.Sleep(300);
+            Assert.Equal("2.5", scale.GetScaleDisplayGross());
+
+            scale.m_Client.Dispose();       // 终端客户端在读重线程下断开
+            Thread.Sleep(300);
+            scale.DisconnectFromServer();
+            Assert.Equal("0", scale.GetScaleDisplayGross());
+
+            scale.ReconnectFromServer();
+            scale.m_Client.Terminal.CurrentScale.SimulatedLoad = 3;
+            Thread.Sleep(300);
+            Assert.Equal("3", scale.GetScaleDisplayGross());
+            scale.m_Client.Terminal.CurrentScale.SimulatedLoad = 0;
+            scale.Dispose();
+        }
+
+        [Fact]
+        public void The_gateway_client_connects_to_the_port_it_is_given()
+        {
+            System.Net.Sockets.TcpListener gateway = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            gateway.Start();
+            new IxteTix.NORTATIXClient("127.0.0.1", ((System.Net.IPEndPoint)gateway.LocalEndpoint).Port);
+            Assert.True(gateway.Pending());
+            gateway.Stop();
+        }
+
         // 登录后的初始化，下载本终端任务，在主界面选择任务单后按开始键(F4)：程序新建配料指令单并打开称量界面；在其中打开模拟秤，做完 steps 后关闭
         static void StartWeighing(Action<Form_weight> steps)
         {

@@ -39,7 +39,7 @@ namespace InitGlobalVars
 
         private Thread ScaleThread = null;
         private bool disposed = false;
-        private int enter_timer_flag = 0;
+        private readonly object enter_timer_lock = new object();
 
         public ScaleProcess()
         {
@@ -53,14 +53,24 @@ namespace InitGlobalVars
         {
             while (true)
             {
-                if (Interlocked.Exchange(ref enter_timer_flag, 1) == 0)
+                if (Monitor.TryEnter(enter_timer_lock))
                 {
-                    if (m_Client != null && m_ClientConnected)
+                    try
                     {
-                        CurrentScale = m_Client.Terminal.CurrentScale;
-                        CurrentWeightData = m_Client.Terminal.CurrentScale.GetScaleWeight();
+                        if (m_Client != null && m_ClientConnected)
+                        {
+                            CurrentScale = m_Client.Terminal.CurrentScale;
+                            CurrentWeightData = m_Client.Terminal.CurrentScale.GetScaleWeight();
+                        }
                     }
-                    Interlocked.Exchange(ref enter_timer_flag, 0);
+                    catch (Exception e)
+                    {
+                        InitCommonVars.WriteLog("ScaleProcess.ScaleClientThread", e.Message);
+                    }
+                    finally
+                    {
+                        Monitor.Exit(enter_timer_lock);
+                    }
                 }
                 System.Threading.Thread.Sleep(50);
             }
@@ -101,6 +111,8 @@ namespace InitGlobalVars
                 return;
             m_Client.DisconnectFromServer();
 			m_Client.Dispose();
+            m_ClientConnected = false;
+            m_Client = null;
 		}
         public void ReconnectFromServer()
         {
@@ -158,22 +170,20 @@ namespace InitGlobalVars
         public bool DoScaleSelectCmd(int scale, Boolean errorPromptFlag)
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 if (m_Client.Terminal.SwitchCurrentScale(scale) == IND880.Advance.APIClient.APIServiceReference.enumSwitchScaleResult.Success)
                     result = true;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
 
         public bool DoScaleSelectNextCmd(Boolean errorPromptFlag)
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 int nextScaleNumber = m_Client.Terminal.CurrentScale.ScaleNumber;
@@ -199,42 +209,39 @@ namespace InitGlobalVars
                         result = true;
                 }
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
 
         public bool DoScaleZeroCmd(int scaleNo,Boolean errorPromptFlag)
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 if (m_Client.Terminal.Scale(scaleNo).ZeroScale(2000) == IND880.Advance.APIClient.APIServiceReference.enumZeroResult.Success)
                     result = true;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
 
         public bool DoScalePushButtonTare(int scaleNo,Boolean errorPromptFlag)
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 if (m_Client.Terminal.Scale(scaleNo).TareScale(2000) == IND880.Advance.APIClient.APIServiceReference.enumTareResult.Success)
                     result = true;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool DoScaleKeyboardTare(string tare, Boolean errorPromptFlag)
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 int scaleNumber = m_Client.Terminal.CurrentScale.ScaleNumber;
@@ -246,20 +253,19 @@ namespace InitGlobalVars
                 if (m_Client.Terminal.Scale(scaleNumber).TareScale(_tareWeight) == IND880.Advance.APIClient.APIServiceReference.enumTareResult.Success)
                     result = true;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool DoScaleClearTare(int scaleNo, Boolean errorPromptFlag)
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 if (m_Client.Terminal.Scale(scaleNo).ClearTare() == IND880.Advance.APIClient.APIServiceReference.enumTareResult.Success)
                     result = true;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool DoScaleDisplayBlankSwitch(bool blankDisplayFlag)
@@ -270,30 +276,27 @@ namespace InitGlobalVars
         public int GetScaleCount()
         {
             int count = 1;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
                 count = m_Client.Terminal.Scales.Count;
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return count;;
         }
 
         public int GetActiveScaleNo()
         {
             int activeScaleNo = 0;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
                 activeScaleNo = m_Client.Terminal.GetTerminalSetting().CurrentScaleNo;
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return activeScaleNo;
         }
 
         public string GetScaleDisplayUint()
         {
             string unitStr = "";
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 IND880.Advance.APIClient.APIServiceReference.enumWeightUnit unit;
@@ -335,14 +338,13 @@ namespace InitGlobalVars
                     unitStr = "custom";
                 }
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return unitStr;
         }
         public string GetScaleDisplayUint(int scaleNum)
         {
             string unitStr = "";
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 IND880.Advance.APIClient.APIServiceReference.enumWeightUnit unit;
@@ -384,62 +386,57 @@ namespace InitGlobalVars
                     unitStr = "custom";
                 }
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return unitStr;
         }
         public string GetScaleResolution()
         {
             string resultStr = "F2";
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 resultStr = "F" + CurrentWeightData.GrossWeight.Digitals.ToString();
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return resultStr;
         }
         public string GetScaleDisplayGross()
         {
             string resultStr = "0";
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 resultStr = CurrentWeightData.GrossWeight.WeightValue.ToString();
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return resultStr;
         }
         public string GetScaleDisplayTare()
         {
             string resultStr = "0";
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 resultStr = CurrentWeightData.TareWeight.WeightValue.ToString();
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return resultStr;
         }
         public string GetScaleDisplayNet()
         {
             string resultStr = "0";
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 resultStr = CurrentWeightData.NetWeight.WeightValue.ToString();
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return resultStr;
         }
         public string[] GetScaleDisplayGNTUTSinfo()
         {
             string[] resultInfoArray = null;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
             {
                 resultInfoArray = new string[5];
@@ -449,7 +446,7 @@ namespace InitGlobalVars
                 resultInfoArray[3] = GetScaleDisplayUint();
                 resultInfoArray[4] = "";
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return resultInfoArray;
         }
         public void SetTargetWeight(float w1, float w2, float w3, string unit)
@@ -461,66 +458,61 @@ namespace InitGlobalVars
         public bool IsScaleNetMode()
         {
             bool result = false;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 if (CurrentWeightData.ScaleWeighingMode == IND880.Advance.APIClient.APIServiceReference.enumScaleWeighingMode.Net)
                     result = true;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool IsScaleMotion()
         {
             bool result = true;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 if (CurrentWeightData.WeightStable)
                     result = false;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool IsScaleOverCapacity()
         {
             bool result = true;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 if (CurrentWeightData.ScaleStatus != IND880.Advance.APIClient.APIServiceReference.enumScaleStaus.Overflow)
                     result = false;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool IsScaleUnderZero()
         {
             bool result = true;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 if (CurrentWeightData.ScaleStatus != IND880.Advance.APIClient.APIServiceReference.enumScaleStaus.Underflow)
                     result = false;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool IsScaleInvalidStatus()
         {
             bool result = true;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected && CurrentWeightData != null)
             {
                 if (CurrentWeightData.ScaleStatus != IND880.Advance.APIClient.APIServiceReference.enumScaleStaus.Invalid)
                     result = false;
             }
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return result;
         }
         public bool IsScaleWeightDisplayBlank()
@@ -534,11 +526,10 @@ namespace InitGlobalVars
         public IND880.Advance.APIClient.LocalIOBoard GetLocalIOBoard(byte num)
         {
             IND880.Advance.APIClient.LocalIOBoard lb = null;
-            if (Interlocked.Exchange(ref enter_timer_flag, 1) != 0)
-                Thread.Sleep(5);
+            Monitor.Enter(enter_timer_lock);
             if (m_Client != null && m_ClientConnected)
                 lb = m_Client.IOManager.LocalIOBoard(num);
-            Interlocked.Exchange(ref enter_timer_flag, 0);
+            Monitor.Exit(enter_timer_lock);
             return lb;
         }
     }

@@ -118,7 +118,7 @@ namespace IxteTix
             _newclient_prt.ReceiveTimeout = 3000;
             _newclient_prt.SendTimeout = 3000;
             ie_prt = new IPEndPoint(IPAddress.Parse(ip), 19202);
-            ie = new IPEndPoint(IPAddress.Parse(ip), 19201);
+            ie = new IPEndPoint(IPAddress.Parse(ip), port);
             
             try
             {
