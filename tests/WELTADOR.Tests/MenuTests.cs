@@ -339,6 +339,24 @@ namespace WELTADOR.Tests
         }
 
         [Fact]
+        public void A_code_looked_up_among_a_task_s_formula_materials_lists_only_them_with_their_formula_line()
+        {
+            material_info.Clear("M009");
+            material_info.Insert(new MaterialInfo { Material_Code = "M009", Material_Name = "不在配方", Position_Name = "M009" });
+            Form_task_temp.task_bill = "SC20250301-01";
+            Form_processmaterial_info list = new Form_processmaterial_info(true);
+            using (new Dialogs { Input = "m00" })
+                list.Button5_Func();
+            Assert.Equal(new[] { "M001", "M002", "M004" }, Rows(list).Select(r => r["物料编码"].ToString()));
+
+            Select(list, 2);
+            list.Button6_Func();
+            Assert.Equal("T2025030101-3", list.selectedMaterial.MInfo1);
+            Assert.Equal("g", list.selectedMaterial.MInfo2);
+            material_info.Clear("M009");
+        }
+
+        [Fact]
         public void A_label_reprinted_from_the_stock_records_carries_the_record_s_values()
         {
             string serial = "RP" + DateTime.Now.Ticks;

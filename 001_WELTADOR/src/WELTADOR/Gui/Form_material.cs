@@ -342,7 +342,10 @@ namespace WELTADOR.Gui
             {
                 if (Form_input.ReturnString != "")
                 {
-                    DataAccess.material_info.Load(ref this.myDataTable, "Material_Code Like '%" + Form_input.ReturnString.Replace("'", "''") + "%'");
+                    DataAccess.material_info.Load_pro_material(ref this.myDataTable, Form_task_temp.task_bill);
+                    for (int i = this.myDataTable.Rows.Count - 1; i >= 0; i--)
+                        if (this.myDataTable.Rows[i][1].ToString().IndexOf(Form_input.ReturnString, StringComparison.OrdinalIgnoreCase) < 0)
+                            this.myDataTable.Rows.RemoveAt(i);
                     this.UpdateView(this.myDataTable);
                 }
             }
