@@ -464,7 +464,7 @@ namespace WELTADOR.Gui
                 UpdateCurrentMaterialInfo(material_store_1);
                 UpdateAllInput();
                 MaterialInfo.BInfo5 = "盘点";
-                if (InitGlobalVars.InitCommonVars.IsNumber(material_store_1.Ori_Qty) && double.Parse(material_store_1.Ori_Qty) > 1)
+                if (InitGlobalVars.InitCommonVars.IsNumber(material_store_1.Ori_Qty) && double.Parse(material_store_1.Ori_Qty) > 1 && DataAccess.weight_info_m.ChangeDataToD(material_store_1.Qty) != 0)
                 {
                     Gui.Form_input.ReturnString = double.Parse(material_store_1.Qty).ToString();
                     if (Gui.Form_input.ShowDialog("输入包装数量",false,POPUP_BUTTONS.NO) == DialogResult.Yes && InitGlobalVars.InitCommonVars.IsNumber(Gui.Form_input.ReturnString))
