@@ -1077,6 +1077,7 @@ namespace WELTADOR.Gui
                     if (Form_tmp.ShowDialog() == DialogResult.Yes)
                     {
                         ComboBox1.Items.Remove(InitCommonVars.g_TaskId);
+                        ComboBox1.Items.Remove(InitCommonVars.g_TaskId + "|" + InitCommonVars.g_ProcessInfo.product_name);
                         ComboBox1.Text = "";
                         if (ComboBox1.Items.Count > 0)
                         {
